@@ -85,7 +85,7 @@ namespace Lorririx.NetExam
                 // the parent of the startup folder as its root.
                 if (string.IsNullOrEmpty(SysEnv.Authorize) || SysEnv.Authorize[0] == '1')
                 {
-                    String fPath = Application.StartupPath.Substring(0, Application.StartupPath.LastIndexOf("\\"));
+                    String fPath = Application.StartupPath.Substring(0, Application.StartupPath.LastIndexOf(Path.DirectorySeparatorChar));
 
                     System.Diagnostics.Process.Start(Application.StartupPath + "\\WelrovoWebServer.exe",
                         string.Format(" /_port:{0} /_path:\"{1}\"", webHostPort, fPath));
