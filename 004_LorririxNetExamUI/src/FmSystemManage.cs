@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using Lorririx.API.Common;
 using Lorririx.API.Security;
 using Lorririx.NetExam.BLL;
+using FluentFTP;
 
 namespace Lorririx.NetExam.UI
 {
@@ -2020,6 +2021,7 @@ namespace Lorririx.NetExam.UI
             this.chkShowPaper.TabIndex = 6;
             this.chkShowPaper.UseVisualStyleBackColor = true;
             this.chkShowPaper.Visible = false;
+            this.chkShowPaper.CheckedChanged += new System.EventHandler(this.chkShowPaper_CheckedChanged);
             // 
             // chkShowResult
             // 

@@ -2,7 +2,6 @@
 // Only the shortcut members the service calls are here: CreateShortcut returns a URL shortcut
 // whose Save() writes an Internet shortcut file ([InternetShortcut] / URL=<TargetPath>).
 using System.IO;
-using System.Text;
 
 namespace IWshRuntimeLibrary
 {
@@ -42,7 +41,7 @@ namespace IWshRuntimeLibrary
             public void Save()
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(file));
-                File.WriteAllText(file, "[InternetShortcut]\r\nURL=" + TargetPath + "\r\n", Encoding.Default);
+                File.WriteAllText(file, "[InternetShortcut]\r\nURL=" + TargetPath + "\r\n");
             }
         }
     }

@@ -18,6 +18,8 @@ namespace Lorririx.NetExam.UI
         public ucSeat()
         {
             InitializeComponent();
+            // picPhoto fills the control, so its double-click must raise onClicked too.
+            picPhoto.DoubleClick += new EventHandler(picPhoto_DoubleClick);
         }
 
         public string StudentId

@@ -1074,7 +1074,7 @@ namespace Lorririx.NetExam
                     }
 
                     // 从服务端下载相关题库的其他题库文件
-                    SocketClient.CallDownFolderService(serverIP, iPort, "Material\\Store_" + storeId, LocalWorkPath);
+                    SocketClient.CallDownFolderService(serverIP, iPort, "Material\\store_" + storeId, LocalWorkPath);
 
                     return "OK";
                 }

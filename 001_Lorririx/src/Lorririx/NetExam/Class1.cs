@@ -78,7 +78,7 @@ namespace Lorririx.NetExam
         public static bool Login(string strUid, string strPwd)
         {
             SerialParameter[] parameters = { new SerialParameter("@uid", strUid), new SerialParameter("@pwd", strPwd) };
-            string strSql = "select count(*) from SYS_USER where yhid=@uid and yhmm=@pwd";
+            string strSql = "select count(*) from SYS_USER where UserId=@uid and Pwd=@pwd";
             string count = DbHandler.ExecuteScalar(strSql, parameters);
 
             return Func.ConvertToInt32(count) > 0;

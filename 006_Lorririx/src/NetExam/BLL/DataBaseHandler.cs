@@ -243,7 +243,7 @@ namespace Lorririx.NetExam.BLL
             {
                 // The caller supplies the id and nothing is registered in Store_List. Any failure
                 // returns null instead of a message.
-                string dbName = "Store_" + storeId + ".db";
+                string dbName = "store_" + storeId + ".db";
                 string appPath = Application.StartupPath;
                 string docFolder = appPath + "\\Material" + "\\store_" + storeId;
                 string fileName = appPath + "\\data" + "\\" + dbName;

@@ -13,6 +13,7 @@ namespace Lorririx.NetExam.BLL
     {
         ExamSite = 0,
         ExamCenter = 1,
+        Full = 2,
     }
 
     public class SchoolLogic
@@ -493,9 +494,12 @@ namespace Lorririx.NetExam.BLL
                 "alter table sys_user add GroupId varchar(20)"
             };
             // Each alter runs on its own so that one failing, such as a column that already
-            // exists, does not stop the others, as long as ExecCommand does not throw out of this
-            // loop.
-            foreach (string s in sqls) DbHandler.ExecCommand(s);
+            // exists, does not stop the others.
+            foreach (string s in sqls)
+            {
+                try { DbHandler.ExecCommand(s); }
+                catch { }
+            }
         }
     }
 }

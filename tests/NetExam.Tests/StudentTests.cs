@@ -1,0 +1,438 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Lorririx.API.Common;
+using Lorririx.API.Video;
+using Lorririx.NetExam.BLL;
+using Lorririx.NetExam.UI;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
+using Xunit;
+
+namespace NetExam.Tests
+{
+    /// <summary>
+    /// The student register (FmStudentRegistry) and DlgGroupSet, driven through their own handlers
+    /// against the in-process service; MessageBoxes and dialogs are answered by Answer().
+    /// </summary>
+    public class StudentTests : IDisposable
+    {
+        FmStudentRegistry fm;
+        string dir = Path.Combine(Path.GetTempPath(), "stutest_" + Guid.NewGuid().ToString("N"));
+
+        public StudentTests()
+        {
+            Service.Start();
+            Service.Reset();
+            SysEnv.ServerIP = "127.0.0.1";
+            SysEnv.SocketPort = Service.Port.ToString();
+            SysEnv.UserRole = SysEnv.UserGroup = SysEnv.ProdID = "";
+            Service.Send("CHKLIC:");   // unregistered: IsReg false, RegCode "", 5 students
+            Directory.CreateDirectory(dir);
+            Exec("insert into Stdnt_Group(GroupId,GroupName) values('G1','一班')",
+                "insert into Stdnt_Group(GroupId,GroupName) values('G2','二班')",
+                "insert into Stdnt_BaseInfo(StudentId,Name,GroupId,OnlineState) values('1001','张三','G1','1')",
+                "insert into Stdnt_BaseInfo(StudentId,Name,GroupId,OnlineState) values('1002','李四','G1','1')",
+                "insert into Stdnt_BaseInfo(StudentId,Name,GroupId,OnlineState) values('1003','张五','G2','0')");
+        }
+
+        public void Dispose()
+        {
+            if (fm != null) fm.Dispose();
+            SysEnv.IsReg = false;
+            SysEnv.RegCode = "";
+            Directory.Delete(dir, true);
+        }
+
+        #region helpers
+        static void Exec(params string[] sqls)
+        {
+            DbHandler.ExecCommand(sqls);
+        }
+
+        static string Scalar(string sql)
+        {
+            return DbHandler.ExecuteScalar(sql);
+        }
+
+        FmStudentRegistry Open()
+        {
+            if (fm != null) fm.Dispose();
+            fm = new FmStudentRegistry();
+            fm.Show();
+            Application.DoEvents();
+            return fm;
+        }
+
+        T F<T>(string name)
+        {
+            return F<T>(fm, name);
+        }
+
+        static T F<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+        }
+
+        static void Call(object o, string handler, params object[] args)
+        {
+            try
+            {
+                o.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(o, args.Length == 0 ? new object[] { null, EventArgs.Empty } : args);
+            }
+            catch (TargetInvocationException ex)
+            {
+                throw ex.InnerException;
+            }
+        }
+
+        /// <summary>
+        /// Runs act while a timer answers the modal windows it opens: a MessageBox is accepted with
+        /// its first button (OK/Yes) and its text kept; another modal form goes to fill (closed when
+        /// there is none). Mono's private fields are used.
+        /// </summary>
+        static List<string> Answer(Action act, Action<Form> fill = null)
+        {
+            List<string> texts = new List<string>();
+            HashSet<Form> seen = new HashSet<Form>();
+            Exception error = null;
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += delegate
+            {
+                foreach (Form f in new ArrayList(Application.OpenForms))
+                {
+                    if (!f.Modal || !seen.Add(f)) continue;
+                    try
+                    {
+                        if (f.GetType().Name == "MessageBoxForm")
+                        {
+                            texts.Add(F<string>(f, "msgbox_text"));
+                            F<Button[]>(f, "buttons")[0].PerformClick();
+                        }
+                        else if (fill != null) fill(f);
+                        else f.Close();
+                    }
+                    catch (Exception ex)
+                    {
+                        error = ex;
+                        f.Close();
+                    }
+                }
+            };
+            timer.Start();
+            try { act(); }
+            finally { timer.Dispose(); }
+            if (error != null) throw error;
+            return texts;
+        }
+
+        static void Click(Form f, string text)
+        {
+            f.Controls.OfType<Button>().First(b => b.Text == text).PerformClick();
+        }
+
+        // grid column 0 (考号) of the shown rows
+        string[] Ids()
+        {
+            return F<DataGridView>("dgvStudent").Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells[0].Value.ToString()).ToArray();
+        }
+
+        void Select(params string[] ids)
+        {
+            DataGridView dgv = F<DataGridView>("dgvStudent");
+            dgv.ClearSelection();
+            foreach (DataGridViewRow r in dgv.Rows)
+                if (!r.IsNewRow && ids.Contains(r.Cells[0].Value.ToString()))
+                {
+                    dgv.CurrentCell = r.Cells[0];
+                    r.Selected = true;
+                }
+        }
+
+        string Msg()
+        {
+            return F<Lorririx.API.UI.ucMsg>("ucMsg1").Controls[0].Text;
+        }
+
+        static void AcceptFile(FileDialog dlg, string path)
+        {
+            F<ComboBox>(dlg, "fileNameComboBox").Text = path;
+            F<Button>(dlg, "openSaveButton").PerformClick();
+        }
+
+        void Save()
+        {
+            Call(fm, "tBtnSave_Click");
+        }
+
+        static DataRow AddRow(DataTable t, string id, string name)
+        {
+            DataRow r = t.NewRow();
+            r["StudentId"] = id;
+            r["Name"] = name;
+            t.Rows.Add(r);
+            return r;
+        }
+
+        string Xls(string name, params string[][] rows)
+        {
+            HSSFWorkbook book = new HSSFWorkbook();
+            ISheet sheet = book.CreateSheet("Sheet1");
+            for (int i = 0; i < rows.Length; i++)
+            {
+                IRow row = sheet.CreateRow(i);
+                for (int c = 0; c < rows[i].Length; c++) row.CreateCell(c).SetCellValue(rows[i][c]);
+            }
+            string path = Path.Combine(dir, name);
+            using (FileStream fs = File.Create(path)) book.Write(fs);
+            return path;
+        }
+
+        static DragEventArgs Drop(string file)
+        {
+            return new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { file }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None);
+        }
+
+        static string Photo(string id)
+        {
+            return Scalar("select hex(substr(Photo,1,2)) from Stdnt_BaseInfo where StudentId='" + id + "'");
+        }
+        #endregion
+
+        [Fact]
+        public void Register_LoadsAndFiltersByGroupAndSearchText()
+        {
+            Open();
+            Assert.Equal(new[] { "1001", "1002", "1003" }, Ids());
+            Assert.Equal(Color.Red, F<DataGridView>("dgvStudent").Rows[2].DefaultCellStyle.ForeColor);
+
+            ToolStripComboBox group = F<ToolStripComboBox>("cmbGroup");
+            group.ComboBox.SelectedValue = "G1";
+            Assert.Equal(new[] { "1001", "1002" }, Ids());
+            F<ToolStripComboBox>("cmbSearchKey").Text = "张";
+            Assert.Equal(new[] { "1001" }, Ids());
+            group.ComboBox.SelectedValue = "";
+            Assert.Equal(new[] { "1001", "1003" }, Ids());
+        }
+
+        [Fact]
+        public void Save_AddsAndEditsRows_RefusesEmptyIdNameDuplicateAndPastTheLimit()
+        {
+            Open();
+            DataTable t = F<DataSet>("ds").Tables["Stdnt_BaseInfo"];
+            DataRow r = AddRow(t, "", "王六");
+            Assert.Equal(new[] { "考号不允许为空。" }, Answer(Save));
+            r["StudentId"] = "1004";
+            r["Name"] = "";
+            Assert.Equal(new[] { "姓名不允许为空。" }, Answer(Save));
+            r["Name"] = "王六";
+            r["StudentId"] = "1001";
+            Assert.Equal(new[] { "1001 考号重复。" }, Answer(Save));
+            Assert.Equal("3", Scalar("select count(*) from Stdnt_BaseInfo"));
+
+            r["StudentId"] = "1004";
+            t.Rows[0]["StudentId"] = "0999";    // an edited row is found by its old id
+            t.Rows[0]["Name"] = "张三丰";
+            Assert.Empty(Answer(Save));
+            Assert.Equal("保存成功,共保存 2 条记录。", Msg());
+            Assert.Equal("王六", Scalar("select Name from Stdnt_BaseInfo where StudentId='1004'"));
+            Assert.Equal("张三丰", Scalar("select Name from Stdnt_BaseInfo where StudentId='0999'"));
+            Assert.Equal("0", Scalar("select count(*) from Stdnt_BaseInfo where StudentId='1001'"));
+
+            // unregistered: at most 5 students
+            AddRow(t, "1005", "赵七");
+            Assert.Empty(Answer(Save));
+            AddRow(t, "1006", "钱八");
+            Assert.Equal(new[] { "抱歉,当前授权最多只能录入 5 个考生。" }, Answer(Save));
+            Assert.Equal("5", Scalar("select count(*) from Stdnt_BaseInfo"));
+        }
+
+        [Fact]
+        public void Delete_RemovesTheSelectedStudentsAndTheirExamEntries()
+        {
+            Exec("insert into Stdnt_ExamInfo(StudentId,ExamId) values('1002','E1')");
+            Open();
+            Select("1002", "1003");
+            Assert.Equal(new[] { "您确定要删除选定的考生信息吗？" }, Answer(() => Call(fm, "tBtnDel_Click")));
+            Assert.Equal(new[] { "1001" }, Ids());
+            Assert.Equal("1", Scalar("select count(*) from Stdnt_BaseInfo"));
+            Assert.Equal("0", Scalar("select count(*) from Stdnt_ExamInfo"));
+        }
+
+        [Fact]
+        public void ApproveAndRefuse_MarkTheSelectedRows_StoredOnSave()
+        {
+            Open();
+            F<DataGridView>("dgvStudent").ClearSelection();
+            Assert.Equal(new[] { "请选择要审核的记录（点击或拖动记录行的头部）。" }, Answer(() => Call(fm, "btnAccept_Click")));
+            Select("1003");
+            Call(fm, "btnAccept_Click");
+            Select("1001", "1002");
+            Call(fm, "btnRefuse_Click");
+            Assert.Empty(Answer(Save));
+            Assert.Equal("1", Scalar("select OnlineState from Stdnt_BaseInfo where StudentId='1003'"));
+            Assert.Equal("0", Scalar("select group_concat(OnlineState) from Stdnt_BaseInfo where StudentId<'1003'").Replace(",", ""));
+        }
+
+        [Fact]
+        public void Import_RefusedUnregistered_ThenDialogAndDropInsertNewStudents()
+        {
+            string xls = Xls("a.xls", new[] { "考号", "姓名", "性别", "组别", "备注" }, new[] { "2001", "周一", "男", "二班", "x" },
+                new[] { "1001", "重名", "", "", "" }, new[] { "", "", "", "", "" });
+            Open();
+            Call(fm, "tBtnImport_Click");
+            Assert.Equal("抱歉，此功能需要注册后才能使用!", Msg());
+            DragEventArgs drop = Drop(xls);
+            Call(fm, "dgvStudent_DragEnter", null, drop);
+            Assert.Equal(DragDropEffects.Copy, drop.Effect);
+            Call(fm, "dgvStudent_DragDrop", null, drop);
+            Assert.Equal("3", Scalar("select count(*) from Stdnt_BaseInfo"));
+
+            SysEnv.IsReg = true;
+            SysEnv.RegCode = "TEST";
+            Answer(() => Call(fm, "tBtnImport_Click"), f => { f.Controls.OfType<TextBox>().First().Text = xls; Click(f, "导入"); });
+            Assert.Equal(new[] { "1001", "1002", "1003", "2001" }, Ids());
+            Assert.Equal("周一|男|G2|0", Scalar("select Name||'|'||Sex||'|'||GroupId||'|'||OnlineState from Stdnt_BaseInfo where StudentId='2001'"));
+            Assert.Equal("张三", Scalar("select Name from Stdnt_BaseInfo where StudentId='1001'"));
+            // nothing new: the dialog says so and stays open
+            Assert.Equal(new[] { "没有导入任何记录：考号为空或已经存在。" }, Answer(() => Call(fm, "tBtnImport_Click"), f => { f.Controls.OfType<TextBox>().First().Text = xls; Click(f, "导入"); f.Close(); }));
+
+            Call(fm, "dgvStudent_DragDrop", null, Drop(Xls("b.xls", new[] { "考号", "姓名", "组别" }, new[] { "3001", "吴二", "一班" })));
+            Assert.Contains("3001", Ids());
+            Assert.Equal("G1|1", Scalar("select GroupId||'|'||OnlineState from Stdnt_BaseInfo where StudentId='3001'"));
+        }
+
+        [Fact]
+        public void Export_WritesTheShownRowsToAnXlsThatReadsBack()
+        {
+            Open();
+            F<ToolStripComboBox>("cmbGroup").ComboBox.SelectedValue = "G1";
+            string xls = Path.Combine(dir, "out.xls");
+            Answer(() => Call(fm, "tBtnOutport_Click"), f => { f.Controls.OfType<TextBox>().First().Text = xls; Click(f, "导出"); });
+            DataTable t = new DataImport().ImportFromExcel(xls);
+            Assert.Equal(new[] { "考号", "姓名", "性别", "身份证号", "组别", "部门", "登录密码", "审核状态" }, t.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            Assert.Equal(new[] { "1001|张三|一班|1", "1002|李四|一班|1" }, t.Rows.Cast<DataRow>().Select(r => r["考号"] + "|" + r["姓名"] + "|" + r["组别"] + "|" + r["审核状态"]));
+            Assert.Null(new DataImport().ImportFromExcel(Path.Combine(dir, "none.xls")));
+        }
+
+        [Fact]
+        public void Print_PreviewShowsTheGridRows()
+        {
+            Open();
+            int three = PrintedHeight(), one;
+            F<ToolStripComboBox>("cmbSearchKey").Text = "1001";
+            one = PrintedHeight();
+            // header + 3 rows against header + 1 row
+            Assert.InRange(three / (double)one, 1.9, 2.1);
+        }
+
+        // height of the ink on the one preview page
+        int PrintedHeight()
+        {
+            PreviewPageInfo[] pages = null;
+            Assert.Empty(Answer(() => Call(fm, "tBtnPrint_Click"), f =>
+            {
+                PrintDocument doc = ((PrintPreviewDialog)f).Document;
+                PreviewPrintController pc = new PreviewPrintController();
+                doc.PrintController = pc;
+                doc.Print();
+                pages = pc.GetPreviewPageInfo();
+                f.Close();
+            }));
+            Assert.Single(pages);
+            using (Bitmap b = new Bitmap(pages[0].Image))
+            {
+                int top = -1, bottom = -1;
+                for (int y = 0; y < b.Height; y++)
+                    for (int x = 0; x < b.Width; x += 2)
+                        if (b.GetPixel(x, y).GetBrightness() < 0.5) { if (top < 0) top = y; bottom = y; break; }
+                return bottom - top;
+            }
+        }
+
+        [Fact]
+        public void Photo_FromFileCameraAndFolderIsStoredAndShown_ClearRemovesIt()
+        {
+            string jpg = Path.Combine(dir, "1003.jpg");
+            using (Bitmap b = new Bitmap(300, 400)) b.Save(jpg, System.Drawing.Imaging.ImageFormat.Jpeg);
+            File.Copy(jpg, Path.Combine(dir, "9999.jpg"));
+            File.WriteAllText(Path.Combine(dir, "1002.txt"), "");
+            Open();
+            PictureBox pic = F<PictureBox>("picPhoto");
+
+            // camera: the current student gets the PNG, then the next row becomes current
+            Select("1001");
+            Answer(() => Call(fm, "btnVideoCatch_Click"), f => { Click(f, "拍照"); f.Close(); });
+            Assert.Equal("8950", Photo("1001"));
+            Assert.Equal(1, F<DataGridView>("dgvStudent").CurrentRow.Index);
+
+            Answer(() => Call(fm, "btnImportPic_Click"), f => AcceptFile(F<OpenFileDialog>("openFileDialog1"), jpg));
+            Assert.Equal("424D", Photo("1002"));
+            Assert.Equal(new Size(126, 148), pic.Image.Size);
+
+            Answer(() => Call(fm, "tBtnImportPhoto_Click"), f => { f.Controls.OfType<TextBox>().First().Text = dir; Click(f, "导入"); });
+            Assert.Equal("424D", Photo("1003"));
+            Select("1003");
+            Assert.Equal(new Size(126, 148), pic.Image.Size);
+
+            Assert.Equal(new[] { "您确定要清除该考生的照片吗？" }, Answer(() => Call(fm, "btnDelPic_Click")));
+            Assert.Equal("", Photo("1003"));
+            Assert.Null(pic.Image);
+            Select("1001");
+            Assert.NotNull(pic.Image);
+        }
+
+        [Fact]
+        public void BatchEdit_SetsOneColumnOnTheSelectedRows()
+        {
+            Open();
+            Action<Form> fill = f =>
+            {
+                ComboBox col = F<ComboBox>(f, "cmbColumn");
+                col.SelectedItem = F<DataGridViewColumn>("ColGroup");
+                Assert.Equal(new[] { "", "一班", "二班" }, F<ComboBox>(f, "cmbValue").Items.Cast<string>());
+                F<ComboBox>(f, "cmbValue").Text = "二班";
+                Click(f, "确定");
+                f.Close();
+            };
+            F<DataGridView>("dgvStudent").ClearSelection();
+            Assert.Equal(new[] { "请选择要修改的记录（点击或拖动记录行的头部）。" }, Answer(() => Call(fm, "tBtnEdit_Click"), fill));
+            Select("1001", "1002");
+            Assert.Empty(Answer(() => Call(fm, "tBtnEdit_Click"), fill));
+            Assert.Empty(Answer(Save));
+            Assert.Equal("3", Scalar("select count(*) from Stdnt_BaseInfo where GroupId='G2'"));
+        }
+
+        [Fact]
+        public void GroupSet_AddsRenamesAndDeletes_StudentsOfADeletedGroupLoseIt()
+        {
+            using (DlgGroupSet dlg = new DlgGroupSet())
+            {
+                dlg.Show();
+                DataTable t = F<DataSet>(dlg, "ds").Tables["Stdnt_Group"];
+                t.Rows.Add("G3", "三班");
+                Assert.Equal(new[] { "保存成功!" }, Answer(() => Call(dlg, "btnSave_Click")));
+                t.Rows[0]["GroupId"] = "G1A";
+                t.Rows[0]["GroupName"] = "一班甲";
+                Assert.Equal(new[] { "保存成功!" }, Answer(() => Call(dlg, "btnSave_Click")));
+                Assert.Equal("一班甲", Scalar("select GroupName from Stdnt_Group where GroupId='G1A'"));
+                Assert.Equal("2", Scalar("select count(*) from Stdnt_BaseInfo where GroupId='G1A'"));
+
+                dlg.BindingContext[F<DataView>(dlg, "dv")].Position = 1;
+                Assert.Equal(new[] { "确定要删除小组: 二班 吗？" }, Answer(() => Call(dlg, "btnDel_Click")));
+                Assert.Equal("G1A,G3", Scalar("select group_concat(GroupId) from (select GroupId from Stdnt_Group order by GroupId)"));
+                Assert.Equal("", Scalar("select GroupId from Stdnt_BaseInfo where StudentId='1003'"));
+                Call(dlg, "btnExit_Click");
+                Assert.Equal(DialogResult.OK, dlg.DialogResult);
+            }
+        }
+    }
+}
