@@ -24,14 +24,18 @@ namespace NetExam.Tests
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "centre_" + Guid.NewGuid().ToString("N"));
         readonly Process proc;
 
-        public Centre()
+        public Centre() : this(IP) { }
+
+        /// <summary>A service on <paramref name="ip"/>:1103 with extra appSettings given as key, value, key, value...</summary>
+        internal Centre(string ip, params string[] settings)
         {
             Service.Start();
             Directory.CreateDirectory(Path.Combine(Dir, "data"));
             string bin = AppDomain.CurrentDomain.BaseDirectory;
             foreach (string f in Directory.GetFiles(bin).Where(f => f.EndsWith(".exe") || f.EndsWith(".dll") || f.EndsWith(".exe.config")))
                 File.Copy(f, Path.Combine(Dir, Path.GetFileName(f)));
-            File.Copy(Path.Combine(bin, "data", "NetExam.sql"), Path.Combine(Dir, "data", "NetExam.sql"));
+            foreach (string f in Directory.GetFiles(Path.Combine(bin, "data"), "*.sql"))
+                File.Copy(f, Path.Combine(Dir, "data", Path.GetFileName(f)));
 
             string config = Path.Combine(Dir, "ExamService.exe.config");
             XmlDocument doc = new XmlDocument();
@@ -40,15 +44,16 @@ namespace NetExam.Tests
             free.Start();
             string webPort = ((IPEndPoint)free.LocalEndpoint).Port.ToString();
             free.Stop();
-            foreach (string[] kv in new[] { new[] { "ServerIP", IP }, new[] { "SocketPort", "1103" }, new[] { "WebHostPort", webPort } })
-                ((XmlElement)doc.SelectSingleNode("//appSettings/add[@key='" + kv[0] + "']")).SetAttribute("value", kv[1]);
+            string[] kv = new[] { "ServerIP", ip, "SocketPort", "1103", "WebHostPort", webPort }.Concat(settings).ToArray();
+            for (int i = 0; i < kv.Length; i += 2)
+                ((XmlElement)doc.SelectSingleNode("//appSettings/add[@key='" + kv[i] + "']")).SetAttribute("value", kv[i + 1]);
             doc.Save(config);
 
             ProcessStartInfo psi = new ProcessStartInfo("mono", "ExamService.exe") { WorkingDirectory = Dir, UseShellExecute = false };
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
             psi.EnvironmentVariables["HOME"] = Dir;   // its desktop shortcut lands here
             proc = Process.Start(psi);
-            for (int i = 0; i < 240 && !SocketClient.TestConnect(IP, 1103); i++) Thread.Sleep(250);
+            for (int i = 0; i < 240 && !SocketClient.TestConnect(ip, 1103); i++) Thread.Sleep(250);
         }
 
         /// <summary>Sends a command to the centre through SocketClient (its default target is SysEnv).</summary>
@@ -170,11 +175,11 @@ namespace NetExam.Tests
         }
 
         [Fact]
-        public void Warning_ReachesTheTerminal_AndReportsAnUnreachableOne()
+        public async Task Warning_ReachesTheTerminal_AndReportsAnUnreachableOne()
         {
             Task<string> got = Terminal("127.0.0.3", 2001, c => c.Line());
             Assert.Equal("OK", SocketClient.CallRemoteService("WARNING", new MessageBody { SqlStringCollection = new[] { "127.0.0.3" } }));
-            Assert.Equal("WARNING", got.Result);
+            Assert.Equal("WARNING", await got);
             Assert.StartsWith("BAD:", SocketClient.CallRemoteService("WARNING", new MessageBody { SqlStringCollection = new[] { "127.0.0.5" } }));
         }
 
@@ -191,7 +196,7 @@ namespace NetExam.Tests
         }
 
         [Fact]
-        public void Monitor_RelaysTheTerminalsImageToTheProctor()
+        public async Task Monitor_RelaysTheTerminalsImageToTheProctor()
         {
             byte[] img = Enumerable.Range(0, 30000).Select(i => (byte)(i % 251)).ToArray();
             Task<string> terminal = Terminal("127.0.0.4", 8686, c =>
@@ -208,7 +213,7 @@ namespace NetExam.Tests
                 proctor.Write("OK");
                 Assert.Equal(img, proctor.Bytes(img.Length));
                 proctor.Write("OK");
-                Assert.Equal("012", terminal.Result);
+                Assert.Equal("012", await terminal);
                 Assert.Equal("", proctor.Rest());
             }
         }

@@ -264,7 +264,9 @@ namespace NetExam.Tests
         [Fact]
         public void Regist_CapacityAndSetPwd()
         {
-            Service.Send("CHKLIC:");   // unregistered: capacity 5
+            // CHKLIC replies the (unregistered) RegInfo as JSON and sets the capacity to 5
+            RegInfo ri = Serializer.Deserialize<RegInfo>(Service.Send("CHKLIC:"));
+            Assert.False(ri.IsReg);
             for (int i = 1; i <= 5; i++)
                 Assert.Equal("1", Service.Send("REGIST:S" + i + ":考生" + i + ":男:G1:pw"));
             Assert.Equal("0", Service.Send("REGIST:S6:考生6:男:G1:pw"));

@@ -15,8 +15,8 @@ namespace NetExam.Tests
     /// <summary>
     /// The exam service in this process: a listener on 127.0.0.1 and a free port, each client
     /// handed to SocketClientResponse as FmExamServiceControler.TcpListen does. The application
-    /// folder is the test output folder (Application.StartupPath, as in the service), with fresh
-    /// data, paper and material folders.
+    /// folder is the test output folder (where the service's own files are), with fresh data,
+    /// paper and material folders.
     /// </summary>
     public static class Service
     {
@@ -30,7 +30,7 @@ namespace NetExam.Tests
             lock (gate)
             {
                 if (started) return;
-                SysEnv.AppPath = Application.StartupPath;
+                SysEnv.AppPath = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\');
                 SysEnv.PaperPath = SysEnv.AppPath + "\\ExamPage\\";
                 SysEnv.DataSourse = "SQLITE";
                 SysEnv.ConnString = "";

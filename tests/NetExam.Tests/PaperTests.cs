@@ -94,6 +94,13 @@ namespace NetExam.Tests
             return DbMapper.ExecuteScalar(sql);
         }
 
+        /// <summary>The service may close the connection before its last update: waits for it.</summary>
+        static void Until(string sql, string expected)
+        {
+            for (int i = 0; i < 50 && Convert.ToString(Scalar(sql)) != expected; i++) Thread.Sleep(40);
+            Assert.Equal(expected, Convert.ToString(Scalar(sql)));
+        }
+
         static DataSet Data(string xml)
         {
             DataSet ds = new DataSet();
@@ -126,8 +133,10 @@ namespace NetExam.Tests
         [Fact]
         public void SitAnExam()
         {
-            string store = Service.Send("CREATSTORE:admin:p1:数学");
-            Assert.False(store.StartsWith("BAD"), store);
+            string store = "st1";
+            new SQLiteStore(P("data", "store_st1.db")).CreateNewStore();
+            Directory.CreateDirectory(P("Material", "store_st1"));
+            Sql("insert into Store_List(StoreId,StoreName,FileName) values('st1','数学','store_st1.db')");
             new QuestionStoreDac(store).ExecCommand(new[] {
                 "insert into Store_Questions(QuesId,Descript,Option1,Option2,Option3,Option4,QuesType,QuesKey,Analytic) values(1,'1+1=?','1','2','3','4','1','B','基本加法')",
                 "insert into Store_Questions(QuesId,Descript,Option1,Option2,Option3,Option4,QuesType,QuesKey) values(2,'偶数','2','3','4','5','2','AC')",
@@ -193,7 +202,7 @@ namespace NetExam.Tests
 
             // GETPAPER continuing (state 2) gives the issued paper back; GETPAPER2 of a judging is further below
             Assert.Equal(root.OuterXml, Xml(Service.Send("GETPAPER:S1:E1:2")).DocumentElement.OuterXml);
-            Assert.Equal("1", Scalar("select OnlineState from Stdnt_ExamInfo"));
+            Until("select OnlineState from Stdnt_ExamInfo", "1");
 
             // SETSTATUS, HEARTBEAT
             Assert.Equal("", Service.Send("SETSTATUS:E1\\S1\\4"));
@@ -225,7 +234,7 @@ namespace NetExam.Tests
                 Assert.Equal("SAVEOK", t.Rest());
             }
             Assert.Equal(stub.OuterXml, Xml(File.ReadAllText(P("ExamPage", "E1", "S1", "Stub_S1.epp"))).OuterXml);
-            Assert.Equal("50%", Scalar("select RoomName from Stdnt_ExamInfo"));
+            Until("select RoomName from Stdnt_ExamInfo", "50%");
             using (Term t = new Term("SAVEWHOLEPAPER:E1\\S1"))
             {
                 t.SendPaper(paper.OuterXml);

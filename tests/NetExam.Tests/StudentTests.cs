@@ -78,7 +78,9 @@ namespace NetExam.Tests
 
         static T F<T>(object o, string name)
         {
-            return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+            Type t = o.GetType();
+            while (t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) == null) t = t.BaseType;
+            return (T)t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
         }
 
         static void Call(object o, string handler, params object[] args)
@@ -117,8 +119,12 @@ namespace NetExam.Tests
                             texts.Add(F<string>(f, "msgbox_text"));
                             F<Button[]>(f, "buttons")[0].PerformClick();
                         }
-                        else if (fill != null) fill(f);
-                        else f.Close();
+                        else if (fill == null) f.Close();
+                        else f.BeginInvoke((MethodInvoker)delegate   // out of Tick, so the timer answers what fill opens
+                        {
+                            try { fill(f); }
+                            catch (Exception ex) { error = ex; f.Close(); }
+                        });
                     }
                     catch (Exception ex)
                     {
@@ -130,7 +136,7 @@ namespace NetExam.Tests
             timer.Start();
             try { act(); }
             finally { timer.Dispose(); }
-            if (error != null) throw error;
+            if (error != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
             return texts;
         }
 
@@ -148,13 +154,10 @@ namespace NetExam.Tests
         void Select(params string[] ids)
         {
             DataGridView dgv = F<DataGridView>("dgvStudent");
+            DataGridViewRow[] rows = dgv.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow && ids.Contains(r.Cells[0].Value.ToString())).ToArray();
+            dgv.CurrentCell = rows[0].Cells[0];
             dgv.ClearSelection();
-            foreach (DataGridViewRow r in dgv.Rows)
-                if (!r.IsNewRow && ids.Contains(r.Cells[0].Value.ToString()))
-                {
-                    dgv.CurrentCell = r.Cells[0];
-                    r.Selected = true;
-                }
+            foreach (DataGridViewRow r in rows) r.Selected = true;
         }
 
         string Msg()
@@ -279,7 +282,7 @@ namespace NetExam.Tests
             Call(fm, "btnRefuse_Click");
             Assert.Empty(Answer(Save));
             Assert.Equal("1", Scalar("select OnlineState from Stdnt_BaseInfo where StudentId='1003'"));
-            Assert.Equal("0", Scalar("select group_concat(OnlineState) from Stdnt_BaseInfo where StudentId<'1003'").Replace(",", ""));
+            Assert.Equal("0,0", Scalar("select group_concat(OnlineState) from Stdnt_BaseInfo where StudentId<'1003'"));
         }
 
         [Fact]
@@ -305,7 +308,7 @@ namespace NetExam.Tests
             // nothing new: the dialog says so and stays open
             Assert.Equal(new[] { "没有导入任何记录：考号为空或已经存在。" }, Answer(() => Call(fm, "tBtnImport_Click"), f => { f.Controls.OfType<TextBox>().First().Text = xls; Click(f, "导入"); f.Close(); }));
 
-            Call(fm, "dgvStudent_DragDrop", null, Drop(Xls("b.xls", new[] { "考号", "姓名", "组别" }, new[] { "3001", "吴二", "一班" })));
+            Call(fm, "dgvStudent_DragDrop", null, Drop(Xls("b.xls", new[] { "考号", "姓名", "组别" }, new[] { "3001", "吴二", "一班" }, new[] { "", "", "" })));
             Assert.Contains("3001", Ids());
             Assert.Equal("G1|1", Scalar("select GroupId||'|'||OnlineState from Stdnt_BaseInfo where StudentId='3001'"));
         }

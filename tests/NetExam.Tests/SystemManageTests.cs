@@ -31,22 +31,27 @@ namespace NetExam.Tests
             SysEnv.ServerIP = "127.0.0.1";
             SysEnv.SocketPort = Service.Port.ToString();
             SysEnv.ProdID = "S001";
-            SysEnv.UserId = SysEnv.UserRole = SysEnv.UserGroup = SysEnv.RegCode = "";
+        }
+
+        //also called by SystemManageCentreTests
+        internal static void Release(Form fm)
+        {
+            if (fm != null) fm.Dispose();
+            SysEnv.ProdID = SysEnv.UserId = SysEnv.UserRole = SysEnv.UserGroup = SysEnv.RegCode = "";
             SysEnv.IsReg = false;
         }
 
         public void Dispose()
         {
-            if (fm != null) fm.Dispose();
+            Release(fm);
         }
 
         #region helpers
-        FmSystemManage Open()
+        void Open()
         {
             if (fm != null) fm.Dispose();
             fm = new FmSystemManage(VersoinType.Full);
             fm.Show();
-            return fm;
         }
 
         internal static object Field(object o, string name)
@@ -80,7 +85,7 @@ namespace NetExam.Tests
         /// <summary>
         /// Runs act while a timer on this thread answers the modal windows it opens: a MessageBox
         /// is accepted with its first button (OK/Yes) and its text kept; any other modal form is
-        /// handed to fill (closed when there is none). Mono's private fields are used.
+        /// handed to fill, and closed if still open. Mono's private fields are used.
         /// </summary>
         internal static List<string> Answer(Action act, Action<Form> fill = null)
         {
@@ -102,7 +107,7 @@ namespace NetExam.Tests
                             F<Button[]>(f, "buttons")[0].PerformClick();
                         }
                         else if (fill != null) fill(f);
-                        else f.Close();
+                        if (f.DialogResult == DialogResult.None) f.Close();   // never leave a test waiting
                     }
                     catch (Exception ex)
                     {
@@ -377,9 +382,16 @@ namespace NetExam.Tests
             File.WriteAllText(Path.Combine(images, "old.jpg"), "old");
             string pic = Path.Combine(Path.GetTempPath(), "cover_test.png");
             File.WriteAllBytes(pic, new byte[] { 137, 80, 78, 71 });
-            Open();
-            Answer(() => Call(fm, "btnSetImage_Click"), f => AcceptFile(F<OpenFileDialog>(fm, "openFileDialog1"), pic));
-            Assert.Equal(new[] { "cover_test.png" }, Directory.GetFiles(images).Select(Path.GetFileName));
+            try
+            {
+                Open();
+                Answer(() => Call(fm, "btnSetImage_Click"), f => AcceptFile(F<OpenFileDialog>(fm, "openFileDialog1"), pic));
+                Assert.Equal(new[] { "cover_test.png" }, Directory.GetFiles(images).Select(Path.GetFileName));
+            }
+            finally
+            {
+                Directory.Delete(images, true);
+            }
         }
     }
 
@@ -399,7 +411,7 @@ namespace NetExam.Tests
 
         public void Dispose()
         {
-            if (fm != null) fm.Dispose();
+            SystemManageTests.Release(fm);
         }
 
         List<string> Click(string column)
@@ -418,8 +430,10 @@ namespace NetExam.Tests
             DbHandler.ExecCommand(new[] { "insert into Schl_BaseInfo(SchoolId,SchoolName) values('S001','一中')",
                 "insert into Stdnt_BaseInfo(StudentId,Name,SchoolId) values('s1','张三','S001')",
                 "insert into Rslt_List(SchoolId,StudentId,Name,ExamId,TotalScore) values('S001','s1','张三','E1',90)" });
+            ConfigHelper.setCenterServerIP("127.0.0.9");
             fm = new FmSystemManage(VersoinType.Full);
             fm.Show();
+            Assert.Equal("127.0.0.9", SystemManageTests.F<ToolStripTextBox>(fm, "txtCenterServer").Text);
             SystemManageTests.F<ToolStripTextBox>(fm, "txtCenterServer").Text = Centre.IP;
             Assert.Empty(SystemManageTests.Answer(() => SystemManageTests.Call(fm, "btnConnectCenter_Click")));
             DataGridView dgv = SystemManageTests.F<DataGridView>(fm, "dgvCenterExamList");

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.Windows.Forms;
@@ -14,9 +15,9 @@ namespace Lorririx.API.Common
         public static void Print_DataGridView(DataGridView dgv)
         {
             List<DataGridViewColumn> cols = new List<DataGridViewColumn>();
-            for (DataGridViewColumn c = dgv.Columns.GetFirstColumn(DataGridViewElementStates.Visible); c != null;
-                c = dgv.Columns.GetNextColumn(c, DataGridViewElementStates.Visible, DataGridViewElementStates.None))
-                cols.Add(c);
+            foreach (DataGridViewColumn c in dgv.Columns)
+                if (c.Visible) cols.Add(c);
+            cols.Sort((a, b) => a.DisplayIndex.CompareTo(b.DisplayIndex));
             List<DataGridViewRow> rows = new List<DataGridViewRow>();
             foreach (DataGridViewRow r in dgv.Rows)
                 if (!r.IsNewRow) rows.Add(r);
@@ -66,7 +67,7 @@ namespace Lorririx.API.Common
                 {
                     RectangleF cell = new RectangleF(x, y, m.Width * c.Width / total, h);
                     DataGridViewCell dc = rows[i].Cells[c.Index];
-                    string text = dc is DataGridViewCheckBoxCell ? (Equals(dc.Value, ((DataGridViewCheckBoxColumn)c).TrueValue) ? "√" : "") : Convert.ToString(dc.FormattedValue);
+                    string text = dc is DataGridViewCheckBoxCell ? (Equals(dc.Value, ((DataGridViewCheckBoxColumn)c).TrueValue) ? "√" : "") : Convert.ToString(CellValue(dc));
                     e.Graphics.DrawRectangle(Pens.Black, cell.X, cell.Y, cell.Width, cell.Height);
                     e.Graphics.DrawString(text, font, Brushes.Black, cell, sf);
                     x += cell.Width;
@@ -74,6 +75,16 @@ namespace Lorririx.API.Common
             }
             e.HasMorePages = i < rows.Count;
             return i;
+        }
+
+        // 单元格的值，数据源为表的下拉列(如组别)取显示的名称
+        internal static object CellValue(DataGridViewCell cell)
+        {
+            DataGridViewComboBoxColumn cmb = cell.OwningColumn as DataGridViewComboBoxColumn;
+            if (cmb != null && cmb.DataSource is DataTable)
+                foreach (DataRow r in ((DataTable)cmb.DataSource).Rows)
+                    if (Convert.ToString(r[cmb.ValueMember]) == Convert.ToString(cell.Value)) return r[cmb.DisplayMember];
+            return cell.Value;
         }
     }
 }

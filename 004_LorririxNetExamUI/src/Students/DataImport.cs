@@ -14,7 +14,7 @@ namespace Lorririx.NetExam.BLL
     public class DataImport
     {
         /// <summary>
-        /// 读取第一个工作表，首行为列名，单元格按显示的文本读出；失败返回null
+        /// 读取第一个工作表，首行为列名，单元格按显示的文本读出，各行为未修改状态；失败返回null
         /// </summary>
         public DataTable ImportFromExcel(string xlsPath)
         {
@@ -41,6 +41,7 @@ namespace Lorririx.NetExam.BLL
                             r[c] = fmt.FormatCellValue(row.GetCell(c), eval).Trim();
                         tbl.Rows.Add(r);
                     }
+                    tbl.AcceptChanges();
                     return tbl;
                 }
             }

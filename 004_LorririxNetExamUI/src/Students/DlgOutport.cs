@@ -65,9 +65,9 @@ namespace Lorririx.API.Common
         public void Export(string xlsPath)
         {
             List<DataGridViewColumn> cols = new List<DataGridViewColumn>();
-            for (DataGridViewColumn c = grid.Columns.GetFirstColumn(DataGridViewElementStates.Visible); c != null;
-                c = grid.Columns.GetNextColumn(c, DataGridViewElementStates.Visible, DataGridViewElementStates.None))
-                cols.Add(c);
+            foreach (DataGridViewColumn c in grid.Columns)
+                if (c.Visible) cols.Add(c);
+            cols.Sort((a, b) => a.DisplayIndex.CompareTo(b.DisplayIndex));
 
             HSSFWorkbook book = new HSSFWorkbook();
             ISheet sheet = book.CreateSheet(title);
@@ -81,10 +81,7 @@ namespace Lorririx.API.Common
                 IRow row = sheet.CreateRow(n++);
                 for (int i = 0; i < cols.Count; i++)
                 {
-                    // 下拉列(组别)写显示的名称，其余写值
-                    DataGridViewCell cell = r.Cells[cols[i].Index];
-                    object v = cell is DataGridViewComboBoxCell ? cell.FormattedValue : cell.Value;
-                    row.CreateCell(i).SetCellValue(Convert.ToString(v));
+                    row.CreateCell(i).SetCellValue(Convert.ToString(DataGridViewPrinter.CellValue(r.Cells[cols[i].Index])));
                 }
             }
             using (FileStream fs = File.Create(xlsPath)) book.Write(fs);

@@ -10,8 +10,8 @@ namespace Lorririx.API.Common
     {
         private static string getValue(string key, string defValue)
         {
-            string value = ConfigurationManager.AppSettings[key];
-            return string.IsNullOrEmpty(value) ? defValue : value;
+            KeyValueConfigurationElement item = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).AppSettings.Settings[key];
+            return item == null || item.Value == "" ? defValue : item.Value;
         }
 
         public static void setValue(string key, string value)
@@ -22,7 +22,6 @@ namespace Lorririx.API.Common
             else
                 config.AppSettings.Settings[key].Value = value;
             config.Save(ConfigurationSaveMode.Modified);
-            ConfigurationManager.RefreshSection("appSettings");
         }
 
         //数据源及连接串

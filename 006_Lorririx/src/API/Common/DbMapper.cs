@@ -11,7 +11,7 @@ namespace Lorririx.API.Common
 {
     /// <summary>
     /// 系统数据库的进程内访问(服务端)。数据源由 SysEnv.DataSourse 与 SysEnv.ConnString 决定：
-    /// MYSQL、SQLSERVER，其余均按 SQLITE 处理(连接串为空时使用 data\NetExam.db，不存在则由 data\NetExam.sql 创建)。
+    /// MYSQL(系统表不存在时由 data\NetExam.mysql.sql 创建)、SQLSERVER，其余均按 SQLITE 处理(连接串为空时使用 data\NetExam.db，不存在则由 data\NetExam.sql 创建)。
     /// 每次调用使用独立的连接，可供多个线程同时使用。
     /// </summary>
     public static class DbMapper
@@ -46,6 +46,8 @@ namespace Lorririx.API.Common
         {
             get
             {
+                if (Source == "MYSQL")
+                    return MySqlDb;
                 if (Source != "SQLITE" || !string.IsNullOrEmpty(SysEnv.ConnString))
                     return new DbAccess(Source, SysEnv.ConnString);
                 string file = LocalPath(SysEnv.AppPath + "\\data\\NetExam.db");
@@ -54,6 +56,25 @@ namespace Lorririx.API.Common
                     if (!File.Exists(file)) CreateDatabase(file);
                 }
                 return DbAccess.ForFile(file);
+            }
+        }
+
+        //MYSQL：连接串所指的数据库中没有系统表时，由 data\NetExam.mysql.sql 创建
+        private static string mySqlChecked;
+
+        private static DbAccess MySqlDb
+        {
+            get
+            {
+                string conn = SysEnv.ConnString;
+                DbAccess db = new DbAccess("MYSQL", conn);
+                lock (sync)
+                {
+                    if (mySqlChecked != conn && db.ExecuteScalar("show tables like 'Sys_User'", null) == null)
+                        db.ExecCommand(new string[] { File.ReadAllText(LocalPath(SysEnv.AppPath + "\\data\\NetExam.mysql.sql")) });
+                    mySqlChecked = conn;
+                }
+                return db;
             }
         }
 

@@ -24,7 +24,7 @@ namespace Lorririx.API.Common
             {
                 lock (locker)
                 {
-                    File.AppendAllText(Path.Combine(Application.StartupPath, source + ".log"),
+                    File.AppendAllText(Path.Combine(SysEnv.AppPath != "" ? SysEnv.AppPath : Application.StartupPath, source + ".log"),
                         string.Format("{0:yyyy-MM-dd HH:mm:ss} {1}: {2}{3}", DateTime.Now, type, message, Environment.NewLine));
                 }
             }

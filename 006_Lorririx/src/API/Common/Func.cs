@@ -205,7 +205,7 @@ namespace Lorririx.API.Common
                     case "u":
                         int code;
                         if (!skipping && int.TryParse(m.Groups[2].Value, out code))
-                            sb.Append(System.Net.WebUtility.HtmlEncode(((char)(code < 0 ? code + 65536 : code)).ToString()));
+                            sb.Append(HtmlEncode(((char)(code < 0 ? code + 65536 : code)).ToString()));
                         if (i < rtf.Length && rtf[i] == '?') i++;
                         break;
                 }
@@ -216,7 +216,13 @@ namespace Lorririx.API.Common
 
         private static void Append(StringBuilder sb, string text)
         {
-            sb.Append(System.Net.WebUtility.HtmlEncode(text));
+            sb.Append(HtmlEncode(text));
+        }
+
+        //只转义HTML特殊字符，中文保持原样
+        internal static string HtmlEncode(string s)
+        {
+            return (s ?? "").Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;");
         }
     }
 }

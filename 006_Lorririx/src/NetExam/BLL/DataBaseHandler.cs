@@ -128,7 +128,7 @@ namespace Lorririx.NetExam.BLL
             {
                 string strNewMarkId = GenNewStoreId();
                 string dbName = "Store_" + strNewMarkId;
-                string appPath = Application.StartupPath;
+                string appPath = SysEnv.AppPath;
                 string docFolder = appPath + "\\Material"+"\\store_"+strNewMarkId;
                 // A result of -1 is taken as failure and stops before any Store_List row is
                 // written. Past this point a later failure leaves the database created but
@@ -171,7 +171,7 @@ namespace Lorririx.NetExam.BLL
                 // created before the list row, so a failed insert leaves an unregistered file
                 // behind.
                 string dbName = "store_" + strNewMarkId + ".db";
-                string appPath = Application.StartupPath;
+                string appPath = SysEnv.AppPath;
                 string docFolder = appPath + "\\Material" + "\\store_" + strNewMarkId;
                 string fileName = appPath + "\\data" + "\\" + dbName;
 
@@ -210,7 +210,7 @@ namespace Lorririx.NetExam.BLL
             {
                 string strNewMarkId = GenNewStoreId();
                 string dbName = "Store_" + strNewMarkId;
-                string appPath = Application.StartupPath;
+                string appPath = SysEnv.AppPath;
                 string docFolder = appPath + "\\Material" + "\\store_" + strNewMarkId;
                 // The database is created with utf8 so question text in any language stores
                 // without loss.
@@ -244,7 +244,7 @@ namespace Lorririx.NetExam.BLL
                 // The caller supplies the id and nothing is registered in Store_List. Any failure
                 // returns null instead of a message.
                 string dbName = "store_" + storeId + ".db";
-                string appPath = Application.StartupPath;
+                string appPath = SysEnv.AppPath;
                 string docFolder = appPath + "\\Material" + "\\store_" + storeId;
                 string fileName = appPath + "\\data" + "\\" + dbName;
 
@@ -341,9 +341,9 @@ namespace Lorririx.NetExam.BLL
             if (sameNameCount > 0) storeName += sameNameCount.ToString();
 
             //创建新数据库文件
-            string newDbName = Application.StartupPath + "\\Data" + "\\" + "store_" + strNewId + storeFileName.Substring(storeFileName.LastIndexOf('.'));
+            string newDbName = SysEnv.AppPath + "\\Data" + "\\" + "store_" + strNewId + storeFileName.Substring(storeFileName.LastIndexOf('.'));
             //创建新的文件夹
-            string newFolderName = Application.StartupPath + "\\Material" + "\\store_" + strNewId;
+            string newFolderName = SysEnv.AppPath + "\\Material" + "\\store_" + strNewId;
             try
             {
                 // The copy is skipped when source and target are the same path, since copying a
@@ -448,8 +448,8 @@ namespace Lorririx.NetExam.BLL
             // returned.
             if (SysEnv.DataSourse.ToUpper() != "SQLSERVER" && SysEnv.DataSourse.ToUpper() != "MYSQL"){
                 try {
-                    string sourcePath = Application.StartupPath + "\\Data";
-                    string destfile = Application.StartupPath + "\\TEMP" + "\\DataBackup.rar";
+                    string sourcePath = SysEnv.AppPath + "\\Data";
+                    string destfile = SysEnv.AppPath + "\\TEMP" + "\\DataBackup.rar";
                     // Any earlier archive is removed so the compressor writes a fresh one.
                     if (File.Exists(destfile))
                         File.Delete(destfile);
@@ -496,7 +496,7 @@ namespace Lorririx.NetExam.BLL
                     string destPath = getDbPath();
                     // The archive is unpacked into the application folder, so entries must carry
                     // their data folder path to land where the stores are read.
-                    FileSystemHelper.DeCompress(backupfile, Application.StartupPath);
+                    FileSystemHelper.DeCompress(backupfile, SysEnv.AppPath);
                     return "OK";
                 }
                 catch (Exception err)

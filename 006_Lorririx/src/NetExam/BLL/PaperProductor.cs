@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.Linq;
-using System.Net;
 using System.Text;
 using System.Xml;
 using Lorririx.API.Common;
@@ -243,7 +242,7 @@ namespace Lorririx.NetExam.BLL
 
         private static string Html(string s)
         {
-            return WebUtility.HtmlEncode(s ?? "");
+            return Func.HtmlEncode(s);
         }
 
         private static string DescriptHtml(string s)

@@ -289,7 +289,7 @@ namespace Lorririx.NetExam.UI
                 Application.DoEvents();
                 System.Threading.Thread.Sleep(1000);
                 //默认采集下位拍摄
-                int rowNum = dgvStudent.Rows.GetNextRow(dgvStudent.CurrentRow.Index, DataGridViewElementStates.None);
+                int rowNum = dgvStudent.Rows.GetNextRow(dgvStudent.CurrentRow.Index, DataGridViewElementStates.Visible);
                 dgvStudent.Rows[rowNum - 1].Selected = false;
                 dgvStudent.Rows[rowNum].Selected = true;
                 dgvStudent.CurrentCell = dgvStudent[2, rowNum];//设置当前选中行
@@ -604,7 +604,7 @@ namespace Lorririx.NetExam.UI
                             if (r["StudentId"].ToString().Trim() == "" && r["Name"].ToString().Trim() == "")
                                 r.Delete(); 
                             else
-                            r["GroupId"] = import.getGroupIdByName(ds.Tables["Stdnt_Group"], r["GroupId"].ToString().Trim());
+                            r["GroupId"] = import.getGroupIdByName((System.Data.DataTable)ColGroup.DataSource, r["GroupId"].ToString().Trim());
                         }
 
                         // AcceptChanges removes the deleted rows from the table before the import
