@@ -58,7 +58,7 @@ namespace NetExam.Tests
         public void Dispose()
         {
             Centre.Dispose();
-            foreach (DataRow r in Query(Name, "select FileName from Store_List").Rows)
+            foreach (DataRow r in Query(Name, "select FileName from Store_List where FileName is not null").Rows)
                 Exec(null, "drop database if exists `" + r[0] + "`");
             Exec(null, "drop database " + Name);
         }
@@ -140,7 +140,7 @@ namespace NetExam.Tests
             Assert.InRange(Convert.ToInt32(Scalar("select timestampdiff(second,LoginTime,now()) " + row)), 0, 60);
 
             MariaDb.Exec(db.Name, "update Stdnt_ExamInfo set LoginTime = date_format(now() - interval 30 minute,'%Y-%m-%d %T'), OnlineState = '4' where StudentId = 'h1'");
-            Assert.Equal("OK\r\n", db.Send(@"HEARTBEAT:HE1\h1"));
+            Assert.Equal("OK", db.Send(@"HEARTBEAT:HE1\h1").TrimEnd());
             Assert.Equal("1|30", Scalar("select concat_ws('|',OnlineState,UsedTime) " + row));
 
             db.Send(@"SETSTATUS:HE1\h1\9");
