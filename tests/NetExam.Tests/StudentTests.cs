@@ -9,7 +9,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Lorririx.API.Common;
-using Lorririx.API.Video;
 using Lorririx.NetExam.BLL;
 using Lorririx.NetExam.UI;
 using NPOI.HSSF.UserModel;
@@ -20,7 +19,8 @@ namespace NetExam.Tests
 {
     /// <summary>
     /// The student register (FmStudentRegistry) and DlgGroupSet, driven through their own handlers
-    /// against the in-process service; MessageBoxes and dialogs are answered by Answer().
+    /// against the in-process service; MessageBoxes and dialogs are answered by Answer(). The print
+    /// preview needs a printer queue (Mono asks CUPS), as .ci/run sets up.
     /// </summary>
     public class StudentTests : IDisposable
     {

@@ -14,17 +14,13 @@ namespace Lorririx.API.Common
     {
         public static void Print_DataGridView(DataGridView dgv)
         {
-            List<DataGridViewColumn> cols = new List<DataGridViewColumn>();
-            foreach (DataGridViewColumn c in dgv.Columns)
-                if (c.Visible) cols.Add(c);
-            cols.Sort((a, b) => a.DisplayIndex.CompareTo(b.DisplayIndex));
+            List<DataGridViewColumn> cols = VisibleColumns(dgv);
             List<DataGridViewRow> rows = new List<DataGridViewRow>();
             foreach (DataGridViewRow r in dgv.Rows)
                 if (!r.IsNewRow) rows.Add(r);
 
             int next = 0;
             PrintDocument doc = new PrintDocument();
-            doc.DocumentName = dgv.FindForm() != null ? dgv.FindForm().Text : dgv.Name;
             doc.BeginPrint += delegate { next = 0; };
             doc.PrintPage += delegate(object sender, PrintPageEventArgs e) { next = PrintPage(e, dgv.Font, cols, rows, next); };
 
@@ -75,6 +71,16 @@ namespace Lorririx.API.Common
             }
             e.HasMorePages = i < rows.Count;
             return i;
+        }
+
+        // 可见列，按显示的顺序
+        internal static List<DataGridViewColumn> VisibleColumns(DataGridView dgv)
+        {
+            List<DataGridViewColumn> cols = new List<DataGridViewColumn>();
+            foreach (DataGridViewColumn c in dgv.Columns)
+                if (c.Visible) cols.Add(c);
+            cols.Sort((a, b) => a.DisplayIndex.CompareTo(b.DisplayIndex));
+            return cols;
         }
 
         // 单元格的值，数据源为表的下拉列(如组别)取显示的名称

@@ -62,12 +62,10 @@ namespace Lorririx.API.Common
             }
         }
 
+        // 下拉列(组别)写显示的名称，其余写值
         public void Export(string xlsPath)
         {
-            List<DataGridViewColumn> cols = new List<DataGridViewColumn>();
-            foreach (DataGridViewColumn c in grid.Columns)
-                if (c.Visible) cols.Add(c);
-            cols.Sort((a, b) => a.DisplayIndex.CompareTo(b.DisplayIndex));
+            List<DataGridViewColumn> cols = DataGridViewPrinter.VisibleColumns(grid);
 
             HSSFWorkbook book = new HSSFWorkbook();
             ISheet sheet = book.CreateSheet(title);
@@ -80,9 +78,7 @@ namespace Lorririx.API.Common
                 if (r.IsNewRow) continue;
                 IRow row = sheet.CreateRow(n++);
                 for (int i = 0; i < cols.Count; i++)
-                {
                     row.CreateCell(i).SetCellValue(Convert.ToString(DataGridViewPrinter.CellValue(r.Cells[cols[i].Index])));
-                }
             }
             using (FileStream fs = File.Create(xlsPath)) book.Write(fs);
         }

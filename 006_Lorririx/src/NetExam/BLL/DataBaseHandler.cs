@@ -341,7 +341,7 @@ namespace Lorririx.NetExam.BLL
             if (sameNameCount > 0) storeName += sameNameCount.ToString();
 
             //创建新数据库文件
-            string newDbName = SysEnv.AppPath + "\\Data" + "\\" + "store_" + strNewId + storeFileName.Substring(storeFileName.LastIndexOf('.'));
+            string newDbName = SysEnv.AppPath + "\\data" + "\\" + "store_" + strNewId + storeFileName.Substring(storeFileName.LastIndexOf('.'));
             //创建新的文件夹
             string newFolderName = SysEnv.AppPath + "\\Material" + "\\store_" + strNewId;
             try
@@ -448,7 +448,7 @@ namespace Lorririx.NetExam.BLL
             // returned.
             if (SysEnv.DataSourse.ToUpper() != "SQLSERVER" && SysEnv.DataSourse.ToUpper() != "MYSQL"){
                 try {
-                    string sourcePath = SysEnv.AppPath + "\\Data";
+                    string sourcePath = SysEnv.AppPath + "\\data";
                     string destfile = SysEnv.AppPath + "\\TEMP" + "\\DataBackup.rar";
                     // Any earlier archive is removed so the compressor writes a fresh one.
                     if (File.Exists(destfile))

@@ -16,11 +16,11 @@ namespace Lorririx.NetExam.BLL
             file = DbMapper.LocalPath(dbFilePath);
         }
 
-        //创建题库文件及题库表
+        //创建题库文件及题库表(文件已在时保留其表，如再次下载同一考试)
         public void CreateNewStore()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(file));
-            DbAccess.ForNewFile(file).ExecCommand(StoreSchema("SQLITE"));
+            DbAccess.ForNewFile(file).ExecCommand(System.Array.ConvertAll(StoreSchema("SQLITE"), s => s.Replace("create table ", "create table if not exists ")));
         }
 
         public int ImportInto(DataTable table)
