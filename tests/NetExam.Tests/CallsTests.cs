@@ -16,6 +16,8 @@ using Xunit;
 
 namespace NetExam.Tests
 {
+    using static Service;
+
     /// <summary>
     /// Public calls of the first commit that no screen or command reaches (issue 11): the server's
     /// MessageHandler, DataBaseHandler and PaperJudger in-process, the management side's
@@ -32,16 +34,6 @@ namespace NetExam.Tests
         }
 
         #region helpers
-        static void Sql(params string[] sqls)
-        {
-            DbMapper.ExecCommand(sqls);
-        }
-
-        static string Q(string sql)
-        {
-            return Convert.ToString(DbMapper.ExecuteScalar(sql));
-        }
-
         static string P(params string[] parts)
         {
             return Path.Combine(new[] { SysEnv.AppPath }.Concat(parts).ToArray());
@@ -59,7 +51,7 @@ namespace NetExam.Tests
             new QuestionStoreDac(P("data", "store_st1.db")).ExecCommand(new[] {
                 "insert into Store_Questions(QuesId,QuesType,QuesKey) values(1,'1','B'),(2,'2','AC'),(3,'3','对'),(6,'6','牛顿,力')",
                 "insert into Store_Questions(QuesId,QuesType,QuesKey,Option1) values(4,'4','北京|上海','0')" });
-            Sql("insert into Store_List(StoreId,StoreName,FileName,Flag) values('st1','数学','store_st1.db',1),('st2','语文','store_st2.db',0)",
+            Exec("insert into Store_List(StoreId,StoreName,FileName,Flag) values('st1','数学','store_st1.db',1),('st2','语文','store_st2.db',0)",
                 "insert into Mode_List(ModeId,ModeName,StoreId) values('M1','模式','st1')",
                 "insert into Exam_List(ExamId,ExamName,StoreId,ModeId,TimeSpan,[Option]) values('E1','期末','st1','M1',60,'1|1'),('E2','期中','st1','M1',60,'0|1')",
                 "insert into Stdnt_BaseInfo(StudentId,Name,Sex,ExamneeId,Photo) values('S1','张三','男','pw',x'0102'),('S2','李四','女','pw2',null)",
@@ -118,11 +110,11 @@ namespace NetExam.Tests
             // offline only from online; closing by exam and student ids; IsCanceled reads the closed state
             MessageHandler.setOffLineState("S2");
             MessageHandler.setOffLineState("S3");
-            Assert.Equal("4|0", Q("select group_concat(OnlineState,'|') from (select OnlineState from Stdnt_ExamInfo where StudentId in ('S2','S3') order by StudentId)"));
+            Assert.Equal("4|0", Scalar("select group_concat(OnlineState,'|') from (select OnlineState from Stdnt_ExamInfo where StudentId in ('S2','S3') order by StudentId)"));
             Assert.False(MessageHandler.IsCanceled("S1", "E1"));
             Assert.Equal(1, MessageHandler.CloseExam("E1", new[] { "S1", "S9" }));
             Assert.Equal(0, MessageHandler.CloseExam("E2", new[] { "S2" }));
-            Assert.Equal("3|", Q("select OnlineState||'|'||ComputeName from Stdnt_ExamInfo where StudentId = 'S1'"));
+            Assert.Equal("3|", Scalar("select OnlineState||'|'||ComputeName from Stdnt_ExamInfo where StudentId = 'S1'"));
             Assert.True(MessageHandler.IsCanceled("S1", "E1"));
 
             Assert.Equal(2, MessageHandler.getStoreList().Tables["Store_List"].Rows.Count);
@@ -150,7 +142,7 @@ namespace NetExam.Tests
         public void MessageHandler_ResultsAndPapers()
         {
             Fixture();
-            Sql("insert into Rslt_List(StudentId,Name,ExamId,ExamName,JudgeDate,TotalScore) values"
+            Exec("insert into Rslt_List(StudentId,Name,ExamId,ExamName,JudgeDate,TotalScore) values"
                 + "('S1','张三','E1','期末','2024-01-01-08-00-00',10),('S1','张三','E1','期末','2024-01-02-08-00-00',20),('S1','张三','E2','期中','2024-01-03-08-00-00',30)");
             // only exams whose option shows results (1|…); one exam newest first, all of them oldest first
             Assert.Equal(new[] { "20", "10" }, Col(MessageHandler.getStudentResult("S1", "E1").Tables["Rslt_List"], "TotalScore"));
@@ -203,7 +195,7 @@ namespace NetExam.Tests
             Directory.CreateDirectory(P("TEMP", "mat", "sub"));
             File.WriteAllText(P("TEMP", "mat", "sub", "a.txt"), "m");
             string id = DataBaseHandler.IncludeStore("数学", P("TEMP", "inc.db"), P("TEMP", "mat"));
-            Assert.Equal("数学1", Q("select StoreName from Store_List where StoreId = '" + id + "'"));
+            Assert.Equal("数学1", Scalar("select StoreName from Store_List where StoreId = '" + id + "'"));
             Assert.Equal("引入", new QuestionStoreDac(id).ExecuteScalar("select Descript from Store_Questions"));
             Assert.Equal("m", File.ReadAllText(P("Material", "store_" + id, "sub", "a.txt")));
             Assert.Equal("", DataBaseHandler.IncludeStore("缺", P("TEMP", "none.db"), P("TEMP", "mat")));
@@ -221,26 +213,27 @@ namespace NetExam.Tests
             string bak = DataBaseHandler.BackupDatabase("");
             using (ZipArchive z = ZipFile.OpenRead(bak))
                 Assert.Contains(z.Entries, e => e.FullName.Equals("data/NetExam.db", StringComparison.OrdinalIgnoreCase));
-            Sql("insert into Sys_Param(ParaName,ParaValue) values('Later','1')");
+            Exec("insert into Sys_Param(ParaName,ParaValue) values('Later','1')");
             DbMapper.Close();
             Assert.Equal("OK", DataBaseHandler.RestoreDatabase(bak, ""));
-            Assert.Equal("", Q("select ParaValue from Sys_Param where ParaName = 'Later'"));
+            Assert.Equal("", Scalar("select ParaValue from Sys_Param where ParaName = 'Later'"));
             Assert.Equal("BAD:文件上传失败。", DataBaseHandler.RestoreDatabase(P("TEMP", "none.rar"), ""));
 
             // each change on its own: a missing column comes back, the present ones are no error
-            Sql("alter table Exam_List drop column [Range]");
+            Exec("alter table Exam_List drop column [Range]");
             DataBaseHandler.UpgradeDB();
-            Assert.Equal("", Q("select ifnull([Range],'') from Exam_List where ExamId = 'E1'"));
+            Assert.Equal("", Scalar("select ifnull([Range],'') from Exam_List where ExamId = 'E1'"));
 
-            // a bare store under a given id, not listed; a second one on the same id fails
+            // a bare store under a given id, not listed; made again on the same id (a second download) it keeps its rows
             SQLiteStore nude = DataBaseHandler.CreateNudeStore("nude");
             DataTable t = new DataTable("Store_Questions");
             t.Columns.Add("QuesId");
             t.Rows.Add("5");
             Assert.Equal(1, nude.ImportInto(t));
             Assert.True(Directory.Exists(P("Material", "store_nude")));
-            Assert.Equal("", Q("select StoreId from Store_List where StoreId = 'nude'"));
-            Assert.Null(DataBaseHandler.CreateNudeStore("nude"));
+            Assert.Equal("", Scalar("select StoreId from Store_List where StoreId = 'nude'"));
+            Assert.Equal(1, DataBaseHandler.CreateNudeStore("nude").ImportInto(t));
+            Assert.Equal("1", new QuestionStoreDac(P("data", "store_nude.db")).ExecuteScalar("select count(*) from Store_Questions").ToString());
         }
 
         [Fact]
@@ -251,8 +244,8 @@ namespace NetExam.Tests
             string file = WritePaper("S1", "Paper_S1.epp");
             Assert.Equal(11.0, new PaperJudger().ExecuteSingleJudge("E1", "S1", file));
             Assert.Equal(0.0, new PaperJudger().ExecuteSingleJudge("E1", "S1", P("ExamPage", "none.epp")));
-            string ts = Q("select JudgeDate from Rslt_List where StudentId = 'S1'");
-            Assert.Equal("2.0 0.0 2.0 4.0 3.0 11.0", Q("select Single||' '||Multi||' '||Judge||' '||Calking||' '||Apply||' '||TotalScore from Rslt_List where StudentId = 'S1'"));
+            string ts = Scalar("select JudgeDate from Rslt_List where StudentId = 'S1'");
+            Assert.Equal("2.0 0.0 2.0 4.0 3.0 11.0", Scalar("select Single||' '||Multi||' '||Judge||' '||Calking||' '||Apply||' '||TotalScore from Rslt_List where StudentId = 'S1'"));
             XmlDocument judged = new CryptoFile().Read(P("ExamPage", "E1", "S1", "Paper_S1(" + ts + ").epp"));
             Assert.Equal(new[] { "B", "2" }, new[] { judged.SelectSingleNode("//Subject[@QuesId=1]/@Key").Value, judged.SelectSingleNode("//Subject[@QuesId=1]/@Result").Value });
             Assert.Equal("5", new QuestionStoreDac("st1").ExecuteScalar("select count(*) from Rslt_Questions where StudentId = 'S1'").ToString());
@@ -260,8 +253,8 @@ namespace NetExam.Tests
             // batch on the server: entries are paper paths under the exam folder; a missing one is passed over
             WritePaper("S2", "Paper_S2.epp");
             new PaperJudger().ExecuteBatchJudge("E1", new[] { "S2\\Paper_S2.epp", "S3\\Paper_S3.epp" });
-            Assert.Equal("11", Q("select TotalScore from Rslt_List where StudentId = 'S2'"));
-            Assert.Equal("", Q("select TotalScore from Rslt_List where StudentId = 'S3'"));
+            Assert.Equal("11", Scalar("select TotalScore from Rslt_List where StudentId = 'S2'"));
+            Assert.Equal("", Scalar("select TotalScore from Rslt_List where StudentId = 'S3'"));
 
             // operation questions are not judged one by one
             XmlElement op = Paper("S1").CreateElement("Subject");
@@ -274,16 +267,16 @@ namespace NetExam.Tests
         [Fact]
         public void SchoolLogic_SchoolsZonesParams()
         {
-            Sql("insert into Code_Zone(DM) values('110101'),('110102')",
+            Exec("insert into Code_Zone(DM) values('110101'),('110102')",
                 "insert into Stdnt_BaseInfo(StudentId,Name,SchoolId) values('2','乙','A1'),('1','甲','A1'),('3','丙','B1')",
                 "insert into Store_List(StoreId,StoreName) values('1','默认'),('x','其他')");
             // empty id inserts, else updates: by school id (updateSchoolInfo) or by row id (setCenterInfo)
             Assert.True(SchoolLogic.updateSchoolInfo(new SchoolEntity { SchoolId = "A1", SchoolName = "一中", ZoneCode = "110101", Phone = "1" }));
             Assert.True(SchoolLogic.updateSchoolInfo(new SchoolEntity { ID = "x", SchoolId = "A1", SchoolName = "一中'", ZoneCode = "110101", Phone = "2" }));
             Assert.True(SchoolLogic.setCenterInfo(new SchoolEntity { ID = "", SchoolId = "B0", SchoolName = "二中", ZoneCode = "110102" }));
-            string idB = Q("select Id from Schl_BaseInfo where SchoolId = 'B0'");
+            string idB = Scalar("select Id from Schl_BaseInfo where SchoolId = 'B0'");
             Assert.True(SchoolLogic.setCenterInfo(new SchoolEntity { ID = idB, SchoolId = "B1", SchoolName = "二中", ZoneCode = "110102", AuditFlag = 1 }));
-            Assert.Equal("1", Q("select AuditFlag from Schl_BaseInfo where SchoolId = 'B1'"));
+            Assert.Equal("1", Scalar("select AuditFlag from Schl_BaseInfo where SchoolId = 'B1'"));
 
             SchoolEntity se = SchoolLogic.getSchoolEntity();
             Assert.True(SchoolLogic.setPort(new SchoolEntity { ID = se.ID, Port = "1103" }));
@@ -303,7 +296,7 @@ namespace NetExam.Tests
 
             Assert.True(SchoolLogic.DeleteSchool("B1"));
             Assert.False(SchoolLogic.DeleteSchool("'B1'"));
-            Assert.Equal("", Q("select group_concat(StudentId) from Stdnt_BaseInfo where SchoolId = 'B1'"));
+            Assert.Equal("", Scalar("select group_concat(StudentId) from Stdnt_BaseInfo where SchoolId = 'B1'"));
 
             Directory.CreateDirectory(P("ExamPage", "E1", "S1"));
             SchoolLogic.EmptyPaper(SysEnv.AppPath);
@@ -325,7 +318,7 @@ namespace NetExam.Tests
             Assert.Equal("考号重复！", Assert.Throws<Exception>(() => StudentLogic.Add(new StudentEntity { 考号 = "1001", 姓名 = "x" })).Message);
             Assert.Equal(1, StudentLogic.getStudentCount());
             StudentLogic.Update(new StudentEntity { OldId = "1001", 考号 = "1009", 姓名 = "张三丰", 组别 = "G1", 密码 = "pw" });
-            Assert.Equal("张三丰|G1", Q("select Name||'|'||GroupId from Stdnt_BaseInfo where StudentId = '1009'"));
+            Assert.Equal("张三丰|G1", Scalar("select Name||'|'||GroupId from Stdnt_BaseInfo where StudentId = '1009'"));
 
             // a group id or name in use is refused; renaming moves the students along
             StudentLogic.AddGroup("G1", "一班");
@@ -334,8 +327,8 @@ namespace NetExam.Tests
             StudentLogic.SetToGroup("G2", "1009");
             StudentLogic.UpdateGroup("G1", "G2", "三班");
             StudentLogic.UpdateGroup("G2", "G3", "三班");
-            Assert.Equal("G1:一班,G3:三班", Q("select group_concat(GroupId||':'||GroupName) from (select * from Stdnt_Group order by GroupId)"));
-            Assert.Equal("G3", Q("select GroupId from Stdnt_BaseInfo"));
+            Assert.Equal("G1:一班,G3:三班", Scalar("select group_concat(GroupId||':'||GroupName) from (select * from Stdnt_Group order by GroupId)"));
+            Assert.Equal("G3", Scalar("select GroupId from Stdnt_BaseInfo"));
 
             Assert.Null(StudentLogic.getCapturePhoto("1009", "E1"));
             MemoryStream png = new MemoryStream();
@@ -355,17 +348,17 @@ namespace NetExam.Tests
             Assert.True(UserDal.AddRole(role));
             role.RoleName = "阅卷员";
             Assert.True(UserDal.UpdateRole(role));
-            Assert.Equal("阅卷员", Q("select RoleName from Sys_Role where RoleId = '9'"));
+            Assert.Equal("阅卷员", Scalar("select RoleName from Sys_Role where RoleId = '9'"));
             Assert.True(UserDal.DelRole(role));
             Assert.False(UserDal.DelRole(role));
             Assert.False(UserDal.UpdateRole(role));
 
             Assert.False(UserDal.IsAdminExist());
-            Sql("insert into Sys_User(UserId,UserName,Role) values('u1','王','2')");
+            Exec("insert into Sys_User(UserId,UserName,Role) values('u1','王','2')");
             Assert.False(UserDal.IsAdminExist());
             Assert.True(UserDal.IsUserNameExist("王"));
             Assert.False(UserDal.IsUserNameExist("u1"));
-            Sql("insert into Sys_User(UserId,UserName,Role) values('u2','李','1')");
+            Exec("insert into Sys_User(UserId,UserName,Role) values('u2','李','1')");
             Assert.True(UserDal.IsAdminExist());
         }
     }

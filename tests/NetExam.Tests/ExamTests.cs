@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
@@ -18,6 +17,8 @@ using Xunit;
 
 namespace NetExam.Tests
 {
+    using static UI;
+
     /// <summary>
     /// Exam definition (FmExamDefine, DlgExamInfo, ExamLogic) and the exam arrangement calls
     /// (ExamTimeLogic, CertPrinter, ucSeat), against the in-process exam service.
@@ -58,12 +59,6 @@ namespace NetExam.Tests
             return DbMapper.ExecuteQuery(sql, "t").Tables[0];
         }
 
-        static string One(string sql)
-        {
-            object o = DbMapper.ExecuteScalar(sql);
-            return o == null ? null : o.ToString();
-        }
-
         static string Col(DataTable t, string col, string sort = "")
         {
             return string.Join(",", t.Select("", sort).Select(r => r[col].ToString()));
@@ -73,41 +68,6 @@ namespace NetExam.Tests
         {
             Sql(string.Format("insert into Stdnt_ExamInfo(StudentId,ExamId,RoomId,ExamTimeId,SeatNo,IsJudge,ExamType,UsedTime,RetryTimes,OnlineState{4}) "
                 + "values('{0}','{1}',1,{2},1,'0','0',0,0,'{3}'{5})", sid, examId, timeId, state, extraCols, extraVals));
-        }
-
-        static T Field<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-        }
-
-        static void Call(object o, string handler)
-        {
-            o.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, new object[] { null, EventArgs.Empty });
-        }
-
-        /// <summary>
-        /// Runs act while a timer answers each modal form it opens (dialogs, message boxes); returns "Type:Text" of each.
-        /// </summary>
-        static List<string> Drive(Action act, Action<Form> answer)
-        {
-            List<string> seen = new List<string>();
-            List<Form> done = new List<Form>();
-            using (System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 50 })
-            {
-                t.Tick += delegate
-                {
-                    foreach (Form f in new ArrayList(Application.OpenForms))
-                    {
-                        if (!f.Modal || done.Contains(f)) continue;
-                        done.Add(f);
-                        seen.Add(f.GetType().Name + ":" + f.Text);
-                        f.BeginInvoke(new Action(() => answer(f)));
-                    }
-                };
-                t.Start();
-                act();
-            }
-            return seen;
         }
 
         static FmExamDefine ShowExamDefine(params int[] select)
@@ -183,7 +143,7 @@ namespace NetExam.Tests
                 Assert.Equal("期中考试|90|模式一|True", loaded);
                 DataRow r = Rows("select * from Exam_List where ExamId=1").Rows[0];
                 Assert.Equal("期中考试(改)|2|st2|", r["ExamName"] + "|" + r["ModeId"] + "|" + r["StoreId"] + "|" + r["Master"]);
-                Assert.Equal("other", One("select Master from Exam_List where ExamId=2"));
+                Assert.Equal("other", Service.Scalar("select Master from Exam_List where ExamId=2"));
             }
         }
 
@@ -272,8 +232,8 @@ namespace NetExam.Tests
             Assert.Equal(0, ExamTimeLogic.GetNonArrageStudentCount("_ALL_", "1"));
 
             ExamTimeLogic.UpdateExamTime("1", 2, "2024-01-03 08:00", "2024-01-03 09:00");
-            Assert.Equal("2024-01-03 08:00|2024-01-02 08:00", One("select StartTime from Exam_Time where ExamId='1' and ExamTimeId=2")
-                + "|" + One("select StartTime from Exam_Time where ExamId='1' and ExamTimeId=3"));
+            Assert.Equal("2024-01-03 08:00|2024-01-02 08:00", Service.Scalar("select StartTime from Exam_Time where ExamId='1' and ExamTimeId=2")
+                + "|" + Service.Scalar("select StartTime from Exam_Time where ExamId='1' and ExamTimeId=3"));
         }
 
         [Fact]
@@ -297,14 +257,14 @@ namespace NetExam.Tests
             Arrange("s3", "1", 1, "1", ",LoginTime,ComputeName", ",datetime('now','localtime','-2 minutes'),'pc3'");
             Arrange("s4", "1", 1, "9", ",LoginTime", ",'2024-01-01 08:00'");
             Sql("update Stdnt_ExamInfo set RetryTimes=2 where StudentId='s4'");
-            Func<string, string> id = sid => One("select Id from Stdnt_ExamInfo where StudentId='" + sid + "'");
+            Func<string, string> id = sid => Service.Scalar("select Id from Stdnt_ExamInfo where StudentId='" + sid + "'");
             Func<string, string> row = sid => string.Join("|", Rows("select OnlineState,ExamType,RetryTimes,LoginTime from Stdnt_ExamInfo where StudentId='" + sid + "'").Rows[0].ItemArray);
 
             DataTable mon = ExamTimeLogic.getMonitorStudentInfo("1").Tables[0];
             Assert.Equal("s2,s3", Col(mon, "StudentId"));
             Assert.Equal(new byte[] { 1, 2 }, (byte[])mon.Rows[0]["Photo"]);
             Assert.Equal(1, ExamTimeLogic.setOffLineStudents());
-            Assert.Equal("4,1", One("select OnlineState from Stdnt_ExamInfo where StudentId='s2'") + "," + One("select OnlineState from Stdnt_ExamInfo where StudentId='s3'"));
+            Assert.Equal("4,1", Service.Scalar("select OnlineState from Stdnt_ExamInfo where StudentId='s2'") + "," + Service.Scalar("select OnlineState from Stdnt_ExamInfo where StudentId='s3'"));
 
             Assert.Equal(1, ExamTimeLogic.OpenExam(new List<string> { "s1", "s3" }, "1"));
             Assert.Equal("0|0|0|", row("s1"));
@@ -343,7 +303,7 @@ namespace NetExam.Tests
             new CryptoFile().Write(ref paper, SysEnv.PaperPath + "1\\s1\\Paper_s1.epp");
 
             Assert.Equal(1, ExamTimeLogic.CommitExam(new List<string> { "s1" }, "1"));
-            Assert.Equal("9", One("select OnlineState from Stdnt_ExamInfo where StudentId='s1'"));
+            Assert.Equal("9", Service.Scalar("select OnlineState from Stdnt_ExamInfo where StudentId='s1'"));
             DataRow r = Rows("select * from Rslt_List where ExamId='1' and StudentId='s1'").Rows[0];
             Assert.Equal(10, Convert.ToDouble(r["TotalScore"]));
             Assert.Equal("期中考试", r["ExamName"].ToString());
@@ -370,8 +330,8 @@ namespace NetExam.Tests
             Arrange("s1", "1", 1, "1", ",ComputeName", ",'pc1'");
             Arrange("s2", "1", 1, "1", ",ComputeName", ",'pc2'");
             Arrange("s3", "1", 1, "1");
-            string id1 = One("select Id from Stdnt_ExamInfo where StudentId='s1'");
-            string id2 = One("select Id from Stdnt_ExamInfo where StudentId='s2'");
+            string id1 = Service.Scalar("select Id from Stdnt_ExamInfo where StudentId='s1'");
+            string id2 = Service.Scalar("select Id from Stdnt_ExamInfo where StudentId='s2'");
             Assert.Equal("OK", ExamTimeLogic.CloseEaxam("1", new List<string> { id1 }));
             Assert.Equal("OK", ExamTimeLogic.CloseEaxam(new List<string> { id2 }));
             Assert.Equal("3|,3|,1|", string.Join(",", Rows("select OnlineState,ComputeName from Stdnt_ExamInfo order by StudentId").Rows

@@ -79,5 +79,16 @@ namespace NetExam.Tests
                 return new StreamReader(ns, GB).ReadToEnd();
             }
         }
+
+        /// <summary>SQL on the system database through the service (DbHandler), as the management program sends it.</summary>
+        public static int Exec(params string[] sqls)
+        {
+            return DbHandler.ExecCommand(sqls);
+        }
+
+        public static string Scalar(string sql)
+        {
+            return DbHandler.ExecuteScalar(sql);
+        }
     }
 }

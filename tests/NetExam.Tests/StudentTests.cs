@@ -1,12 +1,9 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Lorririx.API.Common;
 using Lorririx.NetExam.BLL;
@@ -17,6 +14,9 @@ using Xunit;
 
 namespace NetExam.Tests
 {
+    using static Service;
+    using static UI;
+
     /// <summary>
     /// The student register (FmStudentRegistry) and DlgGroupSet, driven through their own handlers
     /// against the in-process service; MessageBoxes and dialogs are answered by Answer(). The print
@@ -52,16 +52,6 @@ namespace NetExam.Tests
         }
 
         #region helpers
-        static void Exec(params string[] sqls)
-        {
-            DbHandler.ExecCommand(sqls);
-        }
-
-        static string Scalar(string sql)
-        {
-            return DbHandler.ExecuteScalar(sql);
-        }
-
         FmStudentRegistry Open()
         {
             if (fm != null) fm.Dispose();
@@ -73,71 +63,7 @@ namespace NetExam.Tests
 
         T F<T>(string name)
         {
-            return F<T>(fm, name);
-        }
-
-        static T F<T>(object o, string name)
-        {
-            Type t = o.GetType();
-            while (t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) == null) t = t.BaseType;
-            return (T)t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
-        }
-
-        static void Call(object o, string handler, params object[] args)
-        {
-            try
-            {
-                o.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic)
-                    .Invoke(o, args.Length == 0 ? new object[] { null, EventArgs.Empty } : args);
-            }
-            catch (TargetInvocationException ex)
-            {
-                throw ex.InnerException;
-            }
-        }
-
-        /// <summary>
-        /// Runs act while a timer answers the modal windows it opens: a MessageBox is accepted with
-        /// its first button (OK/Yes) and its text kept; another modal form goes to fill (closed when
-        /// there is none). Mono's private fields are used.
-        /// </summary>
-        static List<string> Answer(Action act, Action<Form> fill = null)
-        {
-            List<string> texts = new List<string>();
-            HashSet<Form> seen = new HashSet<Form>();
-            Exception error = null;
-            Timer timer = new Timer { Interval = 50 };
-            timer.Tick += delegate
-            {
-                foreach (Form f in new ArrayList(Application.OpenForms))
-                {
-                    if (!f.Modal || !seen.Add(f)) continue;
-                    try
-                    {
-                        if (f.GetType().Name == "MessageBoxForm")
-                        {
-                            texts.Add(F<string>(f, "msgbox_text"));
-                            F<Button[]>(f, "buttons")[0].PerformClick();
-                        }
-                        else if (fill == null) f.Close();
-                        else f.BeginInvoke((MethodInvoker)delegate   // out of Tick, so the timer answers what fill opens
-                        {
-                            try { fill(f); }
-                            catch (Exception ex) { error = ex; f.Close(); }
-                        });
-                    }
-                    catch (Exception ex)
-                    {
-                        error = ex;
-                        f.Close();
-                    }
-                }
-            };
-            timer.Start();
-            try { act(); }
-            finally { timer.Dispose(); }
-            if (error != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
-            return texts;
+            return Field<T>(fm, name);
         }
 
         static void Click(Form f, string text)
@@ -163,12 +89,6 @@ namespace NetExam.Tests
         string Msg()
         {
             return F<Lorririx.API.UI.ucMsg>("ucMsg1").Controls[0].Text;
-        }
-
-        static void AcceptFile(FileDialog dlg, string path)
-        {
-            F<ComboBox>(dlg, "fileNameComboBox").Text = path;
-            F<Button>(dlg, "openSaveButton").PerformClick();
         }
 
         void Save()
@@ -399,10 +319,10 @@ namespace NetExam.Tests
             Open();
             Action<Form> fill = f =>
             {
-                ComboBox col = F<ComboBox>(f, "cmbColumn");
+                ComboBox col = Field<ComboBox>(f, "cmbColumn");
                 col.SelectedItem = F<DataGridViewColumn>("ColGroup");
-                Assert.Equal(new[] { "", "一班", "二班" }, F<ComboBox>(f, "cmbValue").Items.Cast<string>());
-                F<ComboBox>(f, "cmbValue").Text = "二班";
+                Assert.Equal(new[] { "", "一班", "二班" }, Field<ComboBox>(f, "cmbValue").Items.Cast<string>());
+                Field<ComboBox>(f, "cmbValue").Text = "二班";
                 Click(f, "确定");
                 f.Close();
             };
@@ -420,7 +340,7 @@ namespace NetExam.Tests
             using (DlgGroupSet dlg = new DlgGroupSet())
             {
                 dlg.Show();
-                DataTable t = F<DataSet>(dlg, "ds").Tables["Stdnt_Group"];
+                DataTable t = Field<DataSet>(dlg, "ds").Tables["Stdnt_Group"];
                 t.Rows.Add("G3", "三班");
                 Assert.Equal(new[] { "保存成功!" }, Answer(() => Call(dlg, "btnSave_Click")));
                 t.Rows[0]["GroupId"] = "G1A";
@@ -429,7 +349,7 @@ namespace NetExam.Tests
                 Assert.Equal("一班甲", Scalar("select GroupName from Stdnt_Group where GroupId='G1A'"));
                 Assert.Equal("2", Scalar("select count(*) from Stdnt_BaseInfo where GroupId='G1A'"));
 
-                dlg.BindingContext[F<DataView>(dlg, "dv")].Position = 1;
+                dlg.BindingContext[Field<DataView>(dlg, "dv")].Position = 1;
                 Assert.Equal(new[] { "确定要删除小组: 二班 吗？" }, Answer(() => Call(dlg, "btnDel_Click")));
                 Assert.Equal("G1A,G3", Scalar("select group_concat(GroupId) from (select GroupId from Stdnt_Group order by GroupId)"));
                 Assert.Equal("", Scalar("select GroupId from Stdnt_BaseInfo where StudentId='1003'"));

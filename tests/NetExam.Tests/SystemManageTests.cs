@@ -1,10 +1,7 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Data;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Lorririx.API.Common;
 using Lorririx.API.Security;
@@ -15,6 +12,9 @@ using Xunit;
 
 namespace NetExam.Tests
 {
+    using static Service;
+    using static UI;
+
     /// <summary>
     /// The management program's start (licence state, login) and the jobs of FmSystemManage, each
     /// driven through the form's own handlers against the in-process service. The handlers show
@@ -54,100 +54,19 @@ namespace NetExam.Tests
             fm.Show();
         }
 
-        internal static object Field(object o, string name)
-        {
-            for (Type t = o.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo fi = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (fi != null) return fi.GetValue(o);
-            }
-            throw new MissingFieldException(name);
-        }
-
-        internal static T F<T>(object o, string name)
-        {
-            return (T)Field(o, name);
-        }
-
-        internal static void Call(object o, string handler, params object[] args)
-        {
-            try
-            {
-                o.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic)
-                    .Invoke(o, args.Length == 0 ? new object[] { null, null } : args);
-            }
-            catch (TargetInvocationException ex)
-            {
-                throw ex.InnerException;
-            }
-        }
-
-        /// <summary>
-        /// Runs act while a timer on this thread answers the modal windows it opens: a MessageBox
-        /// is accepted with its first button (OK/Yes) and its text kept; any other modal form is
-        /// handed to fill, and closed if still open. Mono's private fields are used.
-        /// </summary>
-        internal static List<string> Answer(Action act, Action<Form> fill = null)
-        {
-            List<string> texts = new List<string>();
-            HashSet<Form> seen = new HashSet<Form>();
-            Exception error = null;
-            Timer timer = new Timer();
-            timer.Interval = 50;
-            timer.Tick += delegate
-            {
-                foreach (Form f in new ArrayList(Application.OpenForms))
-                {
-                    if (!f.Modal || !seen.Add(f)) continue;
-                    try
-                    {
-                        if (f.GetType().Name == "MessageBoxForm")
-                        {
-                            texts.Add(F<string>(f, "msgbox_text"));
-                            F<Button[]>(f, "buttons")[0].PerformClick();
-                        }
-                        else if (fill != null) fill(f);
-                        if (f.DialogResult == DialogResult.None) f.Close();   // never leave a test waiting
-                    }
-                    catch (Exception ex)
-                    {
-                        error = ex;
-                        f.Close();
-                    }
-                }
-            };
-            timer.Start();
-            try { act(); }
-            finally { timer.Dispose(); }
-            if (error != null) throw error;
-            return texts;
-        }
-
-        //Mono's file dialog: type the name and press Open/Save
-        internal static void AcceptFile(FileDialog dlg, string path)
-        {
-            F<ComboBox>(dlg, "fileNameComboBox").Text = path;
-            F<Button>(dlg, "openSaveButton").PerformClick();
-        }
-
-        internal static string Scalar(string sql)
-        {
-            return DbHandler.ExecuteScalar(sql);
-        }
-
-        internal static int Count(string table)
+        static int Count(string table)
         {
             return int.Parse(Scalar("select count(*) from " + table));
         }
 
         //Mono keeps no selection in a list on a tab page not yet shown
-        internal static void ShowTab(Control c)
+        static void ShowTab(Control c)
         {
             for (; c != null; c = c.Parent)
                 if (c is TabPage) ((TabControl)c.Parent).SelectedTab = (TabPage)c;
         }
 
-        internal static string[] Items(ListView lv)
+        static string[] Items(ListView lv)
         {
             return lv.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
         }
@@ -159,7 +78,7 @@ namespace NetExam.Tests
             SysEnv.IsReg = true;
             SysEnv.PersonCapacity = 0;
             using (DlgRegistry reg = new DlgRegistry())
-                Assert.Contains("未注册", F<Label>(reg, "lblInfo").Text);
+                Assert.Contains("未注册", Field<Label>(reg, "lblInfo").Text);
             Assert.False(SysEnv.IsReg);
             Assert.Equal(5, SysEnv.PersonCapacity);
             Assert.Equal("考试系统", SysEnv.ProdName);
@@ -172,12 +91,12 @@ namespace NetExam.Tests
             using (DlgLogin dlg = new DlgLogin())
             {
                 dlg.Show();
-                F<ComboBox>(dlg, "cmbUser").SelectedIndex = 0;
-                F<TextBox>(dlg, "txtPwd").Text = "bad";
+                Field<ComboBox>(dlg, "cmbUser").SelectedIndex = 0;
+                Field<TextBox>(dlg, "txtPwd").Text = "bad";
                 Call(dlg, "btnOK_Click");
                 Assert.NotEqual(DialogResult.OK, dlg.DialogResult);
                 Assert.Equal("", SysEnv.UserId);
-                F<TextBox>(dlg, "txtPwd").Text = "pw1";
+                Field<TextBox>(dlg, "txtPwd").Text = "pw1";
                 Call(dlg, "btnOK_Click");
                 Assert.Equal(DialogResult.OK, dlg.DialogResult);
             }
@@ -195,8 +114,8 @@ namespace NetExam.Tests
             using (DlgSetSitePwd dlg = new DlgSetSitePwd())
             {
                 dlg.Show();
-                F<TextBox>(dlg, "txtPwd").Text = pwd;
-                F<TextBox>(dlg, "txtPwd2").Text = pwd;
+                Field<TextBox>(dlg, "txtPwd").Text = pwd;
+                Field<TextBox>(dlg, "txtPwd2").Text = pwd;
                 Call(dlg, "btnOK_Click");
                 Assert.Equal(DialogResult.OK, dlg.DialogResult);
             }
@@ -206,15 +125,15 @@ namespace NetExam.Tests
         public void SaveSiteInfo_InsertsThenUpdatesTheOneRow()
         {
             Open();
-            F<TextBox>(fm, "txtSchoolName").Text = "第一考点";
-            F<TextBox>(fm, "txtAddress").Text = "北街1号";
+            Field<TextBox>(fm, "txtSchoolName").Text = "第一考点";
+            Field<TextBox>(fm, "txtAddress").Text = "北街1号";
             Assert.Equal(new[] { "保存成功" }, Answer(() => Call(fm, "btnSavePointInfo_Click")));
             Assert.Equal("第一考点", SysEnv.Customer);
             Assert.Equal("北街1号", Scalar("select Address from Schl_BaseInfo where SchoolId = 'S001'"));
 
             Open();
-            Assert.Equal("第一考点", F<TextBox>(fm, "txtSchoolName").Text);
-            F<TextBox>(fm, "txtSchoolName").Text = "第二考点";
+            Assert.Equal("第一考点", Field<TextBox>(fm, "txtSchoolName").Text);
+            Field<TextBox>(fm, "txtSchoolName").Text = "第二考点";
             Assert.Equal(new[] { "保存成功" }, Answer(() => Call(fm, "btnSavePointInfo_Click")));
             Assert.Equal(1, Count("Schl_BaseInfo"));
             Assert.Equal("第二考点", Scalar("select SchoolName from Schl_BaseInfo"));
@@ -226,17 +145,17 @@ namespace NetExam.Tests
             UserDal.setPassword(SysEnv.ProdID, "su");
             UserDal.AddUser("me", "本人", "2", "p", "");
             SysEnv.UserId = "me";
-            DbHandler.ExecCommand("insert into Stdnt_Group(GroupId,GroupName) values('g1','一组')");
+            Exec("insert into Stdnt_Group(GroupId,GroupName) values('g1','一组')");
             Open();
-            ListView lv = F<ListView>(fm, "lvUser");
+            ListView lv = Field<ListView>(fm, "lvUser");
 
             Answer(() => Call(fm, "btnAdd_Click"), f =>
             {
-                F<TextBox>(f, "txtUserId").Text = "u2";
-                F<TextBox>(f, "txtUserName").Text = "李四";
-                F<TextBox>(f, "txtPwd").Text = "p2";
-                F<ComboBox>(f, "cmbRole").SelectedItem = "管理员";
-                F<ComboBox>(f, "cmbGroup").SelectedItem = "一组";
+                Field<TextBox>(f, "txtUserId").Text = "u2";
+                Field<TextBox>(f, "txtUserName").Text = "李四";
+                Field<TextBox>(f, "txtPwd").Text = "p2";
+                Field<ComboBox>(f, "cmbRole").SelectedItem = "管理员";
+                Field<ComboBox>(f, "cmbGroup").SelectedItem = "一组";
                 Call(f, "btnOK_Click");
             });
             Assert.Contains("u2", Items(lv));
@@ -247,8 +166,8 @@ namespace NetExam.Tests
             lv.Items.Cast<ListViewItem>().First(i => i.Text == "u2").Selected = true;
             Answer(() => Call(fm, "btnEdit_Click"), f =>
             {
-                F<TextBox>(f, "txtUserName").Text = "王五";
-                F<ComboBox>(f, "cmbRole").SelectedItem = "组管理员";
+                Field<TextBox>(f, "txtUserName").Text = "王五";
+                Field<ComboBox>(f, "cmbRole").SelectedItem = "组管理员";
                 Call(f, "btnOK_Click");
             });
             Assert.Equal("王五|5|g1", Scalar("select UserName || '|' || Role || '|' || GroupId from Sys_User where UserId = 'u2'"));
@@ -269,14 +188,14 @@ namespace NetExam.Tests
             Open();
             Assert.Equal(new[] { "抱歉,该功能需要注册才能使用。" }, Answer(() => Call(fm, "btnSaveClientControl_Click")));
             Assert.Equal(1, Count("Sys_Param"));
-            F<CheckBox>(fm, "chkShowPaper").Checked = true;
-            Assert.True(F<CheckBox>(fm, "chkDownPaper").Enabled);
+            Field<CheckBox>(fm, "chkShowPaper").Checked = true;
+            Assert.True(Field<CheckBox>(fm, "chkDownPaper").Enabled);
 
-            F<ComboBox>(fm, "cmbAutoBakSpan").SelectedIndex = 2;
+            Field<ComboBox>(fm, "cmbAutoBakSpan").SelectedIndex = 2;
             Assert.Equal(new[] { "设置成功。" }, Answer(() => Call(fm, "btnSaveBrow_Click")));
             Open();
-            Assert.Equal(2, F<ComboBox>(fm, "cmbAutoBakSpan").SelectedIndex);
-            F<ComboBox>(fm, "cmbAutoBakSpan").SelectedIndex = 3;
+            Assert.Equal(2, Field<ComboBox>(fm, "cmbAutoBakSpan").SelectedIndex);
+            Field<ComboBox>(fm, "cmbAutoBakSpan").SelectedIndex = 3;
             Assert.Equal(new[] { "设置成功。" }, Answer(() => Call(fm, "btnSaveBrow_Click")));
             Assert.Equal("3", Scalar("select ParaValue from Sys_Param where ParaName = 'AutoBakSpan'"));
             Assert.Equal(2, Count("Sys_Param"));
@@ -287,7 +206,7 @@ namespace NetExam.Tests
         {
             UserDal.AddUser("keep", "保留", "2", "p", "");
             Open();
-            ListView lv = F<ListView>(fm, "lvBakList");
+            ListView lv = Field<ListView>(fm, "lvBakList");
             ShowTab(lv);
             Assert.Empty(lv.Items);
             Assert.Equal(new[] { "备份成功!" }, Answer(() => Call(fm, "lnkBakeup_LinkClicked")));
@@ -298,7 +217,7 @@ namespace NetExam.Tests
             File.Delete(local);
             lv.Items[0].Selected = true;
             Assert.Equal(new[] { "下载完成!" }, Answer(() => Call(fm, "btnDwonBak_Click"),
-                f => AcceptFile(F<SaveFileDialog>(fm, "saveFileDialog1"), local)));
+                f => AcceptFile(Field<SaveFileDialog>(fm, "saveFileDialog1"), local)));
             Assert.True(new FileInfo(local).Length > 0);
 
             UserDal.AddUser("later", "之后", "2", "p", "");
@@ -308,8 +227,8 @@ namespace NetExam.Tests
 
             UserDal.AddUser("later", "之后", "2", "p", "");
             Answer(() => Call(fm, "lnkBrowserLoacalBak_LinkClicked"),
-                f => AcceptFile(F<OpenFileDialog>(fm, "openFileDialog1"), local));
-            Assert.Equal(local, F<Label>(fm, "lblLocalBakFile").Text);
+                f => AcceptFile(Field<OpenFileDialog>(fm, "openFileDialog1"), local));
+            Assert.Equal(local, Field<Label>(fm, "lblLocalBakFile").Text);
             Assert.Equal("还原成功!", Answer(() => Call(fm, "btnRevert_Click")).Last());
             Assert.False(UserDal.IsUserIdExist("later"));
             Assert.True(UserDal.IsUserIdExist("keep"));
@@ -325,7 +244,7 @@ namespace NetExam.Tests
 
         static void Seed()
         {
-            DbHandler.ExecCommand(new[] {
+            Exec(new[] {
                 "insert or ignore into Schl_BaseInfo(Id,SchoolId) values(1,'S001')", "insert or ignore into Schl_Msg(Id) values(1)",
                 "insert or ignore into Stdnt_BaseInfo(StudentId) values('s1')", "insert or ignore into Stdnt_ExamInfo(Id,StudentId,ExamId,IsJudge) values(1,'s1','e1','1')",
                 "insert or ignore into Exam_List(ExamId) values('e1')", "insert or ignore into Mode_List(ModeId) values('m1')",
@@ -348,8 +267,8 @@ namespace NetExam.Tests
             foreach (var c in cases)
             {
                 Seed();
-                foreach (string chk in cases.Keys) F<CheckBox>(fm, chk).Checked = chk == c.Key;
-                Assert.True(F<Button>(fm, "btnDataDelete").Enabled);
+                foreach (string chk in cases.Keys) Field<CheckBox>(fm, chk).Checked = chk == c.Key;
+                Assert.True(Field<Button>(fm, "btnDataDelete").Enabled);
                 Assert.Equal("数据已清空！", Answer(() => Call(fm, "btnDataDelete_Click")).Last());
                 foreach (string table in DataTables)
                     Assert.True(c.Value.Contains(table) == (Count(table) == 0), c.Key + ": " + table);
@@ -368,7 +287,7 @@ namespace NetExam.Tests
         [Fact]
         public void DatabaseUpgrade_AddsMissingColumnsPastExistingOnes()
         {
-            DbHandler.ExecCommand("alter table Sys_User drop column GroupId");
+            Exec("alter table Sys_User drop column GroupId");
             Open();
             Assert.Equal(new[] { "数据升级完成!" }, Answer(() => Call(fm, "btnUpgrade_Click")));
             Assert.Equal("1", Scalar("select count(*) from pragma_table_info('Sys_User') where name = 'GroupId'"));
@@ -385,7 +304,7 @@ namespace NetExam.Tests
             try
             {
                 Open();
-                Answer(() => Call(fm, "btnSetImage_Click"), f => AcceptFile(F<OpenFileDialog>(fm, "openFileDialog1"), pic));
+                Answer(() => Call(fm, "btnSetImage_Click"), f => AcceptFile(Field<OpenFileDialog>(fm, "openFileDialog1"), pic));
                 Assert.Equal(new[] { "cover_test.png" }, Directory.GetFiles(images).Select(Path.GetFileName));
             }
             finally
@@ -416,9 +335,9 @@ namespace NetExam.Tests
 
         List<string> Click(string column)
         {
-            DataGridView dgv = SystemManageTests.F<DataGridView>(fm, "dgvCenterExamList");
-            int col = SystemManageTests.F<DataGridViewColumn>(fm, column).Index;
-            return SystemManageTests.Answer(() => SystemManageTests.Call(fm, "dgvCenterExamList_CellContentClick", dgv, new DataGridViewCellEventArgs(col, 0)));
+            DataGridView dgv = Field<DataGridView>(fm, "dgvCenterExamList");
+            int col = Field<DataGridViewColumn>(fm, column).Index;
+            return Answer(() => Call(fm, "dgvCenterExamList_CellContentClick", dgv, new DataGridViewCellEventArgs(col, 0)));
         }
 
         [Fact]
@@ -427,31 +346,31 @@ namespace NetExam.Tests
             string storeId = Centre.Call("CREATSTORE:admin:P1:中心题库");
             Centre.Exec(null, "replace into Mode_List(ModeId,ModeName,StoreId) values('M1','模式一','" + storeId + "')",
                 "replace into Exam_List(ExamId,ExamName,StoreId,ModeId) values('E1','中心考试','" + storeId + "','M1')");
-            DbHandler.ExecCommand(new[] { "insert into Schl_BaseInfo(SchoolId,SchoolName) values('S001','一中')",
+            Exec(new[] { "insert into Schl_BaseInfo(SchoolId,SchoolName) values('S001','一中')",
                 "insert into Stdnt_BaseInfo(StudentId,Name,SchoolId) values('s1','张三','S001')",
                 "insert into Rslt_List(SchoolId,StudentId,Name,ExamId,TotalScore) values('S001','s1','张三','E1',90)" });
             ConfigHelper.setCenterServerIP("127.0.0.9");
             fm = new FmSystemManage(VersoinType.Full);
             fm.Show();
-            Assert.Equal("127.0.0.9", SystemManageTests.F<ToolStripTextBox>(fm, "txtCenterServer").Text);
-            SystemManageTests.F<ToolStripTextBox>(fm, "txtCenterServer").Text = Centre.IP;
-            Assert.Empty(SystemManageTests.Answer(() => SystemManageTests.Call(fm, "btnConnectCenter_Click")));
-            DataGridView dgv = SystemManageTests.F<DataGridView>(fm, "dgvCenterExamList");
+            Assert.Equal("127.0.0.9", Field<ToolStripTextBox>(fm, "txtCenterServer").Text);
+            Field<ToolStripTextBox>(fm, "txtCenterServer").Text = Centre.IP;
+            Assert.Empty(Answer(() => Call(fm, "btnConnectCenter_Click")));
+            DataGridView dgv = Field<DataGridView>(fm, "dgvCenterExamList");
             Assert.Equal("中心考试", dgv.Rows.Cast<DataGridViewRow>().Single().Cells["ColExamName"].Value);
             Assert.Equal(Centre.IP, ConfigHelper.getCenterServerIP());
 
             Assert.Equal(new[] { "考点信息上传成功，待考试中心审核通过后即可进行其他操作！" },
-                SystemManageTests.Answer(() => SystemManageTests.Call(fm, "btnUpSchlInfo_Click")));
+                Answer(() => Call(fm, "btnUpSchlInfo_Click")));
             Assert.Equal(new[] { "您的考点信息尚未通过审核！" }, Click("ColDown"));
             Centre.Exec(null, "update Schl_BaseInfo set AuditFlag = 1 where SchoolId = 'S001'");
 
             Assert.Equal(new[] { "下载考试操作成功！" }, Click("ColDown"));
-            Assert.Equal("中心考试", DbHandler.ExecuteScalar("select ExamName from Exam_List where ExamId = 'E1'"));
+            Assert.Equal("中心考试", Scalar("select ExamName from Exam_List where ExamId = 'E1'"));
             Assert.Equal(new[] { "上传成绩操作成功！" }, Click("ColUpload"));
             Assert.Equal("90", DbHandler.ExecuteScalar(Centre.IP, 1103, "select cast(TotalScore as integer) from Rslt_List where StudentId = 's1'"));
 
-            DbHandler.ExecCommand("insert into Stdnt_BaseInfo(StudentId,Name,SchoolId) values('s2','李四','S001')");
-            Assert.Equal(new[] { "考生信息上传成功！" }, SystemManageTests.Answer(() => SystemManageTests.Call(fm, "btnUpStdntInfo_Click")));
+            Exec("insert into Stdnt_BaseInfo(StudentId,Name,SchoolId) values('s2','李四','S001')");
+            Assert.Equal(new[] { "考生信息上传成功！" }, Answer(() => Call(fm, "btnUpStdntInfo_Click")));
             Assert.Equal("李四", DbHandler.ExecuteScalar(Centre.IP, 1103, "select Name from Stdnt_BaseInfo where StudentId = 's2'"));
         }
     }
