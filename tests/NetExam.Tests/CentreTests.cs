@@ -22,7 +22,8 @@ namespace NetExam.Tests
     {
         public const string IP = "127.0.0.2";
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "centre_" + Guid.NewGuid().ToString("N"));
-        readonly Process proc;
+        readonly string host;
+        Process proc;
 
         public Centre() : this(IP) { }
 
@@ -30,6 +31,7 @@ namespace NetExam.Tests
         internal Centre(string ip, params string[] settings)
         {
             Service.Start();
+            host = ip;
             Directory.CreateDirectory(Path.Combine(Dir, "data"));
             string bin = AppDomain.CurrentDomain.BaseDirectory;
             foreach (string f in Directory.GetFiles(bin).Where(f => f.EndsWith(".exe") || f.EndsWith(".dll") || f.EndsWith(".exe.config")))
@@ -49,11 +51,25 @@ namespace NetExam.Tests
                 ((XmlElement)doc.SelectSingleNode("//appSettings/add[@key='" + kv[i] + "']")).SetAttribute("value", kv[i + 1]);
             doc.Save(config);
 
+            Launch(ip);
+        }
+
+        /// <summary>Starts ExamService.exe in <see cref="Dir"/>, with extra environment variables given as name, value, name, value...</summary>
+        void Launch(string ip, params string[] env)
+        {
             ProcessStartInfo psi = new ProcessStartInfo("mono", "ExamService.exe") { WorkingDirectory = Dir, UseShellExecute = false };
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
             psi.EnvironmentVariables["HOME"] = Dir;   // its desktop shortcut lands here
+            for (int i = 0; i < env.Length; i += 2) psi.EnvironmentVariables[env[i]] = env[i + 1];
             proc = Process.Start(psi);
             for (int i = 0; i < 240 && !SocketClient.TestConnect(ip, 1103); i++) Thread.Sleep(250);
+        }
+
+        /// <summary>Stops the centre's process and starts it again on the same folder.</summary>
+        internal void Restart(params string[] env)
+        {
+            Stop();
+            Launch(host, env);
         }
 
         /// <summary>Sends a command to the centre through SocketClient (its default target is SysEnv).</summary>
@@ -73,6 +89,12 @@ namespace NetExam.Tests
 
         public void Dispose()
         {
+            Stop();
+            try { Directory.Delete(Dir, true); } catch { }
+        }
+
+        void Stop()
+        {
             // the centre starts WelrovoWebServer as its child: end it too
             foreach (string d in Directory.GetDirectories("/proc"))
             {
@@ -86,7 +108,6 @@ namespace NetExam.Tests
             }
             proc.Kill();
             proc.WaitForExit();
-            try { Directory.Delete(Dir, true); } catch { }
         }
     }
 

@@ -4,10 +4,9 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
+using System.Threading;
 using Lorririx.API.Common;
-using Lorririx.NetExam;
 using Lorririx.NetExam.BLL;
 using Xunit;
 
@@ -209,30 +208,25 @@ namespace NetExam.Tests
         [Fact]
         public void NightlyBackup_RunsAt2_WhenTheSpanHasPassed()
         {
-            DbHandler.ExecCommand("replace into Sys_Param(ParaName,ParaValue) values('AutoBakSpan','1')");
-            SysEnv.lastBakTime = DateTime.Now.AddDays(-3).ToShortDateString();
-            string ip = SysEnv.ServerIP, port = SysEnv.SocketPort;
-            using (FmExamServiceControler fm = new FmExamServiceControler())
+            // the service in its own process, its clock set (libfaketime) to just before 02:00
+            DateTime two = DateTime.Today.AddDays(1).AddHours(2);
+            string faketime = Directory.GetDirectories("/usr/lib").Select(d => Path.Combine(d, "faketime", "libfaketime.so.1")).First(File.Exists);
+            using (Centre c = new Centre())
             {
-                SysEnv.ServerIP = ip;
-                SysEnv.SocketPort = port;
-                SysEnv.DataSourse = "SQLITE";
-                SysEnv.ConnString = "";
-                DateTime now = DateTime.Now;
-                typeof(FmExamServiceControler).GetMethod("timer1_Tick", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .Invoke(fm, new object[] { null, EventArgs.Empty });
-                string dir = Path.Combine(App, "data_bak");
-                int baks = Directory.Exists(dir) ? Directory.GetFiles(dir).Length : 0;
-                if (now.Hour == 2 && now.Minute == 0)
+                Centre.Exec(null, "replace into Sys_Param(ParaName,ParaValue) values('AutoBakSpan','1')",
+                    "replace into Sys_Param(ParaName,ParaValue) values('LastBakTime','" + two.AddDays(-3).ToShortDateString() + "')");
+                c.Restart("LD_PRELOAD", faketime, "FAKETIME", "@" + two.AddSeconds(-20).ToString("yyyy-MM-dd HH:mm:ss"));
+                string dir = Path.Combine(c.Dir, "data_bak"), stored = null;
+                for (int i = 0; i < 120 && stored != two.ToShortDateString(); i++)
                 {
-                    Assert.Equal(1, baks);
-                    Assert.Equal(now.ToShortDateString(), MessageHandler.getSysParamValue("LastBakTime"));
+                    Thread.Sleep(500);
+                    stored = Centre.Call("EXESCAL", new MessageBody { SqlStringCollection = new[] { "select ParaValue from Sys_Param where ParaName = 'LastBakTime'" } });
                 }
-                else
-                {
-                    Assert.Equal(0, baks);
-                    Assert.Equal("", MessageHandler.getSysParamValue("LastBakTime"));
-                }
+                Assert.Equal(two.ToShortDateString(), stored);
+                string bak = Directory.GetFiles(dir).Single();
+                Assert.StartsWith("系统数据备份(" + two.ToString("yyyy-MM-dd-HH-mm"), Path.GetFileName(bak));
+                using (ZipArchive zip = ZipFile.OpenRead(bak))
+                    Assert.Contains(zip.Entries, e => e.FullName == "data/NetExam.db");
             }
         }
     }
