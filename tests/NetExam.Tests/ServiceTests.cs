@@ -88,6 +88,41 @@ namespace NetExam.Tests
             }
         }
 
+        [Fact]
+        public void SettingsMenus_SaveTheDataSourceAndTheBindAddress()
+        {
+            string port = SysEnv.SocketPort;
+            FmExamServiceControler fm = new FmExamServiceControler();
+            try
+            {
+                UI.Answer(() => UI.Call(fm, "mniSetDataSource_Click"), f =>
+                {
+                    UI.Field<ComboBox>(f, "cmbSource").SelectedItem = "MYSQL";
+                    UI.Field<TextBox>(f, "txtConn").Text = "Server=127.0.0.1;Database=netexam";
+                    UI.Call(f, "btnOK_Click");
+                });
+                ConfigHelper.getConnectionString();
+                Assert.Equal("MYSQL", SysEnv.DataSourse);
+                Assert.Equal("Server=127.0.0.1;Database=netexam", SysEnv.ConnString);
+
+                UI.Answer(() => UI.Call(fm, "mniSetBindIP_Click"), f =>
+                {
+                    UI.Field<TextBox>(f, "txtIP").Text = "127.0.0.9";
+                    UI.Field<TextBox>(f, "txtPort").Text = "2103";
+                    UI.Call(f, "btnOK_Click");
+                });
+                ConfigHelper.getLocalIP();
+                Assert.Equal("127.0.0.9", SysEnv.ServerIP);
+                Assert.Equal("2103", SysEnv.SocketPort);
+            }
+            finally
+            {
+                ConfigHelper.setConnectionString("SQLITE", "");
+                ConfigHelper.setLocalIP("127.0.0.1", port);
+                fm.Dispose();
+            }
+        }
+
         static void Invoke(Form fm, string handler)
         {
             typeof(FmExamServiceControler).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(fm, new object[] { fm, EventArgs.Empty });
