@@ -74,9 +74,9 @@ namespace NetExam.Tests
             {
                 for (int i = 0; i < 40 && !SocketClient.TestConnect(SysEnv.ServerIP, 11035); i++) Thread.Sleep(100);
                 Assert.Equal("OK", Ask(5000));
-                Invoke(fm, "miStop_Click");
+                UI.Call(fm, "miStop_Click");
                 Assert.Null(Ask(1500));
-                Invoke(fm, "miStart_Click");
+                UI.Call(fm, "miStart_Click");
                 Assert.Equal("OK", Ask(5000));
             }
             finally
@@ -121,11 +121,6 @@ namespace NetExam.Tests
                 ConfigHelper.setLocalIP("127.0.0.1", port);
                 fm.Dispose();
             }
-        }
-
-        static void Invoke(Form fm, string handler)
-        {
-            typeof(FmExamServiceControler).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(fm, new object[] { fm, EventArgs.Empty });
         }
 
         /// <summary>TEST: on a fresh connection; null when no answer comes within the timeout.</summary>
