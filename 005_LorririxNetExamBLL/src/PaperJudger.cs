@@ -199,7 +199,7 @@ namespace Lorririx.NetExam.BLL
                     }
                     else
                     {
-                        ExamneeId = string.Format("{0}\\stub_{0}.epp", fancy[0]);
+                        ExamneeId = string.Format("{0}\\Stub_{0}.epp", fancy[0]);
                         paperFile = examPath + ExamneeId;
                         if (File.Exists(paperFile))
                             JudgeByStub(examPath + ExamneeId);

@@ -302,9 +302,15 @@ namespace NetExam.Tests
                 Assert.Contains("您的答案：abxd", html);
             }
 
-            // GETPAPER2: the latest judged paper, else rebuilt from the stub, else from the store's history
+            // JUDGEPAPER of the handed-in stub adds a judging with the total the stub's answers earn
+            Sql("delete from Rslt_List");
+            body.SqlStringCollection = new[] { "S1|" };
+            Assert.Equal("OK", SocketClient.CallRemoteService("JUDGEPAPER", body));
+            Assert.Equal("2 2 2 2 12.5 3 23.5", result());
+
+            // GETPAPER2: the latest judged paper (the stub's), else rebuilt from the stub, else from the store's history
             Func<string, XmlDocument> get2 = cmd => Xml(Service.Send(cmd));
-            Assert.Equal("0", get2("GETPAPER2:E1\\S1").SelectSingleNode("//Subject[@QuesType='2']/@Result").Value);
+            Assert.Equal("2", get2("GETPAPER2:E1\\S1").SelectSingleNode("//Subject[@QuesType='2']/@Result").Value);
             File.Delete(judged);
             XmlDocument fromStub = get2("GETPAPER2:E1\\S1:" + ts);
             Assert.Equal("2.00", fromStub.SelectSingleNode("//Subject[@QuesType='2']/@Result").Value);
