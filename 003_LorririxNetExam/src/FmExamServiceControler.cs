@@ -242,6 +242,7 @@ namespace Lorririx.NetExam
                     }
 
                     timer1.Stop();
+                    notifyIcon1.Visible = false;
                     Application.ExitThread();
                     Application.Exit();
                 }
