@@ -148,6 +148,43 @@ namespace NetExam.Tests
         }
 
         [Fact]
+        public void ResultsOption_ShowsAGradedStudentsResultOnlyWhenTicked()
+        {
+            Func<int> shown = () =>
+            {
+                DataSet ds = new DataSet();
+                ds.ReadXml(new StringReader(Service.Send("VIEWRESULT:s1")), XmlReadMode.ReadSchema);
+                return ds.Tables["Rslt_List"].Rows.Count;
+            };
+            using (FmExamDefine fm = ShowExamDefine())
+            {
+                Drive(() => Call(fm, "tBtnNewExam_Click"), f =>
+                {
+                    Field<TextBox>(f, "txtName").Text = "补考";
+                    Field<ComboBox>(f, "cmbMode").SelectedIndex = 0;
+                    Field<CheckBox>(f, "chkOption").Checked = true;
+                    Call(f, "btnOK_Click");
+                });
+                string id = Service.Scalar("select ExamId from Exam_List where ExamName='补考'");
+                Sql("insert into Rslt_List(StudentId,Name,ExamId,ExamName,JudgeDate,TotalScore) values('s1','学生1','" + id + "','补考','2024-09-01-09-00-00',88)");
+                Assert.Equal(1, shown());
+
+                Sql("update Exam_List set [Option]='1|0|1' where ExamId='" + id + "'");
+                Field<ListView>(fm, "lvExamInfo").Items.Cast<ListViewItem>().Single(i => i.Text == "补考").Selected = true;
+                bool loaded = false;
+                Drive(() => Call(fm, "tBtnEdit_Click"), f =>
+                {
+                    loaded = Field<CheckBox>(f, "chkOption").Checked;
+                    Field<CheckBox>(f, "chkOption").Checked = false;
+                    Call(f, "btnOK_Click");
+                });
+                Assert.True(loaded);
+                Assert.Equal("0|0|1", Service.Scalar("select [Option] from Exam_List where ExamId='" + id + "'"));
+                Assert.Equal(0, shown());
+            }
+        }
+
+        [Fact]
         public void OpenClose_TogglesEachSelectedExam()
         {
             using (FmExamDefine fm = ShowExamDefine(0, 1))

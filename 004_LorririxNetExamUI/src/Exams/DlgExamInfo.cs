@@ -22,6 +22,7 @@ namespace Lorririx.NetExam.UI
         private NumericUpDown numPass = new NumericUpDown();
         private ComboBox cmbMode = new ComboBox();
         private CheckBox chkState = new CheckBox();
+        private CheckBox chkOption = new CheckBox();
         private Button btnOK = new Button();
         private Button btnCancel = new Button();
 
@@ -36,7 +37,7 @@ namespace Lorririx.NetExam.UI
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MaximizeBox = MinimizeBox = false;
             StartPosition = FormStartPosition.CenterParent;
-            ClientSize = new Size(330, 290);
+            ClientSize = new Size(330, 319);
             AddRow(0, "考试名称", txtName);
             AddRow(1, "开考时间", dtpStart);
             AddRow(2, "闭考时间", dtpEnd);
@@ -45,6 +46,7 @@ namespace Lorririx.NetExam.UI
             AddRow(5, "及格分", numPass);
             AddRow(6, "试卷模式", cmbMode);
             AddRow(7, "状态", chkState);
+            AddRow(8, "成绩", chkOption);
             dtpStart.Format = dtpEnd.Format = DateTimePickerFormat.Custom;
             dtpStart.CustomFormat = dtpEnd.CustomFormat = "yyyy-MM-dd HH:mm";
             numTimeSpan.Maximum = numTotal.Maximum = numPass.Maximum = 9999;
@@ -53,11 +55,12 @@ namespace Lorririx.NetExam.UI
             cmbMode.ValueMember = "ModeId";
             cmbMode.DataSource = ExamLogic.ReadPaperModeInfo().Tables["Mode_List"];
             chkState.Text = "开启";
+            chkOption.Text = "允许考生查看成绩";
             btnOK.Text = "确定";
-            btnOK.Location = new Point(150, 252);
+            btnOK.Location = new Point(150, 281);
             btnOK.Click += new EventHandler(btnOK_Click);
             btnCancel.Text = "取消";
-            btnCancel.Location = new Point(235, 252);
+            btnCancel.Location = new Point(235, 281);
             btnCancel.DialogResult = DialogResult.Cancel;
             Controls.Add(btnOK);
             Controls.Add(btnCancel);
@@ -72,6 +75,7 @@ namespace Lorririx.NetExam.UI
             numTotal.Value = Math.Min(9999, Math.Max(0, Func.ConvertToDecimal(exam.TotalScore)));
             numPass.Value = Math.Min(9999, Math.Max(0, Func.ConvertToDecimal(exam.PassScore)));
             chkState.Checked = exam.State != null && exam.State.Trim() == "1";
+            chkOption.Checked = exam.Option != null && exam.Option.StartsWith("1");
             Load += delegate
             {
                 foreach (DataRowView v in cmbMode.Items)
@@ -110,6 +114,9 @@ namespace Lorririx.NetExam.UI
             exam.PassScore = numPass.Value.ToString();
             exam.ModeId = cmbMode.SelectedValue.ToString();
             exam.State = chkState.Checked ? "1" : "0";
+            //首位为查看成绩标志，其余选项保持不变
+            int bar = (exam.Option ?? "").IndexOf('|');
+            exam.Option = (chkOption.Checked ? "1" : "0") + (bar < 0 ? "" : exam.Option.Substring(bar));
             ExamLogic.SaveExamInfo(exam);
             DialogResult = DialogResult.OK;
         }

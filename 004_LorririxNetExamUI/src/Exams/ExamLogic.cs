@@ -93,6 +93,7 @@ namespace Lorririx.NetExam.BLL
                     PassScore = r["PassScore"].ToString(),
                     ModeId = r["ModeId"].ToString(),
                     State = r["State"].ToString(),
+                    Option = r["Option"].ToString(),
                     Master = r["Master"].ToString()
                 };
             }
@@ -112,18 +113,19 @@ namespace Lorririx.NetExam.BLL
                 new SerialParameter("@TotalScore", ee.TotalScore),
                 new SerialParameter("@PassScore", ee.PassScore),
                 new SerialParameter("@ModeId", ee.ModeId),
-                new SerialParameter("@State", ee.State) };
+                new SerialParameter("@State", ee.State),
+                new SerialParameter("@Option", ee.Option) };
             // 考试的题库取自所选试卷模式
             if (string.IsNullOrEmpty(ee.ExamId))
             {
                 p.Add(new SerialParameter("@ExamId", Func.ShortGuid()));
                 p.Add(new SerialParameter("@Master", SysEnv.UserId));
-                return DbHandler.ExecCommand("insert into Exam_List(ExamId,ExamName,StartDate,EndDate,TimeSpan,TotalScore,PassScore,ModeId,StoreId,State,Master) "
-                    + "values(@ExamId,@ExamName,@StartDate,@EndDate,@TimeSpan,@TotalScore,@PassScore,@ModeId,(select StoreId from Mode_List where ModeId=@ModeId),@State,@Master)", p.ToArray());
+                return DbHandler.ExecCommand("insert into Exam_List(ExamId,ExamName,StartDate,EndDate,TimeSpan,TotalScore,PassScore,ModeId,StoreId,State,[Option],Master) "
+                    + "values(@ExamId,@ExamName,@StartDate,@EndDate,@TimeSpan,@TotalScore,@PassScore,@ModeId,(select StoreId from Mode_List where ModeId=@ModeId),@State,@Option,@Master)", p.ToArray());
             }
             p.Add(new SerialParameter("@ExamId", ee.ExamId));
             return DbHandler.ExecCommand("update Exam_List set ExamName=@ExamName,StartDate=@StartDate,EndDate=@EndDate,TimeSpan=@TimeSpan,TotalScore=@TotalScore,"
-                + "PassScore=@PassScore,ModeId=@ModeId,StoreId=(select StoreId from Mode_List where ModeId=@ModeId),State=@State where ExamId=@ExamId", p.ToArray());
+                + "PassScore=@PassScore,ModeId=@ModeId,StoreId=(select StoreId from Mode_List where ModeId=@ModeId),State=@State,[Option]=@Option where ExamId=@ExamId", p.ToArray());
         }
 
         /// <summary>
