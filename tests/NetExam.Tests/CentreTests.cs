@@ -167,6 +167,49 @@ namespace NetExam.Tests
         }
 
         [Fact]
+        public void Uploads_ReplaceOnlyTheSitesOwnRows()
+        {
+            SiteUploads(Centre.IP, ']');
+        }
+
+        /// <summary>
+        /// Two sites whose school rows have the centre's own row id upload them (one twice), then one exam's
+        /// results twice; an IMPORT table name holding the closing quote <paramref name="close"/> stays one name.
+        /// </summary>
+        internal static void SiteUploads(string ip, char close)
+        {
+            Func<string, string> centre = sql => DbHandler.ExecuteScalar(ip, 1103, sql);
+            DataTable own = new DataTable("Schl_BaseInfo");
+            own.Columns.Add("SchoolId");
+            own.Columns.Add("SchoolName");
+            own.Rows.Add("C0", "考试中心");
+            Assert.Equal(1, DbHandler.ImportInto(ip, 1103, own));
+            string id = centre("select Id from Schl_BaseInfo where SchoolId='C0'");
+            foreach (string site in new[] { "P1", "P2" })
+            {
+                Service.Reset();
+                DbHandler.ExecCommand("insert into Schl_BaseInfo(Id,SchoolId,SchoolName) values(" + id + ",'" + site + "','考点')");
+                Assert.Equal("OK", Service.Send("UPLOAD:" + ip + ":Schl_BaseInfo"));
+            }
+            DbHandler.ExecCommand("update Schl_BaseInfo set SchoolName='二中考点'");
+            Assert.Equal("OK", Service.Send("UPLOAD:" + ip + ":Schl_BaseInfo"));
+            Assert.Equal(new[] { "考试中心", "考点", "二中考点", "3" }, new[] { "SchoolName where Id=" + id, "SchoolName where SchoolId='P1'",
+                "SchoolName where SchoolId='P2'", "count(*) where SchoolId in ('C0','P1','P2')" }.Select(s => centre("select " + s.Replace(" where", " from Schl_BaseInfo where"))));
+
+            DbHandler.ExecCommand(new[] { "insert into Rslt_List(StudentId,Name,ExamId,TotalScore) values('s1','张三','EU',88)",
+                "insert into Rslt_List(StudentId,Name,ExamId,TotalScore) values('s2','李四','EU',70)" });
+            Assert.Equal("OK", Service.Send("UPRESULT:" + ip + ":EU"));
+            Assert.Equal("OK", Service.Send("UPRESULT:" + ip + ":EU"));
+            Assert.Equal("2", centre("select count(*) from Rslt_List where ExamId='EU'"));
+
+            DataTable evil = new DataTable("Stdnt_Group" + close + " where 1=0; delete from Sys_Role; -- ");
+            evil.Columns.Add("GroupId");
+            evil.Rows.Add("g1");
+            Assert.ThrowsAny<Exception>(() => DbHandler.ImportInto(ip, 1103, evil));
+            Assert.Equal("3", centre("select count(*) from Sys_Role"));
+        }
+
+        [Fact]
         public void GetAudit_AsksTheCentre_AndFailsWhenNoCentreAnswers()
         {
             Centre.Exec(null, "insert into Schl_BaseInfo(SchoolId,SchoolName,AuditFlag) values('S7','七中',1)");

@@ -3,6 +3,8 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
+using Lorririx.API.Common;
+using Lorririx.NetExam.BLL;
 using MySqlConnector;
 using Xunit;
 
@@ -127,6 +129,25 @@ namespace NetExam.Tests
             Assert.Equal("OK", db.Send("DELSTORE:" + id + ":" + name));
             Assert.Empty(MariaDb.Query(null, "show databases like '" + name + "'").Rows);
             Assert.Null(Scalar("select 1 from Store_List where StoreId = '" + id + "'"));
+        }
+
+        [Fact]
+        public void Uploads_ReplaceOnlyTheSitesOwnRows()
+        {
+            CentreTests.SiteUploads(MariaDb.IP, '`');
+        }
+
+        [Fact]
+        public void DatabaseUpgrade_AddsDroppedColumns_AndStudentsStillLogIn()
+        {
+            MariaDb.Exec(db.Name, "alter table Exam_List drop column RetryTimes");
+            string ip = SysEnv.ServerIP, port = SysEnv.SocketPort;
+            SysEnv.ServerIP = MariaDb.IP;
+            SysEnv.SocketPort = "1103";
+            try { SchoolLogic.DatabaseUpgrade(); }
+            finally { SysEnv.ServerIP = ip; SysEnv.SocketPort = port; }
+            Assert.Equal(1L, Scalar("select count(*) from information_schema.columns where table_schema = database() and table_name = 'Exam_List' and column_name = 'RetryTimes'"));
+            Assert.DoesNotContain("BAD", db.Send("GOIN:m1"));
         }
 
         [Fact]

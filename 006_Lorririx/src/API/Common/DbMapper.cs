@@ -134,9 +134,10 @@ namespace Lorririx.API.Common
             return Db.ExecReader(sql, p);
         }
 
+        //来自其他站点的行不带目标表的行号，由目标表自行编号
         public static int ImportInto(DataTable table)
         {
-            return Db.ImportInto(table);
+            return Db.ImportInto(table, true);
         }
 
         //释放连接池与文件锁，以便替换数据库文件
@@ -215,7 +216,7 @@ namespace Lorririx.API.Common
 
         private string Quote(string name)
         {
-            return source == "MYSQL" ? "`" + name + "`" : "[" + name + "]";
+            return source == "MYSQL" ? "`" + name.Replace("`", "``") + "`" : "[" + name.Replace("]", "]]") + "]";
         }
 
         internal DataSet ExecuteQuery(string[] sqls, string[] tableNames, SerialParameter[] ps)
@@ -283,8 +284,9 @@ namespace Lorririx.API.Common
             }
         }
 
-        //把 table 的行插入或替换到同名表中(只取目标表有的列)，返回导入行数
-        internal int ImportInto(DataTable table)
+        //把 table 的行插入或替换到同名表中(只取目标表有的列；renumber 时不取目标表的行号列)，
+        //table 有主键时先删除目标表中主键值相同的行，返回导入行数
+        internal int ImportInto(DataTable table, bool renumber = false)
         {
             int count = 0;
             using (DbConnection conn = Open())
@@ -292,17 +294,21 @@ namespace Lorririx.API.Common
                 List<DataColumn> cols = new List<DataColumn>();
                 using (IDataReader r = Command(conn, "select * from " + Quote(table.TableName) + " where 1=0", null).ExecuteReader())
                 {
+                    DataTable schema = r.GetSchemaTable();
                     for (int i = 0; i < r.FieldCount; i++)
-                        if (table.Columns.Contains(r.GetName(i))) cols.Add(table.Columns[r.GetName(i)]);
+                        if (table.Columns.Contains(r.GetName(i)) && !(renumber && IsRowId(schema, schema.Rows[i])))
+                            cols.Add(table.Columns[r.GetName(i)]);
                 }
                 string sql = string.Format("{0} into {1}({2}) values({3})", source == "SQLSERVER" ? "insert" : "replace", Quote(table.TableName),
                     string.Join(",", cols.ConvertAll(c => Quote(c.ColumnName))), string.Join(",", cols.ConvertAll(c => "@p" + c.Ordinal)));
+                string key = string.Join(" and ", Array.ConvertAll(table.PrimaryKey, c => Quote(c.ColumnName) + "=@p" + c.Ordinal));
                 if (source == "SQLSERVER" && table.PrimaryKey.Length > 0)
                 {
                     sql = string.Format("update {0} set {1} where {2} if @@ROWCOUNT = 0 ", Quote(table.TableName),
-                        string.Join(",", cols.ConvertAll(c => Quote(c.ColumnName) + "=@p" + c.Ordinal)),
-                        string.Join(" and ", Array.ConvertAll(table.PrimaryKey, c => Quote(c.ColumnName) + "=@p" + c.Ordinal))) + sql;
+                        string.Join(",", cols.ConvertAll(c => Quote(c.ColumnName) + "=@p" + c.Ordinal)), key) + sql;
                 }
+                else if (table.PrimaryKey.Length > 0)
+                    sql = string.Format("delete from {0} where {1}; ", Quote(table.TableName), key) + sql;
                 using (DbTransaction tran = conn.BeginTransaction())
                 {
                     foreach (DataRow row in table.Rows)
@@ -317,6 +323,13 @@ namespace Lorririx.API.Common
                 }
             }
             return count;
+        }
+
+        //自增列，或 SQLITE 中作为唯一主键的 integer 列(行号)
+        private static bool IsRowId(DataTable schema, DataRow col)
+        {
+            return true.Equals(col["IsAutoIncrement"]) || true.Equals(col["IsKey"]) && schema.Select("IsKey = true").Length == 1
+                && col["DataTypeName"].ToString().ToUpper() == "INTEGER";
         }
     }
 }
