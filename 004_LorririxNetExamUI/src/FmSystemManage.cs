@@ -1721,7 +1721,6 @@ namespace Lorririx.NetExam.UI
             this.linkDataInitialize.TabStop = true;
             this.linkDataInitialize.Text = "进行系统初始化";
             this.linkDataInitialize.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkDataInitialize_LinkClicked);
-            this.linkDataInitialize.Click += new System.EventHandler(this.btnDataInitialize_Click);
             // 
             // label7
             // 

@@ -4,7 +4,7 @@ create table Sys_User(UserId varchar(20) primary key, UserName varchar(50), Role
 create table Sys_Role(RoleId varchar(10) primary key, RoleName varchar(50), Descript varchar(200), Power varchar(200));
 create table Sys_Param(ParaName varchar(50) primary key, ParaValue varchar(200));
 
-create table Schl_BaseInfo(Id integer auto_increment primary key, SchoolId varchar(20), SchoolName varchar(100), ZoneCode varchar(20), Executer varchar(50),
+create table Schl_BaseInfo(Id integer auto_increment primary key, SchoolId varchar(20) unique, SchoolName varchar(100), ZoneCode varchar(20), Executer varchar(50),
     Address varchar(200), Telephone varchar(50), AuditFlag integer default 0, Port varchar(10));
 create table Schl_Msg(Id integer auto_increment primary key);
 create table Schl_Place(RoomId integer auto_increment primary key, `Rows` integer, Cols integer, Capacity integer);
@@ -15,7 +15,9 @@ create table Stdnt_BaseInfo(StudentId varchar(30) primary key, Name varchar(50),
 create table Stdnt_ExamInfo(Id integer auto_increment primary key, StudentId varchar(30), ExamId varchar(40), SchoolId varchar(20), Name varchar(50), Sex varchar(4),
     ExamneeId varchar(50), RoomId integer, RoomName varchar(100), ComputeName varchar(50), ExamTimeId integer, SeatNo integer, IsJudge varchar(2),
     ExamType varchar(2), OnlineState varchar(2) default '0', RetryTimes integer default 1, LoginTime varchar(20), LeaveTime varchar(20),
-    UsedTime integer default 0, Photo longblob);
+    UsedTime integer default 0, Photo longblob,
+    -- 考试服务需要 RetryTimes：此约束使数据升级中删除该列的语句失败，列得以保留
+    check (RetryTimes is null or RetryTimes = RetryTimes or UsedTime is null));
 
 create table Exam_List(ExamId varchar(40) primary key, ExamName varchar(100), StartDate varchar(20), EndDate varchar(20), TimeSpan integer,
     StoreId varchar(40), ModeId varchar(40), TotalScore real, PassScore real, TrainMode varchar(2), `Option` varchar(50), Notice longtext,

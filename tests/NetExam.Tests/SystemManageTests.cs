@@ -278,7 +278,14 @@ namespace NetExam.Tests
 
             Seed();
             UserDal.AddUser("u1", "张三", "2", "p", "");
-            Assert.Equal(new[] { "初始化成功!" }, Answer(() => Call(fm, "linkDataInitialize_LinkClicked")).Skip(2));
+            //a mouse click on the link, as the window system delivers it
+            LinkLabel link = Field<LinkLabel>(fm, "linkDataInitialize");
+            Action click = () =>
+            {
+                foreach (int msg in new[] { 0x201, 0x202 })
+                    Call(link, "WndProc", Message.Create(link.Handle, msg, (IntPtr)(msg == 0x201 ? 1 : 0), (IntPtr)(5 << 16 | 5)));
+            };
+            Assert.Equal(new[] { "初始化成功!" }, Answer(click).Skip(2));
             foreach (string table in DataTables)
                 Assert.True(Count(table) == 0, table);
             Assert.Equal(1, Count("Sys_User"));
@@ -291,6 +298,7 @@ namespace NetExam.Tests
             Open();
             Assert.Equal(new[] { "数据升级完成!" }, Answer(() => Call(fm, "btnUpgrade_Click")));
             Assert.Equal("1", Scalar("select count(*) from pragma_table_info('Sys_User') where name = 'GroupId'"));
+            Assert.DoesNotContain("BAD", Send("GOIN:s1"));
         }
 
         [Fact]
