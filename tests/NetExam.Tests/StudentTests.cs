@@ -119,6 +119,14 @@ namespace NetExam.Tests
             return path;
         }
 
+        //a mouse click on the grid's new row, as the window system delivers it
+        static void ClickNewRow(DataGridView dgv)
+        {
+            Rectangle cell = dgv.GetCellDisplayRectangle(0, dgv.NewRowIndex, false);
+            foreach (int msg in new[] { 0x201, 0x202 })
+                Call(dgv, "WndProc", Message.Create(dgv.Handle, msg, (IntPtr)(msg == 0x201 ? 1 : 0), (IntPtr)((cell.Y + 5) << 16 | (cell.X + 5))));
+        }
+
         static DragEventArgs Drop(string file)
         {
             return new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { file }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None);
@@ -176,6 +184,26 @@ namespace NetExam.Tests
             AddRow(t, "1006", "钱八");
             Assert.Equal(new[] { "抱歉,当前授权最多只能录入 5 个考生。" }, Answer(Save));
             Assert.Equal("5", Scalar("select count(*) from Stdnt_BaseInfo"));
+        }
+
+        [Fact]
+        public void NewRow_TypedIntoTheGrid_IsSavedWithTheGroupPicked()
+        {
+            Open();
+            DataGridView dgv = F<DataGridView>("dgvStudent");
+            int group = F<DataGridViewColumn>("ColGroup").Index;
+            foreach (string id in new[] { "1004", "1005" })
+            {
+                ClickNewRow(dgv);
+                dgv.CurrentCell.Value = id;
+                dgv[1, dgv.CurrentRow.Index].Value = "新生";
+                dgv[group, dgv.CurrentRow.Index].Value = "二班";   // the drop-down's text, as Mono's combo cell gives it
+            }
+            Assert.Equal("二班", dgv[group, 4].FormattedValue);
+            ClickNewRow(dgv);   // left empty: not saved
+            Assert.Empty(Answer(Save));
+            Assert.Equal(new[] { "1001", "1002", "1003", "1004", "1005" }, Ids());
+            Assert.Equal("G2,G2", Scalar("select group_concat(GroupId) from Stdnt_BaseInfo where Name='新生'"));
         }
 
         [Fact]
@@ -311,6 +339,12 @@ namespace NetExam.Tests
             Assert.Null(pic.Image);
             Select("1001");
             Assert.NotNull(pic.Image);
+
+            // on the last student the current row stays there
+            Select("1003");
+            Answer(() => Call(fm, "btnVideoCatch_Click"), f => { Click(f, "拍照"); f.Close(); });
+            Assert.Equal(2, F<DataGridView>("dgvStudent").CurrentRow.Index);
+            Assert.Empty(Answer(Save));
         }
 
         [Fact]
@@ -353,6 +387,18 @@ namespace NetExam.Tests
                 Assert.Equal(new[] { "确定要删除小组: 二班 吗？" }, Answer(() => Call(dlg, "btnDel_Click")));
                 Assert.Equal("G1A,G3", Scalar("select group_concat(GroupId) from (select GroupId from Stdnt_Group order by GroupId)"));
                 Assert.Equal("", Scalar("select GroupId from Stdnt_BaseInfo where StudentId='1003'"));
+
+                // typed into the new row; a group without a name is not sent
+                DataGridView g = Field<DataGridView>(dlg, "dgvGroup");
+                DataTable groups = Field<DataSet>(dlg, "ds").Tables["Stdnt_Group"];
+                ClickNewRow(g);
+                g.EndEdit();
+                g.CurrentCell.Value = "G4";
+                foreach (DataRow r in groups.Select("GroupId <> 'G4'")) r.AcceptChanges();   // Mono's grid marks the rows it leaves as modified
+                Assert.Equal(new[] { "保存失败，请检查小组代码是否重复!" }, Answer(() => Call(dlg, "btnSave_Click")));
+                g[1, g.CurrentRow.Index].Value = "四班";
+                Assert.Equal(new[] { "保存成功!" }, Answer(() => Call(dlg, "btnSave_Click")));
+                Assert.Equal("四班", Scalar("select GroupName from Stdnt_Group where GroupId='G4'"));
                 Call(dlg, "btnExit_Click");
                 Assert.Equal(DialogResult.OK, dlg.DialogResult);
             }

@@ -71,6 +71,7 @@ namespace Lorririx.API.Common
         //多条语句由服务端作为一批执行，返回影响行数之和
         public static int ExecCommand(string[] sqls)
         {
+            if (sqls.Length == 0) return 0;
             return Convert.ToInt32(Request(SocketClient.Host, SocketClient.Port, "EXECOMM", sqls, null));
         }
 

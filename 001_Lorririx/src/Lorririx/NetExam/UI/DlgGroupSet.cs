@@ -26,7 +26,8 @@ namespace Lorririx.NetExam.UI
         public DlgGroupSet()
         {
             InitializeComponent();
-           
+            // Mono 的表格不能在绑定的新行上录入
+            dgvGroup.MouseDown += delegate(object sender, MouseEventArgs e) { FmStudentRegistry.AddRowAtNewRow(dgvGroup, dv, e); };
         }
 
         protected override void Dispose( bool disposing )

@@ -25,7 +25,47 @@ namespace Lorririx.NetExam.UI
         public FmStudentRegistry()
         {
             InitializeComponent();
+            // Mono 的表格不能在绑定的新行上录入，组别列也不按 DisplayMember/ValueMember 换算
+            dgvStudent.MouseDown += delegate(object sender, MouseEventArgs e) { if (AddRowAtNewRow(dgvStudent, dv, e)) tBtnSave.Enabled = true; };
+            dgvStudent.CellFormatting += new DataGridViewCellFormattingEventHandler(dgvStudent_CellFormatting);
+            dgvStudent.CellValueChanged += new DataGridViewCellEventHandler(dgvStudent_CellValueChanged);
             InitializeData();
+        }
+
+        //点击新行时先在表中加入一个空行，表格随即把这次点击落在该行上(DlgGroupSet 同用)
+        internal static bool AddRowAtNewRow(DataGridView grid, System.Data.DataView view, MouseEventArgs e)
+        {
+            if (grid.NewRowIndex < 0 || grid.HitTest(e.X, e.Y).RowIndex != grid.NewRowIndex) return false;
+            grid.AllowUserToAddRows = false;
+            view.Table.Rows.Add(view.Table.NewRow());
+            grid.AllowUserToAddRows = true;
+            return true;
+        }
+
+        //组别列显示组名
+        private void dgvStudent_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
+        {
+            if (e.ColumnIndex == ColGroup.Index && e.Value != null && ColGroup.DataSource != null)
+            {
+                DataRow[] rows = ((System.Data.DataTable)ColGroup.DataSource).Select("GroupId = '" + e.Value.ToString().Replace("'", "''") + "'");
+                if (rows.Length > 0)
+                {
+                    e.Value = rows[0]["GroupName"];
+                    e.FormattingApplied = true;
+                }
+            }
+        }
+
+        //组别列选中的组名存为组号
+        private void dgvStudent_CellValueChanged(object sender, DataGridViewCellEventArgs e)
+        {
+            if (e.ColumnIndex == ColGroup.Index && e.RowIndex >= 0 && ColGroup.DataSource != null)
+            {
+                object name = dgvStudent[e.ColumnIndex, e.RowIndex].Value;
+                DataRow[] rows = ((System.Data.DataTable)ColGroup.DataSource).Select("GroupName = '" + Convert.ToString(name).Replace("'", "''") + "'");
+                if (rows.Length > 0)
+                    dgvStudent[e.ColumnIndex, e.RowIndex].Value = rows[0]["GroupId"];
+            }
         }
 
         private void InitializeData()
@@ -290,6 +330,7 @@ namespace Lorririx.NetExam.UI
                 System.Threading.Thread.Sleep(1000);
                 //默认采集下位拍摄
                 int rowNum = dgvStudent.Rows.GetNextRow(dgvStudent.CurrentRow.Index, DataGridViewElementStates.Visible);
+                if (rowNum < 0 || dgvStudent.Rows[rowNum].IsNewRow) return;//最后一名考生：停在该行
                 dgvStudent.Rows[rowNum - 1].Selected = false;
                 dgvStudent.Rows[rowNum].Selected = true;
                 dgvStudent.CurrentCell = dgvStudent[2, rowNum];//设置当前选中行
@@ -398,6 +439,9 @@ namespace Lorririx.NetExam.UI
             // Clearing CurrentCell ends any open cell edit, so the value typed last is pushed into
             // the row before GetChanges reads the table.
             dgvStudent.CurrentCell = null;
+            // 点过新行而未录入的空行不保存
+            foreach (DataRow r in ds.Tables["Stdnt_BaseInfo"].Select("StudentId is null and Name is null", "", DataViewRowState.Added))
+                r.Delete();
             // Registered installs skip the cap; otherwise the row count, including unsaved added
             // rows, must not exceed PersonCapacity.
             if (SysEnv.IsReg || ds.Tables["Stdnt_BaseInfo"].Rows.Count <= SysEnv.PersonCapacity)
