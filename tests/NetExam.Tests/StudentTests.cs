@@ -119,12 +119,11 @@ namespace NetExam.Tests
             return path;
         }
 
-        //a mouse click on the grid's new row, as the window system delivers it
+        //a mouse click on the grid's new row
         static void ClickNewRow(DataGridView dgv)
         {
             Rectangle cell = dgv.GetCellDisplayRectangle(0, dgv.NewRowIndex, false);
-            foreach (int msg in new[] { 0x201, 0x202 })
-                Call(dgv, "WndProc", Message.Create(dgv.Handle, msg, (IntPtr)(msg == 0x201 ? 1 : 0), (IntPtr)((cell.Y + 5) << 16 | (cell.X + 5))));
+            UI.Click(dgv, cell.X + 5, cell.Y + 5);
         }
 
         static DragEventArgs Drop(string file)

@@ -278,14 +278,8 @@ namespace NetExam.Tests
 
             Seed();
             UserDal.AddUser("u1", "张三", "2", "p", "");
-            //a mouse click on the link, as the window system delivers it
-            LinkLabel link = Field<LinkLabel>(fm, "linkDataInitialize");
-            Action click = () =>
-            {
-                foreach (int msg in new[] { 0x201, 0x202 })
-                    Call(link, "WndProc", Message.Create(link.Handle, msg, (IntPtr)(msg == 0x201 ? 1 : 0), (IntPtr)(5 << 16 | 5)));
-            };
-            Assert.Equal(new[] { "初始化成功!" }, Answer(click).Skip(2));
+            //a mouse click on the link
+            Assert.Equal(new[] { "初始化成功!" }, Answer(() => UI.Click(Field<LinkLabel>(fm, "linkDataInitialize"), 5, 5)).Skip(2));
             foreach (string table in DataTables)
                 Assert.True(Count(table) == 0, table);
             Assert.Equal(1, Count("Sys_User"));

@@ -99,6 +99,13 @@ namespace NetExam.Tests
             if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
         }
 
+        /// <summary>A left mouse click at a client point of c, as the window system delivers it.</summary>
+        public static void Click(Control c, int x, int y)
+        {
+            foreach (int msg in new[] { 0x201, 0x202 })
+                Call(c, "WndProc", Message.Create(c.Handle, msg, (IntPtr)(msg == 0x201 ? 1 : 0), (IntPtr)(y << 16 | x)));
+        }
+
         //Mono's file dialog: type the name and press Open/Save
         public static void AcceptFile(FileDialog dlg, string path)
         {

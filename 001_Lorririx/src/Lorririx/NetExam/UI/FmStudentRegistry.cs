@@ -61,10 +61,9 @@ namespace Lorririx.NetExam.UI
         {
             if (e.ColumnIndex == ColGroup.Index && e.RowIndex >= 0 && ColGroup.DataSource != null)
             {
-                object name = dgvStudent[e.ColumnIndex, e.RowIndex].Value;
-                DataRow[] rows = ((System.Data.DataTable)ColGroup.DataSource).Select("GroupName = '" + Convert.ToString(name).Replace("'", "''") + "'");
-                if (rows.Length > 0)
-                    dgvStudent[e.ColumnIndex, e.RowIndex].Value = rows[0]["GroupId"];
+                string id = new DataImport().getGroupIdByName((System.Data.DataTable)ColGroup.DataSource, Convert.ToString(dgvStudent[e.ColumnIndex, e.RowIndex].Value));
+                if (id != "")
+                    dgvStudent[e.ColumnIndex, e.RowIndex].Value = id;
             }
         }
 
