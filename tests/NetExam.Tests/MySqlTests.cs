@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using Lorririx.API.Common;
+using Lorririx.NetExam;
 using Lorririx.NetExam.BLL;
 using MySqlConnector;
 using Xunit;
@@ -11,7 +12,7 @@ using Xunit;
 namespace NetExam.Tests
 {
     /// <summary>
-    /// A fresh database on the MariaDB at 127.0.0.1 (user netexam, as .ci/run sets it up) and ExamService
+    /// A fresh database on the MariaDB at 127.0.0.1 (user netexam, lower_case_table_names=1, as .ci/run sets it up) and ExamService
     /// with DataSourse=MYSQL on it, in its own process on 127.0.0.6:1103. Dropped again at the end.
     /// </summary>
     public sealed class MariaDb : IDisposable
@@ -20,11 +21,15 @@ namespace NetExam.Tests
         const string Server = "Server=127.0.0.1;User ID=netexam;Password=netexam;";
         public readonly string Name = "netexam_" + Guid.NewGuid().ToString("N").Substring(0, 12);
         public readonly Centre Centre;
+        readonly string ip;
 
-        public MariaDb()
+        public MariaDb() : this(IP) { }
+
+        internal MariaDb(string ip)
         {
+            this.ip = ip;
             Exec(null, "create database " + Name + " character set utf8mb4");
-            Centre = new Centre(IP, "DataSourse", "MYSQL", "ConnString", Server + "Database=" + Name);
+            Centre = new Centre(ip, "DataSourse", "MYSQL", "ConnString", Server + "Database=" + Name);
         }
 
         public static DataTable Query(string db, string sql)
@@ -48,7 +53,7 @@ namespace NetExam.Tests
 
         public string Send(string line)
         {
-            using (TcpClient c = new TcpClient(IP, 1103))
+            using (TcpClient c = new TcpClient(ip, 1103))
             {
                 NetworkStream ns = c.GetStream();
                 byte[] b = Service.GB.GetBytes(line + "\r\n");
@@ -85,7 +90,7 @@ namespace NetExam.Tests
         public void Start_CreatesTheSystemTablesInTheConnStringsDatabase()
         {
             string[] sqlite = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "NetExam.sql"))
-                .Where(l => l.StartsWith("create table")).Select(l => l.Substring(13, l.IndexOf('(') - 13)).OrderBy(n => n).ToArray();
+                .Where(l => l.StartsWith("create table")).Select(l => l.Substring(13, l.IndexOf('(') - 13).ToLower()).OrderBy(n => n).ToArray();
             string[] tables = MariaDb.Query(db.Name, "show tables").Rows.Cast<DataRow>().Select(r => (string)r[0]).OrderBy(n => n).ToArray();
             Assert.Equal(sqlite, tables);
             Assert.Equal("已交卷", Scalar("select Name from Code_OnlineState where ID = '9'"));
@@ -122,7 +127,7 @@ namespace NetExam.Tests
             Assert.DoesNotContain("BAD", id);
             string name = "Store_" + id;
             Assert.Equal(name, Scalar("select FileName from Store_List where StoreId = '" + id + "'"));
-            Assert.Equal(new[] { "Paper_List", "Paper_Questions", "Rslt_Questions", "Store_KownPoint", "Store_OprateStep", "Store_Questions" },
+            Assert.Equal(new[] { "paper_list", "paper_questions", "rslt_questions", "store_kownpoint", "store_opratestep", "store_questions" },
                 MariaDb.Query(name, "show tables").Rows.Cast<DataRow>().Select(r => (string)r[0]).OrderBy(n => n));
             Assert.True(Directory.Exists(Path.Combine(db.Centre.Dir, "Material", "store_" + id)));
 
@@ -137,15 +142,54 @@ namespace NetExam.Tests
             CentreTests.SiteUploads(MariaDb.IP, '`');
         }
 
+        /// <summary>Runs the management program's call against the MYSQL service.</summary>
+        static T Managed<T>(Func<T> call)
+        {
+            string ip = SysEnv.ServerIP, port = SysEnv.SocketPort;
+            SysEnv.ServerIP = MariaDb.IP;
+            SysEnv.SocketPort = "1103";
+            try { return call(); }
+            finally { SysEnv.ServerIP = ip; SysEnv.SocketPort = port; }
+        }
+
+        [Fact]
+        public void DownExam_BetweenTwoMariaDbServices_ReplacesTheExam()
+        {
+            string store = db.Send("CREATSTORE:admin:P1:中心题库");
+            MariaDb.Exec(db.Name, "insert into Mode_List(ModeId,ModeName,StoreId) values('DM1','模式一','" + store + "')",
+                "insert into Mode_Param(ModeId,QuesType,Amount,Score) values('DM1','1',1,100)",
+                "insert into Exam_List(ExamId,ExamName,StoreId,ModeId) values('DE1','中心考试','" + store + "','DM1')");
+            using (MariaDb site = new MariaDb("127.0.0.7"))
+            {
+                Assert.Equal("OK", site.Send("DOWNEXAM:" + MariaDb.IP + ":DE1"));
+                Assert.Equal("OK", site.Send("DOWNEXAM:" + MariaDb.IP + ":DE1"));
+                Assert.Equal("1|1|100|1", MariaDb.Query(site.Name, "select concat_ws('|',(select count(*) from Exam_List where ExamName='中心考试'),"
+                    + "(select count(*) from Mode_List where ModeId='DM1'),(select max(Score) from Mode_Param where ModeId='DM1'),"
+                    + "(select count(*) from Store_List where StoreName='中心题库'))").Rows[0][0]);
+            }
+        }
+
+        [Fact]
+        public void BracketedNames_RunAsBacktickedNames_LiteralsStay()
+        {
+            Assert.Equal(1, Managed(() => DbHandler.ExecCommand("insert into Exam_List(ExamId,ExamName,[Option]) values('BE1','[x]','1|0')")));
+            Assert.Equal("[x]|1|0", Scalar("select concat_ws('|',ExamName,`Option`) from Exam_List where ExamId='BE1'"));
+        }
+
+        [Fact]
+        public void SetPassword_MakesTheSuperUser_WhoLogsIn()
+        {
+            Assert.True(Managed(() => UserDal.setPassword("", "geheim")));
+            string uid = (string)Scalar("select UserId from Sys_User where Role = '1'");
+            Assert.True(Managed(() => UserDal.Login(uid, "geheim")));
+            Assert.False(Managed(() => UserDal.Login(uid, "falsch")));
+        }
+
         [Fact]
         public void DatabaseUpgrade_AddsDroppedColumns_AndStudentsStillLogIn()
         {
             MariaDb.Exec(db.Name, "alter table Exam_List drop column RetryTimes");
-            string ip = SysEnv.ServerIP, port = SysEnv.SocketPort;
-            SysEnv.ServerIP = MariaDb.IP;
-            SysEnv.SocketPort = "1103";
-            try { SchoolLogic.DatabaseUpgrade(); }
-            finally { SysEnv.ServerIP = ip; SysEnv.SocketPort = port; }
+            Managed(() => { SchoolLogic.DatabaseUpgrade(); return 0; });
             Assert.Equal(1L, Scalar("select count(*) from information_schema.columns where table_schema = database() and table_name = 'Exam_List' and column_name = 'RetryTimes'"));
             Assert.DoesNotContain("BAD", db.Send("GOIN:m1"));
         }

@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
 using System.IO;
+using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
 using MySqlConnector;
 
@@ -196,11 +197,12 @@ namespace Lorririx.API.Common
             return conn;
         }
 
-        //每条命令都新建参数对象，同一 SerialParameter[] 可用于多条命令
+        //每条命令都新建参数对象，同一 SerialParameter[] 可用于多条命令；MYSQL 中方括号括起的名称改用反引号(字符串与反引号名称不变)
         private DbCommand Command(DbConnection conn, string sql, SerialParameter[] ps)
         {
             DbCommand cmd = conn.CreateCommand();
-            cmd.CommandText = sql;
+            cmd.CommandText = source != "MYSQL" ? sql : Regex.Replace(sql, @"('(?:[^'\\]|\\.|'')*'|""(?:[^""\\]|\\.|"""")*""|`(?:[^`]|``)*`)|\[([^\]]*)\]",
+                m => m.Groups[1].Success ? m.Value : "`" + m.Groups[2].Value + "`");
             if (ps != null)
             {
                 foreach (SerialParameter p in ps)
@@ -326,9 +328,9 @@ namespace Lorririx.API.Common
         }
 
         //自增列，或 SQLITE 中作为唯一主键的 integer 列(行号)
-        private static bool IsRowId(DataTable schema, DataRow col)
+        private bool IsRowId(DataTable schema, DataRow col)
         {
-            return true.Equals(col["IsAutoIncrement"]) || true.Equals(col["IsKey"]) && schema.Select("IsKey = true").Length == 1
+            return true.Equals(col["IsAutoIncrement"]) || source == "SQLITE" && true.Equals(col["IsKey"]) && schema.Select("IsKey = true").Length == 1
                 && col["DataTypeName"].ToString().ToUpper() == "INTEGER";
         }
     }
