@@ -75,11 +75,17 @@ namespace NetExam.Tests
         /// <summary>Sends a command to the centre through SocketClient (its default target is SysEnv).</summary>
         public static string Call(string command, MessageBody body = null)
         {
-            string ip = SysEnv.ServerIP, port = SysEnv.SocketPort;
-            SysEnv.ServerIP = IP;
+            return At(IP, () => body == null ? SocketClient.CallRemoteService(command) : SocketClient.CallRemoteService(command, body));
+        }
+
+        /// <summary>Runs a client call (SocketClient, DbHandler, the management program's logic) against the service on <paramref name="ip"/>:1103.</summary>
+        internal static T At<T>(string ip, Func<T> call)
+        {
+            string oldIp = SysEnv.ServerIP, port = SysEnv.SocketPort;
+            SysEnv.ServerIP = ip;
             SysEnv.SocketPort = "1103";
-            try { return body == null ? SocketClient.CallRemoteService(command) : SocketClient.CallRemoteService(command, body); }
-            finally { SysEnv.ServerIP = ip; SysEnv.SocketPort = port; }
+            try { return call(); }
+            finally { SysEnv.ServerIP = oldIp; SysEnv.SocketPort = port; }
         }
 
         public static void Exec(string storeId, params string[] sqls)

@@ -142,16 +142,6 @@ namespace NetExam.Tests
             CentreTests.SiteUploads(MariaDb.IP, '`');
         }
 
-        /// <summary>Runs the management program's call against the MYSQL service.</summary>
-        static T Managed<T>(Func<T> call)
-        {
-            string ip = SysEnv.ServerIP, port = SysEnv.SocketPort;
-            SysEnv.ServerIP = MariaDb.IP;
-            SysEnv.SocketPort = "1103";
-            try { return call(); }
-            finally { SysEnv.ServerIP = ip; SysEnv.SocketPort = port; }
-        }
-
         [Fact]
         public void DownExam_BetweenTwoMariaDbServices_ReplacesTheExam()
         {
@@ -172,24 +162,24 @@ namespace NetExam.Tests
         [Fact]
         public void BracketedNames_RunAsBacktickedNames_LiteralsStay()
         {
-            Assert.Equal(1, Managed(() => DbHandler.ExecCommand("insert into Exam_List(ExamId,ExamName,[Option]) values('BE1','[x]','1|0')")));
+            Assert.Equal(1, Centre.At(MariaDb.IP, () => DbHandler.ExecCommand("insert into Exam_List(ExamId,ExamName,[Option]) values('BE1','[x]','1|0')")));
             Assert.Equal("[x]|1|0", Scalar("select concat_ws('|',ExamName,`Option`) from Exam_List where ExamId='BE1'"));
         }
 
         [Fact]
         public void SetPassword_MakesTheSuperUser_WhoLogsIn()
         {
-            Assert.True(Managed(() => UserDal.setPassword("", "geheim")));
+            Assert.True(Centre.At(MariaDb.IP, () => UserDal.setPassword("", "geheim")));
             string uid = (string)Scalar("select UserId from Sys_User where Role = '1'");
-            Assert.True(Managed(() => UserDal.Login(uid, "geheim")));
-            Assert.False(Managed(() => UserDal.Login(uid, "falsch")));
+            Assert.True(Centre.At(MariaDb.IP, () => UserDal.Login(uid, "geheim")));
+            Assert.False(Centre.At(MariaDb.IP, () => UserDal.Login(uid, "falsch")));
         }
 
         [Fact]
         public void DatabaseUpgrade_AddsDroppedColumns_AndStudentsStillLogIn()
         {
             MariaDb.Exec(db.Name, "alter table Exam_List drop column RetryTimes");
-            Managed(() => { SchoolLogic.DatabaseUpgrade(); return 0; });
+            Centre.At(MariaDb.IP, () => { SchoolLogic.DatabaseUpgrade(); return 0; });
             Assert.Equal(1L, Scalar("select count(*) from information_schema.columns where table_schema = database() and table_name = 'Exam_List' and column_name = 'RetryTimes'"));
             Assert.DoesNotContain("BAD", db.Send("GOIN:m1"));
         }
