@@ -151,6 +151,7 @@ namespace Lorririx.NetExam.UI
         public FmSystemManage(VersoinType version)
         {
             InitializeComponent();
+            txtCenterServer.Control.MinimumSize = txtCenterServer.Size;   //Mono 排布工具栏时不按 AutoSize=false 的 Size 给文本框宽度
             // A product ID of "#" hides the registration button and leaves the site code box
             // empty. Any other value is shown, read-only, as the site code.
             if (SysEnv.ProdID == "#")
@@ -692,6 +693,13 @@ namespace Lorririx.NetExam.UI
         private void txtCenterServer_TextChanged(object sender, EventArgs e)
         {
             btnConnectCenter.Enabled = txtCenterServer.Text.Trim() != string.Empty;
+        }
+
+        //Mono 不按 UseColumnTextForLinkValue 显示链接列的文字，单元格无内容便点不到
+        private void dgvCenterExamList_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
+        {
+            if (dgvCenterExamList.Columns[e.ColumnIndex] is DataGridViewLinkColumn)
+                e.Value = ((DataGridViewLinkColumn)dgvCenterExamList.Columns[e.ColumnIndex]).Text;
         }
 
         private void dgvCenterExamList_CellContentClick(object sender, DataGridViewCellEventArgs e)
@@ -1355,6 +1363,7 @@ namespace Lorririx.NetExam.UI
             this.dgvCenterExamList.Size = new System.Drawing.Size(820, 400);
             this.dgvCenterExamList.TabIndex = 0;
             this.dgvCenterExamList.CellContentClick += new System.Windows.Forms.DataGridViewCellEventHandler(this.dgvCenterExamList_CellContentClick);
+            this.dgvCenterExamList.CellFormatting += new System.Windows.Forms.DataGridViewCellFormattingEventHandler(this.dgvCenterExamList_CellFormatting);
             // 
             // ColExamId
             // 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -60,7 +61,7 @@ namespace NetExam.Tests
         }
 
         //Mono keeps no selection in a list on a tab page not yet shown
-        static void ShowTab(Control c)
+        internal static void ShowTab(Control c)
         {
             for (; c != null; c = c.Parent)
                 if (c is TabPage) ((TabControl)c.Parent).SelectedTab = (TabPage)c;
@@ -335,11 +336,13 @@ namespace NetExam.Tests
             SystemManageTests.Release(fm);
         }
 
+        //a mouse click on the link of the first row's cell in the column
         List<string> Click(string column)
         {
             DataGridView dgv = Field<DataGridView>(fm, "dgvCenterExamList");
-            int col = Field<DataGridViewColumn>(fm, column).Index;
-            return Answer(() => Call(fm, "dgvCenterExamList_CellContentClick", dgv, new DataGridViewCellEventArgs(col, 0)));
+            SystemManageTests.ShowTab(dgv);
+            Rectangle cell = dgv.GetCellDisplayRectangle(Field<DataGridViewColumn>(fm, column).Index, 0, false);
+            return Answer(() => UI.Click(dgv, cell.X + 10, cell.Y + cell.Height / 2));
         }
 
         [Fact]
@@ -354,8 +357,10 @@ namespace NetExam.Tests
             ConfigHelper.setCenterServerIP("127.0.0.9");
             fm = new FmSystemManage(VersoinType.Full);
             fm.Show();
-            Assert.Equal("127.0.0.9", Field<ToolStripTextBox>(fm, "txtCenterServer").Text);
-            Field<ToolStripTextBox>(fm, "txtCenterServer").Text = Centre.IP;
+            ToolStripTextBox txt = Field<ToolStripTextBox>(fm, "txtCenterServer");
+            Assert.Equal("127.0.0.9", txt.Text);
+            Assert.Equal(txt.Size, txt.Control.Size);   //as wide as designed, so a mouse click reaches it
+            txt.Text = Centre.IP;
             Assert.Empty(Answer(() => Call(fm, "btnConnectCenter_Click")));
             DataGridView dgv = Field<DataGridView>(fm, "dgvCenterExamList");
             Assert.Equal("中心考试", dgv.Rows.Cast<DataGridViewRow>().Single().Cells["ColExamName"].Value);
