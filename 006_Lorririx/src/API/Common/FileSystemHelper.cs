@@ -22,6 +22,15 @@ namespace Lorririx.API.Common
             foreach (string d in Directory.GetDirectories(path)) Directory.Delete(d, true);
         }
 
+        //path 须在 folder 之内(含 ..\ 的路径按其实际位置判断)，否则抛出异常；返回 path
+        public static string InFolder(string folder, string path)
+        {
+            string root = Path.GetFullPath(folder.Replace('\\', Path.DirectorySeparatorChar)).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            if (!Path.GetFullPath(path.Replace('\\', Path.DirectorySeparatorChar)).StartsWith(root, StringComparison.OrdinalIgnoreCase))
+                throw new UnauthorizedAccessException(path);
+            return path;
+        }
+
         public static void CreateDir(string path)
         {
             Directory.CreateDirectory(path);
