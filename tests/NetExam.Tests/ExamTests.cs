@@ -425,6 +425,13 @@ namespace NetExam.Tests
                 seat.onClicked += (id, name) => clicked = id + "/" + name;
                 typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(pic, new object[] { EventArgs.Empty });
                 Assert.Equal("s1/张三", clicked);
+
+                // the name label covers the rest: a mouse double-click on it, as the window system delivers it
+                clicked = null;
+                Label lbl = Field<Label>(seat, "lblName");
+                foreach (int msg in new[] { 0x201, 0x202, 0x203, 0x202 })
+                    Call(lbl, "WndProc", Message.Create(lbl.Handle, msg, (IntPtr)(msg == 0x202 ? 0 : 1), (IntPtr)(5 << 16 | 5)));
+                Assert.Equal("s1/张三", clicked);
             }
         }
     }

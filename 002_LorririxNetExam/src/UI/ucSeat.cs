@@ -18,8 +18,9 @@ namespace Lorririx.NetExam.UI
         public ucSeat()
         {
             InitializeComponent();
-            // picPhoto fills the control, so its double-click must raise onClicked too.
+            // picPhoto and lblName cover the control, so their double-clicks must raise onClicked too.
             picPhoto.DoubleClick += new EventHandler(picPhoto_DoubleClick);
+            lblName.DoubleClick += new EventHandler(picPhoto_DoubleClick);
         }
 
         public string StudentId
@@ -40,9 +41,9 @@ namespace Lorririx.NetExam.UI
             set
             {
                 _studentname = value;
-                // The IP is shown only if set before the name. A null IP is not string.Empty and
-                // still yields "name []". The getter returns the label text, IP included.
-                if (_ipaddr != string.Empty)
+                // The IP is shown only if set before the name; with no IP (null or empty) the label
+                // shows the name alone. The getter returns the label text, IP included.
+                if (!string.IsNullOrEmpty(_ipaddr))
                     lblName.Text = _studentname + " [" + _ipaddr + "]";
                 else
                     lblName.Text = _studentname;
