@@ -239,7 +239,7 @@ namespace Lorririx.NetExam.BLL
         {
             
             int[] items = new int[] { 0, 0, 0 };
-            string strSql = "select [Capacity] from Schl_Place where RoomId=" + SqlInt(RoomId);
+            string strSql = "select [Rows],[Cols],[Capacity] from Schl_Place where RoomId=" + SqlInt(RoomId);
             DataSet ds = DbHandler.ExecuteQuery(strSql, "Schl_Place");
             if (ds.Tables[0].Rows.Count > 0)
             {

@@ -30,7 +30,10 @@ namespace Lorririx.NetExam.UI
                 dsMode = ExamLogic.ReadPaperModeInfo();
                 ShowExamList();
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
         }
         #region Windows 窗体设计器生成的代码
         private System.Windows.Forms.Panel panel1;
@@ -325,7 +328,7 @@ namespace Lorririx.NetExam.UI
             ds = ExamLogic.ReadExamInfo();
             // Clearing the items raises no fresh selection, so buttons that act on a selection are
             // disabled until the user picks again.
-            tBtnOpen.Enabled = tBtnDel.Enabled = false;
+            tBtnOpen.Enabled = tBtnDel.Enabled = tBtnEdit.Enabled = btnExport.Enabled = false;
             lvExamInfo.Items.Clear();
 
             foreach (DataRow r in ds.Tables["Exam_List"].Rows)
