@@ -142,9 +142,17 @@ namespace Lorririx.NetExam
                 {
                     Lorririx.API.Common.MessageContent messageContent = MessageQueue.Recive();
                     // A new judger is created for each message, so no state carries over between
-                    // papers.
-                    PaperJudger judger = new PaperJudger();
-                    judger.JudgeByStub(messageContent.Content);
+                    // papers. A paper whose grading fails is logged, and the next one is graded.
+                    try
+                    {
+                        PaperJudger judger = new PaperJudger();
+                        judger.JudgeByStub(messageContent.Content);
+                    }
+                    catch (Exception ex)
+                    {
+                        string tMsg = string.Format("试卷评分失败,异常消息为:{0}", ex.Message);
+                        logHelper.WriteLog(tMsg, System.Diagnostics.EventLogEntryType.Error);
+                    }
                 }
             }
         }
@@ -159,7 +167,7 @@ namespace Lorririx.NetExam
                 RegistryKey registry = Registry.LocalMachine;
                 RegistryKey autoRun = registry.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run", true);
                 autoRun.SetValue("SelvaVioExamService", Application.StartupPath + "\\ExamService.exe");
-                registry.Close();
+                autoRun.Close();
             }
             catch { }
         }
@@ -230,9 +238,12 @@ namespace Lorririx.NetExam
                 try
                 {
                     // Both threads are aborted before exiting so that no accept or grading work
-                    // outlives the UI.
+                    // outlives the UI. A listener suspended by Stop is resumed first, as a
+                    // suspended thread cannot be aborted.
                     if (t != null && t.ThreadState != ThreadState.Stopped)
                     {
+                        if ((t.ThreadState & (ThreadState.Suspended | ThreadState.SuspendRequested)) != 0)
+                            t.Resume();
                         t.Abort();       //终止线程
                     }
 

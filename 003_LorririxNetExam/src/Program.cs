@@ -20,8 +20,8 @@ namespace Lorririx.NetExam
             try
             {
                 bool createdNew;
-                // This named mutex allows a single running instance. It is held for the life of
-                // Main because Application.Run blocks until the form closes.
+                // This named mutex allows a single running instance. GC.KeepAlive below holds it
+                // until Application.Run returns, when the form closes.
                 System.Threading.Mutex mutex = new System.Threading.Mutex(true, "ExamService", out createdNew);
 
                 if (createdNew)
@@ -32,6 +32,7 @@ namespace Lorririx.NetExam
                 {
                     MessageBox.Show("服务已经运行！");
                 }
+                GC.KeepAlive(mutex);
 
             }
             catch (Exception ex)
