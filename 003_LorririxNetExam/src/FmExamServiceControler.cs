@@ -109,11 +109,22 @@ namespace Lorririx.NetExam
         //socket服务方法
         private void TcpListen()
         {
-            // This blocks forever on AcceptTcpClient. It only ends when the thread is aborted or
-            // the process exits.
+            // This blocks forever on AcceptTcpClient. It only ends when the thread is aborted,
+            // the process exits or the address cannot be listened on.
             IPAddress CurrentIP = IPAddress.Parse(SysEnv.ServerIP);
             TcpListener s = new TcpListener(CurrentIP, Convert.ToInt32(SysEnv.SocketPort));
-            s.Start();                         //开启服务器，开始监听
+            try
+            {
+                s.Start();                         //开启服务器，开始监听
+            }
+            catch (SocketException ex)
+            {
+                // An address in use or not on this machine is reported; the process goes on.
+                string tMsg = string.Format("服务加载失败,异常消息为:{0}", ex.Message);
+                logHelper.WriteLog(tMsg, System.Diagnostics.EventLogEntryType.Error);
+                MessageBox.Show(tMsg);
+                return;
+            }
 
             notifyIcon1.Text = "考试服务端(" + SysEnv.ServerIP + " - 运行中)";
 

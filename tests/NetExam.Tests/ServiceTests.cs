@@ -89,6 +89,29 @@ namespace NetExam.Tests
         }
 
         [Fact]
+        public void TrayListener_ReportsAnAddressInUse_AndTheProcessGoesOn()
+        {
+            string port = SysEnv.SocketPort;
+            TcpListener busy = new TcpListener(IPAddress.Parse("127.0.0.5"), 11036);
+            busy.Start();
+            FmExamServiceControler fm = new FmExamServiceControler();
+            SysEnv.ServerIP = "127.0.0.5";
+            SysEnv.SocketPort = "11036";
+            try
+            {
+                ThreadStart listen = (ThreadStart)Delegate.CreateDelegate(typeof(ThreadStart), fm, "TcpListen");
+                Assert.StartsWith("服务加载失败", Assert.Single(UI.Answer(() => listen())));
+            }
+            finally
+            {
+                busy.Stop();
+                fm.Dispose();
+                SysEnv.ServerIP = "127.0.0.1";
+                SysEnv.SocketPort = port;
+            }
+        }
+
+        [Fact]
         public void SettingsMenus_SaveTheDataSourceAndTheBindAddress()
         {
             string port = SysEnv.SocketPort;
