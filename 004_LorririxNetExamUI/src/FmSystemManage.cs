@@ -236,6 +236,27 @@ namespace Lorririx.NetExam.UI
                         rdbSaveServer.Checked = row["ParaValue"].ToString().Trim() == "1";
                         rdbSaveServer.Tag = "1";
                     }
+                    else if (row["ParaName"].ToString().Trim() == "ShowResultFlag")
+                    {
+                        chkShowResult.Checked = row["ParaValue"].ToString().Trim() == "1";
+                        chkShowResult.Tag = "1";
+                    }
+                    else if (row["ParaName"].ToString().Trim() == "ShowPaperFlag")
+                    {
+                        chkShowPaper.Checked = row["ParaValue"].ToString().Trim() == "1";
+                        chkShowPaper.Tag = "1";
+                    }
+                    else if (row["ParaName"].ToString().Trim() == "DownPaperFlag")
+                    {
+                        chkDownPaper.Checked = row["ParaValue"].ToString().Trim() == "1";
+                        chkDownPaper.Tag = "1";
+                    }
+                    else if (row["ParaName"].ToString().Trim() == "UpdatePwdFlag")
+                    {
+                        // Stored inverted, as the save writes it: "0" ticks the "close" box.
+                        chkUpdatePwd.Checked = row["ParaValue"].ToString().Trim() == "0";
+                        chkUpdatePwd.Tag = "1";
+                    }
                 }
                 BindBakList();
                 txtCenterServer.Text = ConfigHelper.getCenterServerIP();
@@ -645,6 +666,8 @@ namespace Lorririx.NetExam.UI
                 }
 
                 SchoolLogic.SaveSysParam(items);
+                // Every parameter now has its row, so a second save updates them.
+                chkSelfReg.Tag = chkShowResult.Tag = chkShowPaper.Tag = chkDownPaper.Tag = rdbSaveServer.Tag = chkUpdatePwd.Tag = "1";
                 MessageBox.Show("保存成功。");
             }
             else
@@ -852,11 +875,24 @@ namespace Lorririx.NetExam.UI
             saveFileDialog1.FileName = fileName;
             if (saveFileDialog1.ShowDialog() == DialogResult.OK)
             {
-                this.Enabled = false;
-                // Backups are fetched from the server's data_bak folder under their listed name.
-                SocketClient.CallDownFileService(@"\data_bak\" + fileName, saveFileDialog1.FileName);
-                MessageBox.Show("下载完成!");
-                this.Enabled = true;
+                try
+                {
+                    this.Enabled = false;
+                    // Backups are fetched from the server's data_bak folder under their listed name.
+                    // A backup no longer on the server is reported as a failure.
+                    if (SocketClient.CallDownFileService(@"\data_bak\" + fileName, saveFileDialog1.FileName))
+                        MessageBox.Show("下载完成!");
+                    else
+                        MessageBox.Show("抱歉，下载失败!");
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message, "下载失败");
+                }
+                finally
+                {
+                    this.Enabled = true;
+                }
             }
         }
 

@@ -200,6 +200,11 @@ namespace NetExam.Tests
             Assert.Equal(new[] { "设置成功。" }, Answer(() => Call(fm, "btnSaveBrow_Click")));
             Assert.Equal("3", Scalar("select ParaValue from Sys_Param where ParaName = 'AutoBakSpan'"));
             Assert.Equal(2, Count("Sys_Param"));
+
+            //a stored terminal control is shown (password change closed is stored as "0")
+            Exec("insert into Sys_Param(ParaName,ParaValue) values('UpdatePwdFlag','0')");
+            Open();
+            Assert.True(Field<CheckBox>(fm, "chkUpdatePwd").Checked);
         }
 
         [Fact]
@@ -233,6 +238,16 @@ namespace NetExam.Tests
             Assert.Equal("还原成功!", Answer(() => Call(fm, "btnRevert_Click")).Last());
             Assert.False(UserDal.IsUserIdExist("later"));
             Assert.True(UserDal.IsUserIdExist("keep"));
+
+            //a download that fails says so and leaves the form usable
+            File.Delete(local);
+            SysEnv.SocketPort = "1";
+            Assert.Single(Answer(() => Call(fm, "btnDwonBak_Click"), f => AcceptFile(Field<SaveFileDialog>(fm, "saveFileDialog1"), local)));
+            Assert.True(fm.Enabled);
+            SysEnv.SocketPort = Service.Port.ToString();
+            foreach (string f in Directory.GetFiles(Path.Combine(SysEnv.AppPath, "data_bak"))) File.Delete(f);
+            Assert.Equal(new[] { "抱歉，下载失败!" }, Answer(() => Call(fm, "btnDwonBak_Click"),
+                f => AcceptFile(Field<SaveFileDialog>(fm, "saveFileDialog1"), local)));
 
             lv.Items[0].Selected = true;
             Answer(() => Call(fm, "miDelete_Click"));
