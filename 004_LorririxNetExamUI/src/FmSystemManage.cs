@@ -270,7 +270,7 @@ namespace Lorririx.NetExam.UI
         }
 
         /// <summary>
-        /// Reloads only the user list, after a user is added or edited. Errors are swallowed and
+        /// Reloads only the user list, after a user is added or edited. Errors are shown and
         /// leave the list empty.
         /// </summary>
         private void InitializeUserInfo()
@@ -288,7 +288,7 @@ namespace Lorririx.NetExam.UI
                     lvUser.Items.Add(LItem);
                 }
             }
-            catch { }
+            catch (Exception ex) { MessageBox.Show(ex.Message); }
         }
 
         /// <summary>
@@ -848,6 +848,7 @@ namespace Lorririx.NetExam.UI
 
         private void lnkBrowserLoacalBak_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
+            openFileDialog1.Filter = "";   //封面图片设置的过滤会留在共用的对话框中
             if (openFileDialog1.ShowDialog() == DialogResult.OK)
             {
                 lblLocalBakFile.Text = openFileDialog1.FileName;
@@ -931,14 +932,11 @@ namespace Lorririx.NetExam.UI
         {
             if (e.Button == MouseButtons.Right)
             {
-                // The menu opens only when the right click lands on a list row. The fixed 240
-                // pixel vertical offset places it in the form's layout.
+                // The menu opens only when the right click lands on a list row, at the cursor.
                 ListViewHitTestInfo info = this.lvBakList.HitTest(new Point(e.X, e.Y));
                 if (info.Item != null)
                 {
-                    contextMenuStrip1.Show();
-                    contextMenuStrip1.Left = e.X;
-                    contextMenuStrip1.Top = e.Y + 240;
+                    contextMenuStrip1.Show(lvBakList, e.Location);
                 }
             }
         }
@@ -948,12 +946,13 @@ namespace Lorririx.NetExam.UI
         {
             try
             {
-                // Any failure of the upgrade is swallowed, so only success shows a message.
                 SchoolLogic.DatabaseUpgrade();
                 MessageBox.Show("数据升级完成!");
             }
-            catch
-            {}
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "数据升级失败");
+            }
         }
 
         private void linkDataInitialize_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
@@ -991,16 +990,19 @@ namespace Lorririx.NetExam.UI
                 try
                 {
                     // The images folder is emptied before the copy, so the chosen file stays as
-                    // the only cover image. If the folder did not exist, it is created.
+                    // the only cover image. If the folder did not exist, it is created. The file is
+                    // read first, so one chosen from the folder itself survives the emptying.
+                    byte[] image = File.ReadAllBytes(openFileDialog1.FileName);
                     string path = Application.StartupPath + "\\images";
                     if (!Directory.Exists(path))
                         Directory.CreateDirectory(path);
                     else
                         FileSystemHelper.EmptyFolder(path);
-                    File.Copy(openFileDialog1.FileName, path + "\\" + openFileDialog1.SafeFileName, true);
+                    File.WriteAllBytes(path + "\\" + openFileDialog1.SafeFileName, image);
                 }
-                catch { 
-                
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message);
                 }
             }
         }
