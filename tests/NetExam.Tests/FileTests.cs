@@ -142,6 +142,45 @@ namespace NetExam.Tests
         }
 
         [Fact]
+        public void FileCommands_StayInsideTheApplicationFolder()
+        {
+            string parent = Path.GetDirectoryName(App), outside = Path.Combine(parent, "FileTests.outside.txt");
+            File.WriteAllText(outside, "x");
+            try
+            {
+                using (Conn c = new Conn("DOWNFILE:..\\FileTests.outside.txt"))
+                    Assert.StartsWith("BAD:", c.Line());
+                using (Conn c = new Conn("UPFILE:..\\FileTests.outside.txt:0"))
+                {
+                    Assert.Equal("TRANSBEGIN", c.Line());
+                    Assert.StartsWith("BAD:", c.Rest());
+                }
+                Assert.StartsWith("BAD:", Service.Send("DELFILE:..\\FileTests.outside.txt"));
+                Assert.Equal("x", File.ReadAllText(outside));
+
+                // an exam terminal's file names stay inside its exam folder
+                using (Conn c = new Conn("TRANSFILE:E1\\S1"))
+                {
+                    Assert.Equal("TRANSBEGIN", c.Line());
+                    c.Write("SENDFILE:..\\..\\..\\..\\FileTests.created.txt:0\r\nEND");
+                    Assert.StartsWith("BAD:", c.Rest());
+                }
+                Assert.False(File.Exists(Path.Combine(parent, "FileTests.created.txt")));
+
+                // a restore takes only a backup inside the application folder
+                AddGroup("A");
+                File.Move(BackupOnServer(), Path.Combine(parent, "FileTests.bak"));
+                AddGroup("B");
+                Assert.ThrowsAny<Exception>(() => DbHandler.RestoreDataBase("\\..\\FileTests.bak"));
+                Assert.Equal("A,B", Groups());
+            }
+            finally
+            {
+                foreach (string f in Directory.GetFiles(parent, "FileTests.*")) File.Delete(f);
+            }
+        }
+
+        [Fact]
         public void BackupDb_WritesTheSystemDatabase_AndRestoreFromServerBackupDropsLaterRows()
         {
             AddGroup("A");

@@ -390,7 +390,7 @@ namespace Lorririx.API.Common
                                     #region 客户端上传试卷概要(存根)
                                     case "SAVEPAPER":
                                         string[] stubPacket = Directive[1].Split('\\');
-                                        paperPath = string.Format("{0}{1}\\{2}\\Stub_{2}.epp", SysEnv.PaperPath, stubPacket[0], stubPacket[1]);
+                                        paperPath = FileSystemHelper.InFolder(SysEnv.PaperPath, string.Format("{0}{1}\\{2}\\Stub_{2}.epp", SysEnv.PaperPath, stubPacket[0], stubPacket[1]));
                                         RecivePaperSummary(ref ns, paperPath);
                                         if (stubPacket.Length >= 3)
                                         {
@@ -405,15 +405,15 @@ namespace Lorririx.API.Common
 
                                     #region 客户端上传整卷(加密版)
                                     case "SAVEWHOLEPAPER":
-                                        paperPath = SysEnv.PaperPath + Directive[1]
-                                            + "\\" + "Paper_" + Directive[1].Substring((Directive[1].IndexOf("\\") + 1)) + ".epp";
+                                        paperPath = FileSystemHelper.InFolder(SysEnv.PaperPath, SysEnv.PaperPath + Directive[1]
+                                            + "\\" + "Paper_" + Directive[1].Substring((Directive[1].IndexOf("\\") + 1)) + ".epp");
                                         RecWholePaper(paperPath, ref ns);
                                         break;
                                     #endregion
 
                                     #region 客户端上传整卷(非加密版 内部调用)
                                     case "SAVEPAPER2":
-                                        paperPath = SysEnv.PaperPath + Directive[1] + @"\" + Directive[2];
+                                        paperPath = FileSystemHelper.InFolder(SysEnv.PaperPath, SysEnv.PaperPath + Directive[1] + @"\" + Directive[2]);
                                         sw.WriteLine("SENDPAPER");
                                         sw.Flush();
                                         strJson = sr.ReadToEnd();
@@ -428,7 +428,7 @@ namespace Lorririx.API.Common
                                     case "TRANSFILE"://传送考试素材
                                         sw.WriteLine("TRANSBEGIN");
                                         sw.Flush();
-                                        ReciveExamFiles(SysEnv.PaperPath + Directive[1] + @"\", ref ns);
+                                        ReciveExamFiles(FileSystemHelper.InFolder(SysEnv.PaperPath, SysEnv.PaperPath + Directive[1] + @"\"), ref ns);
                                         sw.Write("TRANSOVER");
                                         sw.Flush();
                                         sw.Close();
@@ -439,7 +439,7 @@ namespace Lorririx.API.Common
                                     case "COMMITPAPER": //考生交卷
                                         {
                                             string[] commitPacket = Directive[1].Split('\\');
-                                            paperPath = SysEnv.PaperPath + Directive[1] + @"\"+ "Stub_" + commitPacket[1] + ".epp";
+                                            paperPath = FileSystemHelper.InFolder(SysEnv.PaperPath, SysEnv.PaperPath + Directive[1] + @"\"+ "Stub_" + commitPacket[1] + ".epp");
                                             AcceptCommitPaper(ref ns, paperPath, commitPacket[0], commitPacket[1]);
                                         }
                                        break;
@@ -449,7 +449,7 @@ namespace Lorririx.API.Common
                                     case "UPFILE": //上传文件
                                         sw.WriteLine("TRANSBEGIN");
                                         sw.Flush();
-                                        ReciveFile(SysEnv.AppPath + "\\" + Directive[1], Directive[2], ref ns);
+                                        ReciveFile(FileSystemHelper.InFolder(SysEnv.AppPath, SysEnv.AppPath + "\\" + Directive[1]), Directive[2], ref ns);
                                         sw.WriteLine("TRANSEND");
                                         sw.Flush();
                                         sw.Close();
@@ -458,7 +458,7 @@ namespace Lorririx.API.Common
 
                                     #region 客户端下载文件
                                     case "DOWNFILE": //下载文件
-                                        FileInfo fi = new FileInfo(SysEnv.AppPath + "\\" + Directive[1]);
+                                        FileInfo fi = new FileInfo(FileSystemHelper.InFolder(SysEnv.AppPath, SysEnv.AppPath + "\\" + Directive[1]));
                                         if (fi.Exists)
                                         {
                                             sw.WriteLine("RECFILE:" + fi.Name + ":" + fi.Length.ToString());
@@ -492,7 +492,7 @@ namespace Lorririx.API.Common
                                     case "UPPHOTO"://上传照片
                                         sw.Write("TRANSBEGIN");
                                         sw.Flush();
-                                        ReciveFile(SysEnv.AppPath + @"\TEMP\" + Directive[1] + ".bmp", Directive[2], ref ns);
+                                        ReciveFile(FileSystemHelper.InFolder(SysEnv.AppPath + @"\TEMP", SysEnv.AppPath + @"\TEMP\" + Directive[1] + ".bmp"), Directive[2], ref ns);
                                         MessageHandler.UpdatePhoto(SysEnv.AppPath + @"\TEMP\" + Directive[1] + ".bmp", Directive[1]);
                                         sw.Write("TRANSEND");
                                         sw.Flush();
@@ -682,21 +682,21 @@ namespace Lorririx.API.Common
                                     #region 管理系统相关
                                     case "MKDIR":
                                         //创建文件夹
-                                        FileSystemHelper.CreateDir(SysEnv.AppPath + "\\" + Directive[1].Trim());
+                                        FileSystemHelper.CreateDir(FileSystemHelper.InFolder(SysEnv.AppPath, SysEnv.AppPath + "\\" + Directive[1].Trim()));
                                         sw.Write("OK");
                                         sw.Flush();
                                         sw.Close();
                                         break;
                                     case "MKFILE":
                                         //创建文件
-                                        FileSystemHelper.CreateFile(SysEnv.AppPath + "\\" + Directive[1].Trim());
+                                        FileSystemHelper.CreateFile(FileSystemHelper.InFolder(SysEnv.AppPath, SysEnv.AppPath + "\\" + Directive[1].Trim()));
                                         sw.Write("OK");
                                         sw.Flush();
                                         sw.Close();
                                         break;
                                     case "DELFILE":
                                         //删除文件
-                                        FileSystemHelper.DeleteFile(SysEnv.AppPath + "\\" + Directive[1].Trim());
+                                        FileSystemHelper.DeleteFile(FileSystemHelper.InFolder(SysEnv.AppPath, SysEnv.AppPath + "\\" + Directive[1].Trim()));
                                         sw.Write("OK");
                                         sw.Flush();
                                         sw.Close();
@@ -785,7 +785,7 @@ namespace Lorririx.API.Common
                                         {
                                             if (Directive[2] != string.Empty)
                                             {
-                                                FileSystemHelper.DeCompress(SysEnv.AppPath + Directive[2],
+                                                FileSystemHelper.DeCompress(FileSystemHelper.InFolder(SysEnv.AppPath, SysEnv.AppPath + Directive[2]),
                                                     SysEnv.DataSourse == "MYSQL" ? SysEnv.AppPath + @"\Mysql" : SysEnv.AppPath);//还原系统数据库
                                             }
                                         }
@@ -1073,7 +1073,7 @@ namespace Lorririx.API.Common
 			StreamReader sr=new StreamReader(ns, Encoding.GetEncoding("GB2312"));
 			StreamWriter sw=new StreamWriter(ns,Encoding.GetEncoding("GB2312"));
 
-			string strPath = SysEnv.AppPath + "\\" + relativePath;			
+			string strPath = FileSystemHelper.InFolder(SysEnv.AppPath, SysEnv.AppPath + "\\" + relativePath);			
 
 			//写入文件
 			string[] File=Directory.GetFiles(strPath);
@@ -1488,7 +1488,7 @@ namespace Lorririx.API.Common
 				{
 					if(sSend[2].Trim()=="0")
 					{								
-						File.Create(strPath+sSend[1].Trim());
+						File.Create(FileSystemHelper.InFolder(strPath, strPath+sSend[1].Trim()));
 						sw.Write("OK");
 						sw.Flush();						
 					}
@@ -1496,7 +1496,7 @@ namespace Lorririx.API.Common
 					{
 						sw.Write("OK");
 						sw.Flush();
-						ReciveFile(strPath+sSend[1].Trim(),sSend[2].Trim(),ref ns);
+						ReciveFile(FileSystemHelper.InFolder(strPath, strPath+sSend[1].Trim()),sSend[2].Trim(),ref ns);
 						sw.Write("OK");
 						sw.Flush();
 						
@@ -1505,7 +1505,7 @@ namespace Lorririx.API.Common
 				else if (sSend[0] == "MKDIR")
 				{
 					if(!System.IO.Directory.Exists(strPath+sSend[1].Trim())) 
-                        System.IO.Directory.CreateDirectory(strPath+sSend[1].Trim());
+                        System.IO.Directory.CreateDirectory(FileSystemHelper.InFolder(strPath, strPath+sSend[1].Trim()));
 					sw.Write("OK");
 					sw.Flush();	
 				}
