@@ -15,6 +15,7 @@ namespace Lorririx.API.Common
 	public class SocketClientResponse
 	{
 		private TcpClient client = null;
+		private static readonly object registLock = new object();
         private ExamEvrEventLog logHelper = new ExamEvrEventLog("SelvaVioExamService");
 
 		public SocketClientResponse(TcpClient clnt)
@@ -59,7 +60,7 @@ namespace Lorririx.API.Common
 						DataSet ds=new DataSet();
 						if(Directive.Length>1)
 						{
-							lock(this)
+							lock(Directive[0] == "REGIST" ? registLock : this)//考生注册:人数检查与注册在所有连接间互斥
 							{
                                 switch (Directive[0])
                                 {
@@ -850,7 +851,8 @@ namespace Lorririx.API.Common
                                         string nothing = "";
                                         foreach (string student in msgQue.SqlStringCollection)
                                         {
-                                            nothing = SendMessage(student, "WARNING");
+                                            string sent = SendMessage(student, "WARNING");
+                                            if (!nothing.StartsWith("BAD:")) nothing = sent;
                                         }
                                         sw.Write(nothing);
                                         sw.Flush();
@@ -1119,6 +1121,7 @@ namespace Lorririx.API.Common
             {
                 string msg = string.Format("发送文件出错,异常消息为:{0}", err.Message);
                 logHelper.WriteLog(msg, EventLogEntryType.Error);
+                throw;
             }		
 		}
 
@@ -1488,7 +1491,7 @@ namespace Lorririx.API.Common
 				{
 					if(sSend[2].Trim()=="0")
 					{								
-						File.Create(FileSystemHelper.InFolder(strPath, strPath+sSend[1].Trim()));
+						File.Create(FileSystemHelper.InFolder(strPath, strPath+sSend[1].Trim())).Close();
 						sw.Write("OK");
 						sw.Flush();						
 					}
@@ -1639,6 +1642,7 @@ namespace Lorririx.API.Common
 			}
 			catch(Exception)
 			{
+				throw;
 			}
 			finally
 			{
@@ -1683,6 +1687,7 @@ namespace Lorririx.API.Common
 			}
 			catch
 			{
+				throw;
 			}
 		}
 		#endregion			
