@@ -92,7 +92,7 @@ namespace Lorririx.API.Common
                 foreach (ZipArchiveEntry entry in zip.Entries)
                 {
                     if (entry.Name == string.Empty) continue;
-                    string target = Path.Combine(destDir, entry.FullName.Replace('/', Path.DirectorySeparatorChar));
+                    string target = InFolder(destDir, Path.Combine(destDir, entry.FullName.Replace('/', Path.DirectorySeparatorChar)));
                     Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(target)));
                     using (Stream input = entry.Open())
                     using (FileStream output = new FileStream(target, FileMode.Create))
