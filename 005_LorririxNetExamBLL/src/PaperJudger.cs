@@ -296,18 +296,22 @@ namespace Lorririx.NetExam.BLL
                     {
                         xn.Attributes["Result"].Value = quesScore;
                     }
+                    else
+                    {
+                        xn.Attributes["Result"].Value = "0";
+                    }
                     totalScoreJudge += Func.ConvertToDouble(xn.Attributes["Result"].Value);
                 }
                 else if (quesType == "4") //填空题
                 {
-                    score = JudgeBlank(quesKey, answer, quesScore, rows[0]["Option1"].ToString().Trim());
+                    score = JudgeBlank(quesKey, answer, quesScore, rows.Length > 0 ? rows[0]["Option1"].ToString().Trim() : xn.Attributes["Param"].Value);
                     totalScoreCalking += score;
                     xn.Attributes["Result"].Value = score.ToString("f2");
                 }
                 else if (quesType == "5") //操作题
                 {
-                    OprateStepJudge(xn, rows[0]["Option1"].ToString().Trim(), 
-                        examPath + "\\" + quesId + "\\" + rows[0]["ImagePath"].ToString().Trim(), 
+                    OprateStepJudge(xn, rows.Length > 0 ? rows[0]["Option1"].ToString().Trim() : xn.Attributes["KnowRange"].Value, 
+                        examPath + "\\" + quesId + "\\" + (rows.Length > 0 ? rows[0]["ImagePath"].ToString().Trim() : xn.Attributes["Image"].Value), 
                         dsQues.Tables["oprateQuestion"]);
                     totalScoreOprate += Func.ConvertToDouble(xn.Attributes["Result"].Value);
                 }
@@ -367,6 +371,7 @@ namespace Lorririx.NetExam.BLL
                 }
                 else
                 {
+                    node.Attributes["Result"].Value = "0";
                     if (answer.Length > 0 && answer.Length <= quesKey.Length) //有答案，并且考生答案长度小于等于标准答案的长度
                     {
                         if (CompareMultSelectAnswer(answer, quesKey)) //所有选择必须正确
@@ -383,6 +388,10 @@ namespace Lorririx.NetExam.BLL
                 if (quesKey == Func.ConvertJudgeResult(answer))
                 {
                     node.Attributes["Result"].Value = quesScore;
+                }
+                else
+                {
+                    node.Attributes["Result"].Value = "0";
                 }
             }
             else if (quesType == "4") //填空题
@@ -517,7 +526,7 @@ namespace Lorririx.NetExam.BLL
                 }
                 else
                 {
-                    for (int i = 0; i < strAnswerArray.Length; i++)
+                    for (int i = 0; i < strAnswerArray.Length && i < strKeyArray.Length; i++)
                     {
                         if (strAnswerArray[i] != null && strAnswerArray[i] != string.Empty)
                         {

@@ -256,6 +256,19 @@ namespace NetExam.Tests
             Assert.Equal("11", Scalar("select TotalScore from Rslt_List where StudentId = 'S2'"));
             Assert.Equal("", Scalar("select TotalScore from Rslt_List where StudentId = 'S3'"));
 
+            // a wrong true/false answer earns nothing, whatever Result the paper held; questions the store
+            // lacks are judged by the paper's own key, order option and operation point
+            XmlDocument d = Paper("S2");
+            d.SelectSingleNode("//Subject[@QuesId=3]/@Answer").Value = "错";
+            XmlElement gone = (XmlElement)d.SelectSingleNode("//Subject[@QuesId=4]");
+            foreach (string a in new[] { "QuesId=7", "Param=1", "Answer=北京|上海|广州" })
+                gone.SetAttribute(a.Split('=')[0], a.Split('=')[1]);
+            XmlElement goneOp = (XmlElement)d.DocumentElement.AppendChild(d.CreateElement("Subject"));
+            foreach (string a in new[] { "QuesId=8", "QuesType=5", "Score=5", "Key=", "Answer=", "Result=0", "KnowRange=1", "Image=" })
+                goneOp.SetAttribute(a.Split('=')[0], a.Split('=')[1]);
+            new CryptoFile().Write(ref d, P("ExamPage", "E1", "S2", "Paper_S2.epp"));
+            Assert.Equal(9.0, new PaperJudger().ExecuteSingleJudge("E1", "S2", P("ExamPage", "E1", "S2", "Paper_S2.epp")));
+
             // operation questions are not judged one by one
             XmlElement op = Paper("S1").CreateElement("Subject");
             foreach (string a in new[] { "QuesId=5", "QuesType=5", "Score=9", "Key=", "Answer=x", "Result=1" })

@@ -335,7 +335,7 @@ namespace NetExam.Tests
 
         /// <summary>
         /// Grading rules through PaperJudger.JudgeSubject: type, key, answer, order option (Param),
-        /// full score, expected result (Result starts at "0").
+        /// full score, expected result (Result starts at the full score).
         /// </summary>
         [Theory]
         [InlineData("1", "B", "b", "", "2", "2")]
@@ -344,6 +344,7 @@ namespace NetExam.Tests
         [InlineData("2", "AC", "CA", "", "4", "4.00")]
         [InlineData("2", "AC", "A", "", "4", "2.00")]
         [InlineData("2", "AC", "AB", "", "4", "0")]
+        [InlineData("2", "AC", "", "", "4", "0")]
         [InlineData("3", "对", "√", "", "2", "2")]
         [InlineData("3", "错", "F", "", "2", "2")]
         [InlineData("3", "对", "错", "", "2", "0")]
@@ -351,11 +352,12 @@ namespace NetExam.Tests
         [InlineData("4", "北京|上海", "上海|北京", "1", "4", "0.00")]
         [InlineData("4", "北京#京|上海", "京|广州", "1", "4", "2.00")]
         [InlineData("4", "北京|上海", "上海|上海", "0", "4", "2.00")]
+        [InlineData("4", "北京|上海", "北京|上海|广州", "1", "4", "4.00")]
         [InlineData("6", "牛顿,力", "牛顿第一定律", "", "6", "3.00")]
         [InlineData("7", "", "abxd", "", "10", "7.50")]
         public void GradingRules(string type, string key, string answer, string param, string score, string expected)
         {
-            XmlDocument d = Xml(string.Format("<Subject QuesId='1' QuesType='{0}' Key='{1}' Answer='{2}' Param='{3}' Score='{4}' Result='0'><Descript>abcd</Descript></Subject>",
+            XmlDocument d = Xml(string.Format("<Subject QuesId='1' QuesType='{0}' Key='{1}' Answer='{2}' Param='{3}' Score='{4}' Result='{4}'><Descript>abcd</Descript></Subject>",
                 type, key, answer, param, score));
             new PaperJudger().JudgeSubject(d.DocumentElement);
             Assert.Equal(expected, d.DocumentElement.GetAttribute("Result"));
