@@ -625,6 +625,7 @@ namespace Lorririx.NetExam.BLL
             }
             catch
             {
+                node.Attributes["Result"].Value = "0";
             }
         }
 
@@ -709,7 +710,7 @@ namespace Lorririx.NetExam.BLL
                     }
                 }
             }
-            catch { }
+            catch { node.Attributes["Result"].Value = "0"; }
         }
 
         /// <summary>
