@@ -159,6 +159,7 @@ namespace Lorririx.NetExam.BLL
             catch(Exception ex)
             {
                 string message = string.Format("统一答卷处理逻辑错误,异常消息为:{0}", ex.Message);
+                throw new Exception(message, ex);
             }
         }
 
