@@ -391,10 +391,11 @@ namespace Lorririx.NetExam.BLL
                 // The backup connection is closed first so the file is not locked when it is
                 // moved.
                 store.Close();
-                // Delete then move: between these steps the store file does not exist, and a
-                // failed move leaves neither at the original path. All errors are swallowed.
-                File.Delete(storeFile);
-                File.Move(backFile, storeFile);
+                // The backup replaces the store file in one step, so a failed replace leaves the
+                // original in place; a missing store file is simply moved into place. All errors are
+                // swallowed.
+                if (File.Exists(storeFile)) File.Replace(backFile, storeFile, null);
+                else File.Move(backFile, storeFile);
             }
             catch
             {
