@@ -120,6 +120,9 @@ namespace NetExam.Tests
             Assert.Equal(2, MessageHandler.getStoreList().Tables["Store_List"].Rows.Count);
             Assert.Equal(new[] { "st1" }, Col(MessageHandler.getStoreOpenList().Tables["Store_List"], "StoreId"));
             Assert.Equal("st1", MessageHandler.getStoreIdByExamId("E1"));
+            Assert.Equal("", MessageHandler.getStoreIdByExamId("_all_"));
+            // a client version with more parts than the service's is no older
+            Assert.False(MessageHandler.CheckVersionUpdated(typeof(MessageHandler).Assembly.GetName().Version + ".1"));
 
             // the capture photo of one sitting
             Assert.True(MessageHandler.RefreshCapture(new byte[] { 7 }, "E1", "S2"));
@@ -151,6 +154,9 @@ namespace NetExam.Tests
             Assert.Equal(new[] { "E1", "E2" }, Col(MessageHandler.getResultExamList("S1").Tables["Exam_List"], "ExamId").OrderBy(s => s));
             Assert.Equal("2024-01-02-08-00-00", MessageHandler.getRecentDate("E1\\S1"));
             Assert.Equal("", MessageHandler.getRecentDate("E1"));
+            // the error log of a student id with a quote, for one exam and for all
+            foreach (string examId in new[] { "E1", "_all_" })
+                Assert.Equal("0", MessageHandler.getStudentErrLog(new[] { "st1", "O'Neil", examId }).Tables["RecCount"].Rows[0]["Recs"].ToString());
 
             string ts = "2024-01-02-08-00-00";
             string file = WritePaper("S1", "Paper_S1(" + ts + ").epp");

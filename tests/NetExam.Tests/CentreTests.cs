@@ -221,6 +221,8 @@ namespace NetExam.Tests
             Centre.Exec(null, "insert into Schl_BaseInfo(SchoolId,SchoolName,AuditFlag) values('S7','七中',1)");
             Assert.Equal("1", Service.Send("GETAUDIT:" + Centre.IP + ":S7"));
             Assert.Equal("", Service.Send("GETAUDIT:" + Centre.IP + ":S8"));
+            Centre.Exec(null, "insert into Schl_BaseInfo(SchoolId,SchoolName,AuditFlag) values('S''9','九中',2)");
+            Assert.Equal("2", Service.Send("GETAUDIT:" + Centre.IP + ":S'9"));
             Assert.StartsWith("BAD:", Service.Send("GETAUDIT:127.0.0.9:S7"));
         }
     }

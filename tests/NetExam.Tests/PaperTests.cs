@@ -321,6 +321,9 @@ namespace NetExam.Tests
             Assert.Equal(7, fromHistory.SelectNodes("//Subject").Count);
             Assert.Equal(new[] { "abxd", "7.5" }, new[] { Subject(fromHistory, "7").GetAttribute("Answer"), Subject(fromHistory, "7").GetAttribute("Result") });
             Assert.Equal("abcd", Subject(fromHistory, "7").InnerText);
+            // without a date: the latest judging's paper, else rebuilt from that judging's history
+            File.Delete(P("ExamPage", "E1", "S1", "Paper_S1(" + Scalar("select max(JudgeDate) from Rslt_List") + ").epp"));
+            Assert.Equal(7, get2("GETPAPER2:E1\\S1").SelectNodes("//Subject").Count);
 
             // UPPHOTO
             byte[] photo = { 66, 77, 1, 2, 3 };

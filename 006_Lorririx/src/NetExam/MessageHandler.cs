@@ -101,11 +101,12 @@ namespace Lorririx.NetExam
             string[] cliver = clientVersion.Split('.');
             string[] svrver = serverVersion.Split('.');
 
-            for (int i = 0; i < cliver.Length; i++)
+            for (int i = 0; i < cliver.Length && i < svrver.Length; i++)
             {
                 int s = Func.ConvertToInt32(svrver[i]);
                 int c = Func.ConvertToInt32(cliver[i]);
                 if (s > c) return true; 
+                if (s < c) return false;
             }
 
             return false;
@@ -194,9 +195,8 @@ namespace Lorririx.NetExam
                 user.StudentName = reader["Name"].ToString();
                 user.Pwd = reader["ExamneeId"].ToString();
                 user.StudentSex = reader["Sex"].ToString();
-
-                reader.Close();
             }
+            reader.Close();
 
             return user;
         }
@@ -468,6 +468,7 @@ namespace Lorririx.NetExam
             }
             else
             {
+                reader.Close();
                 return 0;
             }
         }
@@ -512,7 +513,7 @@ namespace Lorririx.NetExam
             string SQL = "select StoreId from Exam_List where ExamId=@ExamId";
             SerialParameter[] param = { new SerialParameter("@ExamId", examId) };
 
-            return DbMapper.ExecuteScalar(SQL, param).ToString();
+            return Convert.ToString(DbMapper.ExecuteScalar(SQL, param));
         }
 
         public static DataSet getStudentResult(string studentId)
@@ -584,19 +585,21 @@ namespace Lorririx.NetExam
 
             if (examId != string.Empty && examId != "_all_")
             {
-                SQL[0] = string.Format(@"select count(*) as Recs from (select distinct b.Descript,b.Option1,b.Option2,b.Option3,b.Option4,b.Option5,b.Option6,b.QuesKey,b.QuesType,b.Analytic,a.Answer from Rslt_Questions as a inner join Store_Questions as b on a.QuesId = b.QuesId  where a.ExamId = '{0}' and a.StudentId = '{1}' and a.ErrTimes>0)", examId, studentId);
-                SQL[1] = string.Format(@"select distinct b.Descript,b.Option1,b.Option2,b.Option3,b.Option4,b.Option5,b.Option6,b.QuesKey,b.QuesType,b.Analytic,a.Answer from Rslt_Questions as a inner join Store_Questions as b on a.QuesId = b.QuesId  where a.ExamId = '{0}' and a.StudentId = '{1}' and a.ErrTimes>0 order by b.QuesType,b.QuesId limit {2},20", examId, studentId, startRec);
+                SQL[0] = @"select count(*) as Recs from (select distinct b.Descript,b.Option1,b.Option2,b.Option3,b.Option4,b.Option5,b.Option6,b.QuesKey,b.QuesType,b.Analytic,a.Answer from Rslt_Questions as a inner join Store_Questions as b on a.QuesId = b.QuesId  where a.ExamId = @ExamId and a.StudentId = @StudentId and a.ErrTimes>0)";
+                SQL[1] = string.Format(@"select distinct b.Descript,b.Option1,b.Option2,b.Option3,b.Option4,b.Option5,b.Option6,b.QuesKey,b.QuesType,b.Analytic,a.Answer from Rslt_Questions as a inner join Store_Questions as b on a.QuesId = b.QuesId  where a.ExamId = @ExamId and a.StudentId = @StudentId and a.ErrTimes>0 order by b.QuesType,b.QuesId limit {0},20", startRec);
             }
             else
             {
-                SQL[0] = string.Format(@"select count(*) as Recs from (select QuesId from Rslt_Questions where studentId = '{0}' group by QuesId) b", studentId);
-                SQL[1] = string.Format(@"select a.quesType,a.Descript,a.Option1,a.Option2,a.Option3,a.Option4,a.Option5,a.Option6,a.QuesKey,b.* from Store_Questions as a inner join (select QuesId,sum(ErrTimes) as ErrTimes,sum(case when ErrTimes>0 then 1.00 end)/sum(1.00)*100 as ErrPer from Rslt_Questions where studentId='{0}' group by QuesId) as b on a.QuesId = b.QuesId limit {1},20", studentId,startRec);
+                SQL[0] = @"select count(*) as Recs from (select QuesId from Rslt_Questions where studentId = @StudentId group by QuesId) b";
+                SQL[1] = string.Format(@"select a.quesType,a.Descript,a.Option1,a.Option2,a.Option3,a.Option4,a.Option5,a.Option6,a.QuesKey,b.* from Store_Questions as a inner join (select QuesId,sum(ErrTimes) as ErrTimes,sum(case when ErrTimes>0 then 1.00 end)/sum(1.00)*100 as ErrPer from Rslt_Questions where studentId=@StudentId group by QuesId) as b on a.QuesId = b.QuesId limit {0},20", startRec);
             }
 
             QuestionStoreDac qsDAC = new QuestionStoreDac(StoreId);
             string[] tableList = { "RecCount", "Rslt_Questions" };
+            SerialParameter[] param = { new SerialParameter("@ExamId", examId),
+                                        new SerialParameter("@StudentId", studentId) };
 
-            return qsDAC.ExecuteQuery(SQL, tableList);
+            return qsDAC.ExecuteQuery(SQL, tableList, param);
         }
 
         public static DataSet getGroupInfo()
@@ -769,11 +772,11 @@ namespace Lorririx.NetExam
 
             if (RequestInfo.Length == 3)
             {
-                fileName = SysEnv.PaperPath + "\\" + RequestInfo[1] + "\\Paper_" + ss[1] + "(" + RequestInfo[2] + ").epp";
+                fileName = FileSystemHelper.InFolder(SysEnv.PaperPath, SysEnv.PaperPath + "\\" + RequestInfo[1] + "\\Paper_" + ss[1] + "(" + RequestInfo[2] + ").epp");
             }
             else
             {
-                fileName = SysEnv.PaperPath + "\\" + RequestInfo[1] + "\\Paper_" + ss[1] + "(" + getRecentDate(RequestInfo[1]) + ").epp";
+                fileName = FileSystemHelper.InFolder(SysEnv.PaperPath, SysEnv.PaperPath + "\\" + RequestInfo[1] + "\\Paper_" + ss[1] + "(" + getRecentDate(RequestInfo[1]) + ").epp");
             }
 
 
@@ -784,7 +787,7 @@ namespace Lorririx.NetExam
 
             if (xmlPaper == null)
             {
-                string summaryFile = SysEnv.PaperPath + "\\" + RequestInfo[1] + "\\Stub_" + ss[1] + ".epp";
+                string summaryFile = FileSystemHelper.InFolder(SysEnv.PaperPath, SysEnv.PaperPath + "\\" + RequestInfo[1] + "\\Stub_" + ss[1] + ".epp");
                 if (File.Exists(summaryFile))
                 {
                     XmlDocument xmlSummary = new XmlDocument();
@@ -794,7 +797,7 @@ namespace Lorririx.NetExam
                 }
                 else
                 {
-                    xmlPaper = PaperProductor.GreatePaperByHistory(ss[0], ss[1], RequestInfo[2]);
+                    xmlPaper = PaperProductor.GreatePaperByHistory(ss[0], ss[1], RequestInfo.Length == 3 ? RequestInfo[2] : getRecentDate(RequestInfo[1]));
                     reader.Write(ref xmlPaper, fileName);
                 }
             }
@@ -807,7 +810,7 @@ namespace Lorririx.NetExam
         {
             string[] ss = RequestInfo[2].Split('|');
 
-            string fileName = SysEnv.PaperPath + ss[0] + "\\" + RequestInfo[1] + "\\Paper_" + RequestInfo[1] + "(" + ss[1] + ").epp";
+            string fileName = FileSystemHelper.InFolder(SysEnv.PaperPath, SysEnv.PaperPath + ss[0] + "\\" + RequestInfo[1] + "\\Paper_" + RequestInfo[1] + "(" + ss[1] + ").epp");
             CryptoFile reader = new CryptoFile();
 
             XmlDocument xmlPaper = reader.Read(fileName);
@@ -829,7 +832,7 @@ namespace Lorririx.NetExam
         {
             string[] ss = RequestInfo[2].Split('|');
 
-            string fileName = SysEnv.PaperPath + ss[0] + "\\" + RequestInfo[1] + "\\Paper_" + RequestInfo[1] + "(" + ss[1] + ").epp";
+            string fileName = FileSystemHelper.InFolder(SysEnv.PaperPath, SysEnv.PaperPath + ss[0] + "\\" + RequestInfo[1] + "\\Paper_" + RequestInfo[1] + "(" + ss[1] + ").epp");
 
             string contentHTML = getHtmlPaperView(fileName);
 
@@ -847,11 +850,12 @@ namespace Lorririx.NetExam
         public static string getPaperRTF(string studentId, string strDate, XmlDocument xmlPaper)
         {
             RichTextBox rtb = new RichTextBox();
+            Font titleFont = new Font("楷体", 18), textFont = new Font("宋体", 12);
 
-            rtb.SelectionFont = new Font("楷体", 18);
+            rtb.SelectionFont = titleFont;
             rtb.SelectionAlignment = HorizontalAlignment.Center;
             rtb.AppendText("考号:" + studentId + ",考试时间：" + strDate + "\n\n");
-            rtb.SelectionFont = new Font("宋体", 12);
+            rtb.SelectionFont = textFont;
             rtb.SelectionAlignment = HorizontalAlignment.Left;
 
             int iQuesType = 0;
@@ -932,7 +936,11 @@ namespace Lorririx.NetExam
                 }
             }
 
-            return rtb.Rtf;
+            string rtf = rtb.Rtf;
+            rtb.Dispose();
+            titleFont.Dispose();
+            textFont.Dispose();
+            return rtf;
         }
 
 
@@ -1084,9 +1092,10 @@ namespace Lorririx.NetExam
 
         public static string getSchlAuditInfo(string serverIP, int iPort, string schoolId)
         {
-            string SQL = string.Format("select AuditFlag from Schl_BaseInfo where SchoolId = '{0}'", schoolId);
+            string SQL = "select AuditFlag from Schl_BaseInfo where SchoolId = @SchoolId";
+            SerialParameter[] param = { new SerialParameter("@SchoolId", schoolId) };
 
-            return DbHandler.ExecuteScalar(serverIP, iPort, SQL);
+            return DbHandler.ExecuteScalar(serverIP, iPort, SQL, param);
         }
 
         /// <summary>

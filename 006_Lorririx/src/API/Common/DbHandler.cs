@@ -58,7 +58,7 @@ namespace Lorririx.API.Common
             return ExecuteScalar(serverIP, port, sql, null);
         }
 
-        private static string ExecuteScalar(string serverIP, int port, string sql, SerialParameter[] p)
+        public static string ExecuteScalar(string serverIP, int port, string sql, SerialParameter[] p)
         {
             return Request(serverIP, port, "EXESCAL", new string[] { sql }, p);
         }

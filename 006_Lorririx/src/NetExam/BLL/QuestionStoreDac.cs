@@ -47,6 +47,11 @@ namespace Lorririx.NetExam.BLL
             return db.ExecuteQuery(sqls, tableNames, null);
         }
 
+        public DataSet ExecuteQuery(string[] sqls, string[] tableNames, SerialParameter[] p)
+        {
+            return db.ExecuteQuery(sqls, tableNames, p);
+        }
+
         public object ExecuteScalar(string sql)
         {
             return db.ExecuteScalar(sql, null);
