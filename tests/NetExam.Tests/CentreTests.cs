@@ -152,6 +152,11 @@ namespace NetExam.Tests
             Assert.Equal("题目七", store.Tables["Store_Questions"].Rows.Cast<DataRow>().Single()[0]);
             Assert.Equal("P1", store.Tables["Paper_List"].Rows.Cast<DataRow>().Single()[0]);
             Assert.Equal(pic, File.ReadAllBytes(Path.Combine(SysEnv.AppPath, "Material", "store_" + storeId, "pic.png")));
+
+            // an exam id with a quote
+            Centre.Exec(null, "replace into Exam_List(ExamId,ExamName,StoreId,ModeId) values('E''2','二考','" + storeId + "','M1')");
+            Assert.Equal("OK", Service.Send("DOWNEXAM:" + Centre.IP + ":E'2"));
+            Assert.Equal("二考", DbHandler.ExecuteScalar("select ExamName from Exam_List where ExamId='E''2'"));
         }
 
         [Fact]

@@ -1018,12 +1018,13 @@ namespace Lorririx.NetExam
             // 1. 向服务端请求模型数据
             DataSet ds = DbHandler.ExecuteQuery(serverIP, iPort,
                 new string[] { 
-                               string.Format("select * from Exam_List where ExamId = '{0}'",examId),
-                               string.Format("select a.* from Mode_List as a inner join Exam_List as b on a.ModeId = b.ModeId  where b.ExamId = '{0}'",examId),
-                               string.Format("select a.* from Mode_Param as a inner join Exam_List as b on a.ModeId = b.ModeId  where b.ExamId = '{0}'",examId),
-                               string.Format("select a.* from Store_List as a inner join Mode_List as b on a.StoreId = b.StoreId inner join Exam_List as e on b.ModeId = e.ModeId  where e.ExamId = '{0}'",examId)
+                               "select * from Exam_List where ExamId = @ExamId",
+                               "select a.* from Mode_List as a inner join Exam_List as b on a.ModeId = b.ModeId  where b.ExamId = @ExamId",
+                               "select a.* from Mode_Param as a inner join Exam_List as b on a.ModeId = b.ModeId  where b.ExamId = @ExamId",
+                               "select a.* from Store_List as a inner join Mode_List as b on a.StoreId = b.StoreId inner join Exam_List as e on b.ModeId = e.ModeId  where e.ExamId = @ExamId"
                              },
-                new string[] { "Exam_List", "Mode_List", "Mode_Param", "Store_List" });
+                new string[] { "Exam_List", "Mode_List", "Mode_Param", "Store_List" },
+                new SerialParameter[] { new SerialParameter("@ExamId", examId) });
 
             // 2. 准备题库
             DataSet ds2;

@@ -26,13 +26,19 @@ namespace Lorririx.API.Common
             return Query(serverIP, port, null, sqls, tableNames);
         }
 
+        public static DataSet ExecuteQuery(string serverIP, int port, string[] sqls, string[] tableNames, SerialParameter[] p)
+        {
+            return Query(serverIP, port, null, sqls, tableNames, p);
+        }
+
         //storeId 为 null 时查询系统库，否则查询该题库
-        internal static DataSet Query(string serverIP, int port, string storeId, string[] sqls, string[] tableNames)
+        internal static DataSet Query(string serverIP, int port, string storeId, string[] sqls, string[] tableNames, SerialParameter[] p = null)
         {
             MessageBody body = new MessageBody();
             body.StoreId = storeId;
             body.SqlStringCollection = sqls;
             body.TableNameCollection = tableNames;
+            body.ParameterList = p;
             byte[] data = Serializer.ToBytes(body);
             using (TcpClient client = SocketClient.Send(serverIP, port, "EXEQUERY:" + data.Length, data))
             {

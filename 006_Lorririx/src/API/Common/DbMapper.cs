@@ -104,6 +104,11 @@ namespace Lorririx.API.Common
             return Db.ExecuteQuery(sqls, tableNames, null);
         }
 
+        public static DataSet ExecuteQuery(string[] sqls, string[] tableNames, SerialParameter[] p)
+        {
+            return Db.ExecuteQuery(sqls, tableNames, p);
+        }
+
         public static object ExecuteScalar(string sql)
         {
             return Db.ExecuteScalar(sql, null);
