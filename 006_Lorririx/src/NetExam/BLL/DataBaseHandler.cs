@@ -385,7 +385,7 @@ namespace Lorririx.NetExam.BLL
             try
             {
                 // Opening the backup and querying Store_Questions proves it is a readable store
-                // before the original is deleted; if it throws, the original stays in place.
+                // before the original is replaced; if it throws, the original stays in place.
                 QuestionStoreDac store = new QuestionStoreDac(backFile);
                 object obj = store.ExecuteScalar("select 1 from Store_Questions");
                 // The backup connection is closed first so the file is not locked when it is
