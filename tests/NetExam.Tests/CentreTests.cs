@@ -152,6 +152,11 @@ namespace NetExam.Tests
             Assert.Equal("题目七", store.Tables["Store_Questions"].Rows.Cast<DataRow>().Single()[0]);
             Assert.Equal("P1", store.Tables["Paper_List"].Rows.Cast<DataRow>().Single()[0]);
             Assert.Equal(pic, File.ReadAllBytes(Path.Combine(SysEnv.AppPath, "Material", "store_" + storeId, "pic.png")));
+
+            // an exam id with a quote
+            Centre.Exec(null, "replace into Exam_List(ExamId,ExamName,StoreId,ModeId) values('E''2','二考','" + storeId + "','M1')");
+            Assert.Equal("OK", Service.Send("DOWNEXAM:" + Centre.IP + ":E'2"));
+            Assert.Equal("二考", DbHandler.ExecuteScalar("select ExamName from Exam_List where ExamId='E''2'"));
         }
 
         [Fact]
@@ -221,6 +226,8 @@ namespace NetExam.Tests
             Centre.Exec(null, "insert into Schl_BaseInfo(SchoolId,SchoolName,AuditFlag) values('S7','七中',1)");
             Assert.Equal("1", Service.Send("GETAUDIT:" + Centre.IP + ":S7"));
             Assert.Equal("", Service.Send("GETAUDIT:" + Centre.IP + ":S8"));
+            Centre.Exec(null, "insert into Schl_BaseInfo(SchoolId,SchoolName,AuditFlag) values('S''9','九中',2)");
+            Assert.Equal("2", Service.Send("GETAUDIT:" + Centre.IP + ":S'9"));
             Assert.StartsWith("BAD:", Service.Send("GETAUDIT:127.0.0.9:S7"));
         }
     }

@@ -385,16 +385,17 @@ namespace Lorririx.NetExam.BLL
             try
             {
                 // Opening the backup and querying Store_Questions proves it is a readable store
-                // before the original is deleted; if it throws, the original stays in place.
+                // before the original is replaced; if it throws, the original stays in place.
                 QuestionStoreDac store = new QuestionStoreDac(backFile);
                 object obj = store.ExecuteScalar("select 1 from Store_Questions");
                 // The backup connection is closed first so the file is not locked when it is
                 // moved.
                 store.Close();
-                // Delete then move: between these steps the store file does not exist, and a
-                // failed move leaves neither at the original path. All errors are swallowed.
-                File.Delete(storeFile);
-                File.Move(backFile, storeFile);
+                // The backup replaces the store file in one step, so a failed replace leaves the
+                // original in place; a missing store file is simply moved into place. All errors are
+                // swallowed.
+                if (File.Exists(storeFile)) File.Replace(backFile, storeFile, null);
+                else File.Move(backFile, storeFile);
             }
             catch
             {
