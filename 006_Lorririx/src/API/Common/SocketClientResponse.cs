@@ -529,10 +529,10 @@ namespace Lorririx.API.Common
                                         if (mq.StoreId != null)
                                         {
                                             QuestionStoreDac dac = new QuestionStoreDac(mq.StoreId);
-                                            ds = dac.ExecuteQuery(mq.SqlStringCollection, mq.TableNameCollection);
+                                            ds = dac.ExecuteQuery(mq.SqlStringCollection, mq.TableNameCollection, mq.ParameterList);
                                         }
                                         else
-                                            ds = DbMapper.ExecuteQuery(mq.SqlStringCollection, mq.TableNameCollection);
+                                            ds = DbMapper.ExecuteQuery(mq.SqlStringCollection, mq.TableNameCollection, mq.ParameterList);
                                         info = DataFormatter.DataSetToByte(ds);
                                         sw.WriteLine("RECDATA:" + info.Length.ToString());
                                         sw.Flush();
