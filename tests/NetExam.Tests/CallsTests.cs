@@ -286,13 +286,12 @@ namespace NetExam.Tests
 
             DataSet tree = SchoolLogic.ReadZoneTreeData("110000");
             Assert.Equal(2, tree.Tables["Code_Zone"].Rows.Count);
-            Assert.Equal("3", tree.Tables["Schl_BaseInfo"].Rows[0]["StdntCount"].ToString());
+            Assert.Equal(new[] { "A1|2", "B1|1" }, tree.Tables["Schl_BaseInfo"].Rows.Cast<DataRow>().Select(r => r["SchoolId"] + "|" + r["StdntCount"]));
             Assert.Equal(new[] { "A1|2" }, SchoolLogic.getUnitInfo("110101").Tables["Schl_BaseInfo"].Rows.Cast<DataRow>().Select(r => r["SchoolId"] + "|" + r["StdntCount"]));
             Assert.Equal(new[] { "1", "2" }, Col(SchoolLogic.getStudentInfo("A1").Tables["Schl_BaseInfo"], "StudentId"));
             DataSet ss = SchoolLogic.getSchoolStudentInfo("A1");
-            Assert.Equal(new[] { 0, 2 }, new[] { ss.Tables["Schl_BaseInfo"].Rows.Count, ss.Tables["Stdnt_BaseInfo"].Rows.Count });
-            // first commit's count(j.*) is not SQLite
-            Assert.ThrowsAny<Exception>(() => SchoolLogic.ReadSchoolStudentCount("110100"));
+            Assert.Equal(new[] { 1, 2 }, new[] { ss.Tables["Schl_BaseInfo"].Rows.Count, ss.Tables["Stdnt_BaseInfo"].Rows.Count });
+            Assert.Equal(new[] { "A1|2", "B1|1" }, SchoolLogic.ReadSchoolStudentCount("110100").Tables["Stdnt_BaseInfo"].Rows.Cast<DataRow>().Select(r => r["SchoolId"] + "|" + r["StudentCount"]));
 
             Assert.True(SchoolLogic.DeleteSchool("B1"));
             Assert.False(SchoolLogic.DeleteSchool("'B1'"));

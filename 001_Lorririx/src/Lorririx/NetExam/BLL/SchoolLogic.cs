@@ -117,7 +117,7 @@ namespace Lorririx.NetExam.BLL
             string[] sqls = new string[]
             {
                 "select * from Code_Zone",
-                "select a.*,count(b.StudentId) as StdntCount from Schl_BaseInfo a left join Stdnt_BaseInfo b on a.SchoolId = b.SchoolId"
+                "select a.*,b.StdntCount from Schl_BaseInfo a left join (select SchoolId, count(*) as StdntCount from Stdnt_BaseInfo group by SchoolId) as  b on a.SchoolId = b.SchoolId"
             };
 
             string[] tabs = new string[]
@@ -150,10 +150,9 @@ namespace Lorririx.NetExam.BLL
 
         public static DataSet getSchoolStudentInfo(string schoolId)
         {
-            // Both queries are filtered by the same argument, the first as a zone code and the
-            // second as a school id.
+            // Both queries are filtered by the same school id.
             string[] sqls ={
-                string.Format("select a.*,b.StdntCount from Schl_BaseInfo a left join (select SchoolId, count(*) as StdntCount from Stdnt_BaseInfo group by SchoolId) as  b on a.SchoolId = b.SchoolId where a.ZoneCode = '{0}'", SqlText(schoolId)),
+                string.Format("select a.*,b.StdntCount from Schl_BaseInfo a left join (select SchoolId, count(*) as StdntCount from Stdnt_BaseInfo group by SchoolId) as  b on a.SchoolId = b.SchoolId where a.SchoolId = '{0}'", SqlText(schoolId)),
                 string.Format("select SchoolId,StudentId,Name,Sex,Photo from Stdnt_BaseInfo where SchoolId = '{0}' order by StudentId asc", SqlText(schoolId))
             };
 
@@ -176,7 +175,7 @@ namespace Lorririx.NetExam.BLL
             {
                 "select * from Code_Zone where DM like '" + pre + "%'",
                 "select SchoolId,SchoolName from Schl_BaseInfo where ZoneCode like '" + pre + "%'",
-                "select b.SchoolId,b.SchoolName,count(j.*) as StudentCount from (Stdnt_BaseInfo j inner join Schl_Baseinfo b on j.SchoolId=b.SchoolId) group by b.SchoolId,b.SchoolName  order by b.StudentId asc"
+                "select b.SchoolId,b.SchoolName,count(j.StudentId) as StudentCount from (Stdnt_BaseInfo j inner join Schl_Baseinfo b on j.SchoolId=b.SchoolId) group by b.SchoolId,b.SchoolName  order by b.SchoolId asc"
             };
 
             string[] tabs = new string[]
