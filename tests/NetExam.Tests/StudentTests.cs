@@ -183,6 +183,12 @@ namespace NetExam.Tests
             AddRow(t, "1006", "钱八");
             Assert.Equal(new[] { "抱歉,当前授权最多只能录入 5 个考生。" }, Answer(Save));
             Assert.Equal("5", Scalar("select count(*) from Stdnt_BaseInfo"));
+
+            // the store refuses the row (its id was taken meanwhile): the user is told
+            Exec("insert into Stdnt_BaseInfo(StudentId,Name) values('1006','孙九')");
+            SysEnv.IsReg = true;
+            Assert.Empty(Answer(Save));
+            Assert.Equal("抱歉，操作失败了，请重新试一下吧。", Msg());
         }
 
         [Fact]
@@ -210,11 +216,14 @@ namespace NetExam.Tests
         {
             Exec("insert into Stdnt_ExamInfo(StudentId,ExamId) values('1002','E1')");
             Open();
+            F<DataSet>("ds").Tables["Stdnt_BaseInfo"].Rows[0]["Name"] = "张三丰";   // an edit not yet saved
             Select("1002", "1003");
             Assert.Equal(new[] { "您确定要删除选定的考生信息吗？" }, Answer(() => Call(fm, "tBtnDel_Click")));
             Assert.Equal(new[] { "1001" }, Ids());
             Assert.Equal("1", Scalar("select count(*) from Stdnt_BaseInfo"));
             Assert.Equal("0", Scalar("select count(*) from Stdnt_ExamInfo"));
+            Assert.Empty(Answer(Save));
+            Assert.Equal("张三丰", Scalar("select Name from Stdnt_BaseInfo where StudentId='1001'"));
         }
 
         [Fact]
@@ -324,15 +333,20 @@ namespace NetExam.Tests
             Assert.Equal("8950", Photo("1001"));
             Assert.Equal(1, F<DataGridView>("dgvStudent").CurrentRow.Index);
 
+            DataTable t = F<DataSet>("ds").Tables["Stdnt_BaseInfo"];
+            t.Rows[2]["Name"] = "张六";   // edits not yet saved stay to be saved
             Answer(() => Call(fm, "btnImportPic_Click"), f => AcceptFile(F<OpenFileDialog>("openFileDialog1"), jpg));
             Assert.Equal("424D", Photo("1002"));
             Assert.Equal(new Size(126, 148), pic.Image.Size);
+            Assert.Empty(Answer(Save));
+            Assert.Equal("张六", Scalar("select Name from Stdnt_BaseInfo where StudentId='1003'"));
 
             Answer(() => Call(fm, "tBtnImportPhoto_Click"), f => { f.Controls.OfType<TextBox>().First().Text = dir; Click(f, "导入"); });
             Assert.Equal("424D", Photo("1003"));
             Select("1003");
             Assert.Equal(new Size(126, 148), pic.Image.Size);
 
+            F<DataSet>("ds").Tables["Stdnt_BaseInfo"].Rows[0]["Name"] = "张三丰";
             Assert.Equal(new[] { "您确定要清除该考生的照片吗？" }, Answer(() => Call(fm, "btnDelPic_Click")));
             Assert.Equal("", Photo("1003"));
             Assert.Null(pic.Image);
@@ -344,6 +358,7 @@ namespace NetExam.Tests
             Answer(() => Call(fm, "btnVideoCatch_Click"), f => { Click(f, "拍照"); f.Close(); });
             Assert.Equal(2, F<DataGridView>("dgvStudent").CurrentRow.Index);
             Assert.Empty(Answer(Save));
+            Assert.Equal("张三丰", Scalar("select Name from Stdnt_BaseInfo where StudentId='1001'"));
         }
 
         [Fact]
@@ -398,6 +413,9 @@ namespace NetExam.Tests
                 g[1, g.CurrentRow.Index].Value = "四班";
                 Assert.Equal(new[] { "保存成功!" }, Answer(() => Call(dlg, "btnSave_Click")));
                 Assert.Equal("四班", Scalar("select GroupName from Stdnt_Group where GroupId='G4'"));
+                groups.Select("GroupId = 'G3'")[0].Delete();   // as the Delete key in the grid does
+                Assert.Equal(new[] { "保存成功!" }, Answer(() => Call(dlg, "btnSave_Click")));
+                Assert.Equal("G1A,G4", Scalar("select group_concat(GroupId) from (select GroupId from Stdnt_Group order by GroupId)"));
                 Call(dlg, "btnExit_Click");
                 Assert.Equal(DialogResult.OK, dlg.DialogResult);
             }

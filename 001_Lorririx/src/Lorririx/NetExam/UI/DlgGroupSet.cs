@@ -187,9 +187,16 @@ namespace Lorririx.NetExam.UI
                 List<string> sqls = new List<string>();
                 try
                 {
+                    int deleted = 0;
                     foreach (DataRow row in dtChanges.Rows)
                     {
-                        if (row["GroupId"].ToString().Trim() != "" && row["GroupName"].ToString().Trim() != "")
+                        if (row.RowState == DataRowState.Deleted)
+                        {
+                            StudentLogic.DelGroup(row["GroupId", DataRowVersion.Original].ToString().Trim());
+                            deleted++;
+                            duty = true;
+                        }
+                        else if (row["GroupId"].ToString().Trim() != "" && row["GroupName"].ToString().Trim() != "")
                         {
                             if (row.RowState == DataRowState.Added)
                             {
@@ -204,7 +211,7 @@ namespace Lorririx.NetExam.UI
                         }
                     }
 
-                    int result = StudentLogic.CommitSql(sqls.ToArray());
+                    int result = StudentLogic.CommitSql(sqls.ToArray()) + deleted;
                        
                     if (result > 0)
                     {

@@ -202,9 +202,9 @@ namespace Lorririx.NetExam.UI
                             dv[dgvStudent.CurrentRow.Index].Row.Delete();
                         }
                     }
-                    // AcceptChanges turns the local Delete calls into removals, so a later save
-                    // does not send them again.
-                    dv.Table.AcceptChanges();
+                    // AcceptChanges on the deleted rows turns the local Delete calls into removals,
+                    // so a later save does not send them again; other pending edits stay to be saved.
+                    foreach (DataRow d in dv.Table.Select("", "", DataViewRowState.Deleted)) d.AcceptChanges();
                     tBtnSave.Enabled = bbtnBatchEdit.Enabled= bbtnImportPhoto.Enabled = tBtnOutport.Enabled = tBtnPrint.Enabled = tBtnDel.Enabled = dv.Count > 0;
                 }
             }
@@ -275,8 +275,8 @@ namespace Lorririx.NetExam.UI
             {
                 try
                 {
-                    System.Drawing.Bitmap img = new System.Drawing.Bitmap(openFileDialog1.FileName);
-                    picPhoto.Image = Func.ResizeImage(img);
+                    using (System.Drawing.Bitmap img = new System.Drawing.Bitmap(openFileDialog1.FileName))
+                        picPhoto.Image = Func.ResizeImage(img);
 
                     // The row comes from the binding position of dv, which follows the grid's
                     // current row.
@@ -288,10 +288,11 @@ namespace Lorririx.NetExam.UI
                     // the file that was picked.
                     this.picPhoto.Image.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
                     StudentLogic.UpdatePhoto(ms.ToArray(), student.考号.Trim());
+                    bool unchanged = row.RowState == DataRowState.Unchanged;
                     row["Photo"] = ms.ToArray();
                     // AcceptChanges keeps this photo edit out of the next save, because
-                    // UpdatePhoto has already stored it.
-                    ds.Tables["Stdnt_BaseInfo"].AcceptChanges();
+                    // UpdatePhoto has already stored it; a row with other pending edits keeps them.
+                    if (unchanged) row.AcceptChanges();
                     ms.Close();
                 }
                 catch (Exception e1)
@@ -320,8 +321,9 @@ namespace Lorririx.NetExam.UI
 
                 DataRowView drv = (DataRowView)this.BindingContext[dv].Current;
                 DataRow row = drv.Row;
+                bool unchanged = row.RowState == DataRowState.Unchanged;
                 row["Photo"] = ms.ToArray();
-                ds.Tables["Stdnt_BaseInfo"].AcceptChanges();
+                if (unchanged) row.AcceptChanges();
 
                 // DoEvents and the one second pause let the new photo paint before the next row is
                 // selected.
@@ -353,7 +355,7 @@ namespace Lorririx.NetExam.UI
                     {
                         Byte[] b = (Byte[])drv.Row["Photo"];
                         MemoryStream ms = new MemoryStream(b);
-                        picPhoto.Image = Image.FromStream(ms);
+                        using (Image img = Image.FromStream(ms)) picPhoto.Image = new Bitmap(img);
                         ms.Close();
                         ms.Dispose();
                     }
@@ -381,10 +383,11 @@ namespace Lorririx.NetExam.UI
                     picPhoto.Image = null;
                     DataRowView drv = (DataRowView)this.BindingContext[dv].Current;
                     DataRow row = drv.Row;
-                    // Setting null stores DBNull in the column, and the selection handler then
-                    // shows no photo.
-                    row["Photo"] = null;
-                    ds.Tables["Stdnt_BaseInfo"].AcceptChanges();
+                    bool unchanged = row.RowState == DataRowState.Unchanged;
+                    // DBNull in the column means no photo, and the selection handler then shows
+                    // none.
+                    row["Photo"] = DBNull.Value;
+                    if (unchanged) row.AcceptChanges();
                 }
             }
         }
@@ -498,7 +501,7 @@ namespace Lorririx.NetExam.UI
                     }
                     catch
                     {
-                        
+                        throw;
                     }
                 }
 
