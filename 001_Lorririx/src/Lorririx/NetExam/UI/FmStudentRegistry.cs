@@ -185,8 +185,10 @@ namespace Lorririx.NetExam.UI
                         // failed delete leaves the grid unchanged.
                         if (StudentLogic.DelStudentInfo(strId.ToString().TrimEnd(',')))
                         {
+                            //Mono 的表格在当前行被删除后仍指向它，所以删除前先离开当前单元格
                             foreach (DataGridViewRow r in dgvStudent.SelectedRows)
                             {
+                                dgvStudent.CurrentCell = null;
                                 if (r.Index < dv.Count)
                                     dv[r.Index].Row.Delete();
                             }
@@ -199,7 +201,9 @@ namespace Lorririx.NetExam.UI
                         strId.Append("'" + dv[dgvStudent.CurrentRow.Index].Row["StudentId"].ToString().Replace("'", "''") + "'");
                         if (StudentLogic.DelStudentInfo(strId.ToString()))
                         {
-                            dv[dgvStudent.CurrentRow.Index].Row.Delete();
+                            DataRow row = dv[dgvStudent.CurrentRow.Index].Row;
+                            dgvStudent.CurrentCell = null;
+                            row.Delete();
                         }
                     }
                     // AcceptChanges on the deleted rows turns the local Delete calls into removals,
