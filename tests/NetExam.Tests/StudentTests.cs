@@ -419,6 +419,15 @@ namespace NetExam.Tests
                 Call(dlg, "btnExit_Click");
                 Assert.Equal(DialogResult.OK, dlg.DialogResult);
             }
+            // a single group keeps its code when the user goes on to its name
+            Exec("delete from Stdnt_Group where GroupId='G4'");
+            using (DlgGroupSet one = new DlgGroupSet())
+            {
+                one.Show();
+                DataGridView g = Field<DataGridView>(one, "dgvGroup");
+                g.CurrentCell = g[1, 0];
+                Assert.Equal("G1A", g[0, 0].Value);
+            }
         }
     }
 }

@@ -176,6 +176,8 @@ namespace Lorririx.NetExam.UI
             dv = new DataView(ds.Tables["Stdnt_Group"], "", "", DataViewRowState.CurrentRows);
             this.dgvGroup.AutoGenerateColumns = false;
             this.dgvGroup.DataSource = dv;
+            //Mono 的表格在绑定前已开始编辑空的首格，编辑框须重新读入该格的值
+            this.dgvGroup.RefreshEdit();
             ds.AcceptChanges();
         }
 
