@@ -427,6 +427,9 @@ namespace NetExam.Tests
                 DataGridView g = Field<DataGridView>(one, "dgvGroup");
                 g.CurrentCell = g[1, 0];
                 Assert.Equal("G1A", g[0, 0].Value);
+                g.CurrentCell.Value = "一班乙";   // saved while still in the row
+                Assert.Equal(new[] { "保存成功!" }, Answer(() => Call(one, "btnSave_Click")));
+                Assert.Equal("一班乙", Scalar("select GroupName from Stdnt_Group where GroupId='G1A'"));
             }
         }
     }

@@ -183,6 +183,8 @@ namespace Lorririx.NetExam.UI
 
         private void btnSave_Click(object sender, EventArgs e)
         {
+            //结束当前行的编辑，使其改动计入 GetChanges
+            this.BindingContext[dv].EndCurrentEdit();
             DataTable dtChanges = ds.Tables["Stdnt_Group"].GetChanges();
             if(dtChanges != null)
             {      
