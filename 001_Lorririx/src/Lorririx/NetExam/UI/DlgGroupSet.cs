@@ -176,20 +176,31 @@ namespace Lorririx.NetExam.UI
             dv = new DataView(ds.Tables["Stdnt_Group"], "", "", DataViewRowState.CurrentRows);
             this.dgvGroup.AutoGenerateColumns = false;
             this.dgvGroup.DataSource = dv;
+            //Mono 的表格在绑定前已开始编辑空的首格，编辑框须重新读入该格的值
+            this.dgvGroup.RefreshEdit();
             ds.AcceptChanges();
         }
 
         private void btnSave_Click(object sender, EventArgs e)
         {
+            //结束当前行的编辑，使其改动计入 GetChanges
+            this.BindingContext[dv].EndCurrentEdit();
             DataTable dtChanges = ds.Tables["Stdnt_Group"].GetChanges();
             if(dtChanges != null)
             {      
                 List<string> sqls = new List<string>();
                 try
                 {
+                    int deleted = 0;
                     foreach (DataRow row in dtChanges.Rows)
                     {
-                        if (row["GroupId"].ToString().Trim() != "" && row["GroupName"].ToString().Trim() != "")
+                        if (row.RowState == DataRowState.Deleted)
+                        {
+                            StudentLogic.DelGroup(row["GroupId", DataRowVersion.Original].ToString().Trim());
+                            deleted++;
+                            duty = true;
+                        }
+                        else if (row["GroupId"].ToString().Trim() != "" && row["GroupName"].ToString().Trim() != "")
                         {
                             if (row.RowState == DataRowState.Added)
                             {
@@ -204,7 +215,7 @@ namespace Lorririx.NetExam.UI
                         }
                     }
 
-                    int result = StudentLogic.CommitSql(sqls.ToArray());
+                    int result = StudentLogic.CommitSql(sqls.ToArray()) + deleted;
                        
                     if (result > 0)
                     {
