@@ -112,6 +112,31 @@ namespace NetExam.Tests
         }
 
         [Fact]
+        public void TrayGrading_APaperThatFailsIsLogged_AndTheGradingThreadGoesOn()
+        {
+            FmExamServiceControler fm = new FmExamServiceControler();
+            Thread t = new Thread((ThreadStart)Delegate.CreateDelegate(typeof(ThreadStart), fm, "MessageQueueListen"));
+            t.IsBackground = true;
+            t.Start();
+            try
+            {
+                string log = Path.Combine(SysEnv.AppPath, "SelvaVioExamService.log");
+                File.Delete(log);
+                foreach (string s in new[] { "S8", "S9" })   // committed stubs that are gone
+                    MessageQueue.Send(new MessageContent("E9_" + s, Path.Combine(SysEnv.PaperPath, "E9", s, "Stub_" + s + ".epp")));
+                for (int i = 0; i < 50 && !(File.Exists(log) && File.ReadAllText(log).Contains("Stub_S9")); i++) Thread.Sleep(100);
+                Assert.Contains("试卷评分失败", File.ReadAllText(log));
+                Assert.Contains("Stub_S9", File.ReadAllText(log));
+                Assert.True(t.IsAlive);
+            }
+            finally
+            {
+                t.Abort();
+                fm.Dispose();
+            }
+        }
+
+        [Fact]
         public void SettingsMenus_SaveTheDataSourceAndTheBindAddress()
         {
             string port = SysEnv.SocketPort;
