@@ -66,7 +66,8 @@ namespace NetExam.Tests
             SysEnv.ServerIP = "127.0.0.5";
             SysEnv.SocketPort = "11035";
             FieldInfo field = typeof(FmExamServiceControler).GetField("t", BindingFlags.NonPublic | BindingFlags.Instance);
-            Thread t = new Thread((ThreadStart)Delegate.CreateDelegate(typeof(ThreadStart), fm, "TcpListen"));
+            ThreadStart listen = (ThreadStart)Delegate.CreateDelegate(typeof(ThreadStart), fm, "TcpListen");
+            Thread t = new Thread(listen);
             t.IsBackground = true;
             field.SetValue(fm, t);
             t.Start();
@@ -78,33 +79,12 @@ namespace NetExam.Tests
                 Assert.Null(Ask(1500));
                 UI.Call(fm, "miStart_Click");
                 Assert.Equal("OK", Ask(5000));
-            }
-            finally
-            {
-                t.Abort();
-                fm.Dispose();
-                SysEnv.ServerIP = "127.0.0.1";
-                SysEnv.SocketPort = port;
-            }
-        }
-
-        [Fact]
-        public void TrayListener_ReportsAnAddressInUse_AndTheProcessGoesOn()
-        {
-            string port = SysEnv.SocketPort;
-            TcpListener busy = new TcpListener(IPAddress.Parse("127.0.0.5"), 11036);
-            busy.Start();
-            FmExamServiceControler fm = new FmExamServiceControler();
-            SysEnv.ServerIP = "127.0.0.5";
-            SysEnv.SocketPort = "11036";
-            try
-            {
-                ThreadStart listen = (ThreadStart)Delegate.CreateDelegate(typeof(ThreadStart), fm, "TcpListen");
+                // a listener on an address in use is reported, and the process goes on
                 Assert.StartsWith("服务加载失败", Assert.Single(UI.Answer(() => listen())));
             }
             finally
             {
-                busy.Stop();
+                t.Abort();
                 fm.Dispose();
                 SysEnv.ServerIP = "127.0.0.1";
                 SysEnv.SocketPort = port;
