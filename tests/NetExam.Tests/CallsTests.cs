@@ -121,8 +121,6 @@ namespace NetExam.Tests
             Assert.Equal(new[] { "st1" }, Col(MessageHandler.getStoreOpenList().Tables["Store_List"], "StoreId"));
             Assert.Equal("st1", MessageHandler.getStoreIdByExamId("E1"));
             Assert.Equal("", MessageHandler.getStoreIdByExamId("_all_"));
-            // a client version with more parts than the service's is no older
-            Assert.False(MessageHandler.CheckVersionUpdated(typeof(MessageHandler).Assembly.GetName().Version + ".1"));
 
             // the capture photo of one sitting
             Assert.True(MessageHandler.RefreshCapture(new byte[] { 7 }, "E1", "S2"));

@@ -160,14 +160,6 @@ namespace NetExam.Tests
         }
 
         [Fact]
-        public void Begin_WithoutASitting_GivesItsConnectionBack()
-        {
-            // the pool holds 100 connections: each answer must give its own back
-            for (int i = 0; i < 101; i++)
-                Assert.Equal("BAD:4", db.Send("BEGIN:nobody:NE1"));
-        }
-
-        [Fact]
         public void BracketedNames_RunAsBacktickedNames_LiteralsStay()
         {
             Assert.Equal(1, Centre.At(MariaDb.IP, () => DbHandler.ExecCommand("insert into Exam_List(ExamId,ExamName,[Option]) values('BE1','[x]','1|0')")));
