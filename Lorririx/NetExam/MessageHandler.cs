@@ -256,7 +256,7 @@ namespace Lorririx.NetExam
         /// <summary>
         ///  获取当前在线学生所在的机器名
         /// </summary>
-        public static string getStudentOnlineState(string examId, string studentId)
+        public static string getStudentOnlineComputer(string examId, string studentId)
         {
             string SQL = "select ComputeName from Stdnt_ExamInfo where ExamId = @ExamId and StudentId = @StudentId and  OnlineState = '1' ";
             SerialParameter[] param = { new SerialParameter("@ExamId", examId),
@@ -858,7 +858,7 @@ namespace Lorririx.NetExam
             rtb.SelectionFont = textFont;
             rtb.SelectionAlignment = HorizontalAlignment.Left;
 
-            int iQuesType = 0;
+            int iSection = 0;
             decimal score = 0, result = 0;
             string explanString = "";
             XmlNode itemsNode = null;
@@ -868,10 +868,10 @@ namespace Lorririx.NetExam
                 XmlNodeList nodes = xmlPaper.SelectNodes("//Subject[@QuesType=" + i + "]");
                 if (nodes.Count > 0)
                 {
-                    iQuesType++;
+                    iSection++;
 
                     rtb.SelectionColor = Color.Black;
-                    rtb.AppendText(string.Concat("\n\n",Func.numberToUpper(iQuesType),"、",Func.GetQuestionTypeName(i.ToString())," （共 ",nodes.Count.ToString()," 题 ）"));
+                    rtb.AppendText(string.Concat("\n\n",Func.numberToUpper(iSection),"、",Func.GetQuestionTypeName(i.ToString())," （共 ",nodes.Count.ToString()," 题 ）"));
 
                     foreach (XmlNode node in nodes)
                     {
@@ -931,7 +931,7 @@ namespace Lorririx.NetExam
                         rtb.AppendText(sb.ToString());
 
                         if (result < score) rtb.SelectionColor = Color.Red;
-                        rtb.AppendText(explanString.ToString());
+                        rtb.AppendText(explanString);
                     }
                 }
             }
@@ -1027,7 +1027,7 @@ namespace Lorririx.NetExam
                 new SerialParameter[] { new SerialParameter("@ExamId", examId) });
 
             // 2. 准备题库
-            DataSet ds2;
+            DataSet storeDs;
 
             // 是否为网考题库
             string fileName = "";
@@ -1042,7 +1042,7 @@ namespace Lorririx.NetExam
             {
                 // 全部经DAC过滤器处理后写入客户端题库
                 QuestionStoreDacRemote qsDAC = new QuestionStoreDacRemote(storeId);
-                ds2 = qsDAC.ExecuteQuery(serverIP, iPort,
+                storeDs = qsDAC.ExecuteQuery(serverIP, iPort,
                                 new string[] { 
                                "select * from Paper_List",
                                "select * from Paper_Questions",
@@ -1054,7 +1054,7 @@ namespace Lorririx.NetExam
             else
             {
                 // 全部经DAC过滤器处理后写入客户端题库
-                ds2 = DbHandler.ExecuteQuery(serverIP, iPort,
+                storeDs = DbHandler.ExecuteQuery(serverIP, iPort,
                                 new string[] { 
                                "select * from Paper_List",
                                "select * from Paper_Questions",
@@ -1077,7 +1077,7 @@ namespace Lorririx.NetExam
                     // 建立一个本地题库
                     SQLiteStore store = DataBaseHandler.CreateNudeStore(storeId);
 
-                    foreach (DataTable dt in ds2.Tables)
+                    foreach (DataTable dt in storeDs.Tables)
                     {
                         store.ImportInto(dt);
                     }
@@ -1171,11 +1171,11 @@ namespace Lorririx.NetExam
         public static void SaveCapture(byte[] content, string ExamId, string StudentID)
         {
             string filename = SysEnv.PaperPath + "\\" + ExamId + "\\" + StudentID + "\\" + StudentID + ".bmp";
-            string filename2 = SysEnv.PaperPath + "\\" + ExamId + "\\" + StudentID + "\\" + StudentID + "_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".bmp";
+            string stampedFileName = SysEnv.PaperPath + "\\" + ExamId + "\\" + StudentID + "\\" + StudentID + "_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".bmp";
 
             File.WriteAllBytes(filename, content);
 
-            File.WriteAllBytes(filename2, content);
+            File.WriteAllBytes(stampedFileName, content);
         }
 
         #endregion

@@ -19,7 +19,7 @@ namespace NetExam.Tests
     using static Service;
 
     /// <summary>
-    /// Public calls of the first commit that no screen or command reaches (issue 11): the server's
+    /// Public calls that no screen or command reaches: the server's
     /// MessageHandler, DataBaseHandler and PaperJudger in-process, the management side's
     /// SchoolLogic, StudentLogic and UserDal through DbHandler and the in-process service.
     /// </summary>
@@ -104,8 +104,8 @@ namespace NetExam.Tests
             DataTable online = MessageHandler.getOnlineStudents("E1", new[] { "S1", "S3" });
             Assert.Equal(new[] { "S1|PC1" }, online.Rows.Cast<DataRow>().Select(r => r["StudentId"] + "|" + r["ComputeName"]));
             Assert.Equal(0, MessageHandler.getOnlineStudents("E1", new string[0]).Rows.Count);
-            Assert.Equal("PC1", MessageHandler.getStudentOnlineState("E1", "S1"));
-            Assert.Equal("", MessageHandler.getStudentOnlineState("E1", "S3"));
+            Assert.Equal("PC1", MessageHandler.getStudentOnlineComputer("E1", "S1"));
+            Assert.Equal("", MessageHandler.getStudentOnlineComputer("E1", "S3"));
 
             // offline only from online; closing by exam and student ids; IsCanceled reads the closed state
             MessageHandler.setOffLineState("S2");
