@@ -78,7 +78,7 @@ namespace Lorririx.API.Common
         }
 
         //压缩单个文件，条目为文件名
-        public static void Compress2(string sourceFile, string destFile)
+        public static void CompressFile(string sourceFile, string destFile)
         {
             using (ZipArchive zip = new ZipArchive(new FileStream(destFile, FileMode.Create), ZipArchiveMode.Create))
                 AddEntry(zip, sourceFile, Path.GetFileName(Path.GetFullPath(sourceFile)));

@@ -32,7 +32,6 @@ namespace Lorririx.API.Common
 				StreamWriter sw = null;
 				XmlTextWriter xw = null;
 				BinaryWriter bw = null;
-				BinaryReader br = null;
 				string strJson=null;
 				string sendStr=null;				
 				string strXML="";
@@ -40,7 +39,6 @@ namespace Lorririx.API.Common
 				XmlDocument xdoc = null;
 
                 string loc = ((IPEndPoint)client.Client.RemoteEndPoint).Address.ToString();
-                string port = ((IPEndPoint)client.Client.RemoteEndPoint).Port.ToString();
 
 				try
 				{
@@ -52,7 +50,6 @@ namespace Lorririx.API.Common
                         sw = new StreamWriter(ns, Encoding.GetEncoding("GB2312")); //写数据   
                         xw = new XmlTextWriter(ns, Encoding.GetEncoding("GB2312"));       
                         bw = new BinaryWriter(ns);
-                        br = new BinaryReader(ns);
 						
 						readSr = sr.ReadLine();
                         if (readSr == null) return;
@@ -302,7 +299,7 @@ namespace Lorririx.API.Common
                                     #region 客户端获取试卷
                                     case "GETPAPER"://将试卷呈现出来  
                                         int count = MessageHandler.getOnlineStudentCount();
-                                        string inEditView = "1";
+                                        string lineState = "1";
                                         if (count >= SysEnv.PersonCapacity)
                                         {
                                             sw.Write("BAD:2");//超过最大并发用户数
@@ -322,7 +319,7 @@ namespace Lorririx.API.Common
                                             + "\\" + Directive[1] + @"\Paper_" + Directive[1] + ".epp";
                                         if (Directive.Length > 3 && (Directive[3] == "2" || Directive[3] == "4") && File.Exists(paperPath))
                                         {
-                                            inEditView = "2";
+                                            lineState = "2";
                                             xdoc = MessageHandler.getPaper(paperPath);
                                         }
                                         else
@@ -335,7 +332,7 @@ namespace Lorririx.API.Common
                                             xw.Flush();
                                             xw.Close();
                                             xdoc = null;
-                                            MessageHandler.UpdateStudentLineState(Directive[1], Directive[2], loc, inEditView);
+                                            MessageHandler.UpdateStudentLineState(Directive[1], Directive[2], loc, lineState);
                                         }
                                         else
                                         {
@@ -523,8 +520,8 @@ namespace Lorririx.API.Common
                                     case "EXEQUERY":
                                         sw.WriteLine("SENDSQL");
                                         sw.Flush();
-                                        int settings = Func.ConvertToInt32(Directive[1]);
-                                        byte[] info = ReciveStreamData(settings, ref ns);
+                                        int recSize = Func.ConvertToInt32(Directive[1]);
+                                        byte[] info = ReciveStreamData(recSize, ref ns);
                                         MessageBody mq = Serializer.BytesToMessage(info);
                                         if (mq.StoreId != null)
                                         {
@@ -544,17 +541,17 @@ namespace Lorririx.API.Common
                                     case "EXESCAL":
                                         sw.WriteLine("SENDSQL");
                                         sw.Flush();
-                                        int stngs = Func.ConvertToInt32(Directive[1]);
-                                        byte[] datas = ReciveStreamData(stngs, ref ns);
-                                        MessageBody queue = Serializer.BytesToMessage(datas);
+                                        recSize = Func.ConvertToInt32(Directive[1]);
+                                        byte[] datas = ReciveStreamData(recSize, ref ns);
+                                        mq = Serializer.BytesToMessage(datas);
                                         object obj = null;
-                                        if (queue.StoreId != null)
+                                        if (mq.StoreId != null)
                                         {
-                                            QuestionStoreDac dac = new QuestionStoreDac(queue.StoreId);
-                                            obj = dac.ExecuteScalar(queue.SqlStringCollection[0], queue.ParameterList);
+                                            QuestionStoreDac dac = new QuestionStoreDac(mq.StoreId);
+                                            obj = dac.ExecuteScalar(mq.SqlStringCollection[0], mq.ParameterList);
                                         }
                                         else
-                                            obj = DbMapper.ExecuteScalar(queue.SqlStringCollection[0], queue.ParameterList);
+                                            obj = DbMapper.ExecuteScalar(mq.SqlStringCollection[0], mq.ParameterList);
 
                                         sw.Write(obj != null ? obj.ToString() : "");
                                         sw.Flush();
@@ -566,31 +563,31 @@ namespace Lorririx.API.Common
                                     case "EXECOMM":
                                         sw.WriteLine("SENDSQL");
                                         sw.Flush();
-                                        int sets = Func.ConvertToInt32(Directive[1]);
-                                        byte[] bytes = ReciveStreamData(sets, ref ns);
-                                        MessageBody msgQue = Serializer.BytesToMessage(bytes);
+                                        recSize = Func.ConvertToInt32(Directive[1]);
+                                        byte[] bytes = ReciveStreamData(recSize, ref ns);
+                                        mq = Serializer.BytesToMessage(bytes);
                                         int rows = 0;
-                                        if (msgQue.StoreId != null)
+                                        if (mq.StoreId != null)
                                         {
-                                            QuestionStoreDac dac = new QuestionStoreDac(msgQue.StoreId);
-                                            if (msgQue.SqlStringCollection.Length > 1)
+                                            QuestionStoreDac dac = new QuestionStoreDac(mq.StoreId);
+                                            if (mq.SqlStringCollection.Length > 1)
                                             {
-                                                rows = dac.ExecCommand(msgQue.SqlStringCollection);
+                                                rows = dac.ExecCommand(mq.SqlStringCollection);
                                             }
                                             else
                                             {
-                                                rows = dac.ExecCommand(msgQue.SqlStringCollection[0], msgQue.ParameterList);
+                                                rows = dac.ExecCommand(mq.SqlStringCollection[0], mq.ParameterList);
                                             }
                                         }
                                         else
                                         {
-                                            if (msgQue.SqlStringCollection.Length > 1)
+                                            if (mq.SqlStringCollection.Length > 1)
                                             {
-                                                rows = DbMapper.ExecCommand(msgQue.SqlStringCollection);
+                                                rows = DbMapper.ExecCommand(mq.SqlStringCollection);
                                             }
                                             else
                                             {
-                                                rows = DbMapper.ExecCommand(msgQue.SqlStringCollection[0], msgQue.ParameterList);
+                                                rows = DbMapper.ExecCommand(mq.SqlStringCollection[0], mq.ParameterList);
                                             }
                                         }
                                         sw.Write(rows);
@@ -603,7 +600,7 @@ namespace Lorririx.API.Common
                                     case "IMPORT":
                                         sw.WriteLine("SENDSQL");
                                         sw.Flush();
-                                        int recSize = Func.ConvertToInt32(Directive[3]);
+                                        recSize = Func.ConvertToInt32(Directive[3]);
                                         byte[] infomation = ReciveStreamData(recSize, ref ns);
                                         DataTable tableData = (DataTable)Serializer.BytesToObject(infomation);
                                         rows = 0;
@@ -640,8 +637,8 @@ namespace Lorririx.API.Common
                                     case "RNDSUBJ":
                                         sw.WriteLine("SENDSQL");
                                         sw.Flush();
-                                        int setting = Func.ConvertToInt32(Directive[1]);
-                                        info = ReciveStreamData(setting, ref ns);
+                                        recSize = Func.ConvertToInt32(Directive[1]);
+                                        info = ReciveStreamData(recSize, ref ns);
                                         mq = Serializer.BytesToMessage(info);
                                         QuestionStoreDac qdac = new QuestionStoreDac(mq.StoreId);
                                         ds = qdac.getRndSubjects(Func.ConvertToInt32(mq.SqlStringCollection[0]), mq.TableNameCollection[0]);
@@ -759,7 +756,7 @@ namespace Lorririx.API.Common
                                             string zipFile = DataBaseHandler.getDbFullFileName(Directive[1].Split('.')[0] + ".rar");//找到数据库文件
 
                                             string dbFile = DataBaseHandler.getDbFullFileName(Directive[1]);
-                                            FileSystemHelper.Compress2(dbFile, zipFile);
+                                            FileSystemHelper.CompressFile(dbFile, zipFile);
 
                                             FileInfo zipInfo = new FileInfo(zipFile);
 
@@ -805,7 +802,6 @@ namespace Lorririx.API.Common
                                             else
                                             {
                                                 string zipedFile = DataBaseHandler.getDbFullFileName(Directive[1] + ".tmp");//找到数据库文件
-                                                string dbFile = DataBaseHandler.getDbFullFileName(Directive[1]);
 
                                                 ReciveFile(zipedFile, Directive[2], ref ns);
 
@@ -831,8 +827,8 @@ namespace Lorririx.API.Common
                                     case "JUDGEPAPER":
                                         sw.WriteLine("SENDSQL");
                                         sw.Flush();
-                                        settings = Func.ConvertToInt32(Directive[1]);
-                                        info = ReciveStreamData(settings, ref ns);
+                                        recSize = Func.ConvertToInt32(Directive[1]);
+                                        info = ReciveStreamData(recSize, ref ns);
                                         mq = Serializer.BytesToMessage(info);
                                         strXML = MessageHandler.JudgePaper(mq.StoreId, mq.SqlStringCollection);
                                         sw.Write(strXML);
@@ -845,16 +841,16 @@ namespace Lorririx.API.Common
                                     case "WARNING":
                                         sw.WriteLine("SENDSQL");
                                         sw.Flush();
-                                        sets = Func.ConvertToInt32(Directive[1]);
-                                        bytes = ReciveStreamData(sets, ref ns);
-                                        msgQue = Serializer.BytesToMessage(bytes);
-                                        string nothing = "";
-                                        foreach (string student in msgQue.SqlStringCollection)
+                                        recSize = Func.ConvertToInt32(Directive[1]);
+                                        bytes = ReciveStreamData(recSize, ref ns);
+                                        mq = Serializer.BytesToMessage(bytes);
+                                        string answer = "";
+                                        foreach (string student in mq.SqlStringCollection)
                                         {
                                             string sent = SendMessage(student, "WARNING");
-                                            if (!nothing.StartsWith("BAD:")) nothing = sent;
+                                            if (!answer.StartsWith("BAD:")) answer = sent;
                                         }
-                                        sw.Write(nothing);
+                                        sw.Write(answer);
                                         sw.Flush();
                                         sw.Close();
                                         break;
@@ -864,10 +860,10 @@ namespace Lorririx.API.Common
                                     case "CLSEXAM":
                                         sw.WriteLine("SENDSQL");
                                         sw.Flush();
-                                        settings = Func.ConvertToInt32(Directive[1]);
-                                        bytes = ReciveStreamData(settings, ref ns);
+                                        recSize = Func.ConvertToInt32(Directive[1]);
+                                        bytes = ReciveStreamData(recSize, ref ns);
                                         mq = Serializer.BytesToMessage(bytes);
-                                        int result = MessageHandler.CloseExam(mq.SqlStringCollection);
+                                        MessageHandler.CloseExam(mq.SqlStringCollection);
                                         sw.Write("OK");
                                         sw.Flush();
                                         sw.Close();
@@ -1011,8 +1007,8 @@ namespace Lorririx.API.Common
 				SendExamFiles(dir, ref ns, startIndx);
 			}
 			//写入文件
-			string[] File=Directory.GetFiles(strPath);
-			foreach(string filePath in File)
+			string[] files=Directory.GetFiles(strPath);
+			foreach(string filePath in files)
 			{
 				FileInfo fi=new FileInfo(filePath);
 				if(fi.Extension!=".epp")
@@ -1078,8 +1074,8 @@ namespace Lorririx.API.Common
 			string strPath = FileSystemHelper.InFolder(SysEnv.AppPath, SysEnv.AppPath + "\\" + relativePath);			
 
 			//写入文件
-			string[] File=Directory.GetFiles(strPath);
-			foreach(string filePath in File)
+			string[] files=Directory.GetFiles(strPath);
+			foreach(string filePath in files)
 			{
 				FileInfo fi=new FileInfo(filePath);
 				sw.WriteLine("RECFILE:"+fi.Name+":"+fi.Length);
@@ -1107,7 +1103,6 @@ namespace Lorririx.API.Common
             {
                 using (FileStream fr = fi.OpenRead())
                 {     
-                long total = fi.Length;                
 
 				byte[] buff=new byte[1024 * 8];
 				int iBytes;
@@ -1173,7 +1168,6 @@ namespace Lorririx.API.Common
 				client = new TcpClient();
 				client.Connect(ipEndpoint);
 				NetworkStream ns=client.GetStream();						
-				StreamReader sr = new StreamReader(ns, System.Text.Encoding.GetEncoding("GB2312"));
 				StreamWriter sw = new StreamWriter(ns, System.Text.Encoding.GetEncoding("GB2312"));
 				sw.WriteLine(Msg);
 				sw.Flush();
@@ -1596,14 +1590,12 @@ namespace Lorririx.API.Common
 				NetworkStream ns=client.GetStream();						
 				StreamReader sr = new StreamReader(ns, System.Text.Encoding.GetEncoding("GB2312"));
 				StreamWriter sw = new StreamWriter(ns, System.Text.Encoding.GetEncoding("GB2312"));	
-				BinaryWriter bw=new BinaryWriter(ns);
 				BinaryReader br=new BinaryReader(ns);
 
 				/*监考端NetworkStream*/
 				StreamReader sr1 = new StreamReader(ns1, System.Text.Encoding.GetEncoding("GB2312"));
 				StreamWriter sw1 = new StreamWriter(ns1, System.Text.Encoding.GetEncoding("GB2312"));
 				BinaryWriter bw1=new BinaryWriter(ns1);
-				BinaryReader br1=new BinaryReader(ns1);
 				
 				sw.WriteLine("0");
 				sw.Flush();
