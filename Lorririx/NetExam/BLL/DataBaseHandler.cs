@@ -387,7 +387,7 @@ namespace Lorririx.NetExam.BLL
                 // Opening the backup and querying Store_Questions proves it is a readable store
                 // before the original is replaced; if it throws, the original stays in place.
                 QuestionStoreDac store = new QuestionStoreDac(backFile);
-                object obj = store.ExecuteScalar("select 1 from Store_Questions");
+                store.ExecuteScalar("select 1 from Store_Questions");
                 // The backup connection is closed first so the file is not locked when it is
                 // moved.
                 store.Close();
@@ -494,7 +494,6 @@ namespace Lorririx.NetExam.BLL
             {
                 try
                 {
-                    string destPath = getDbPath();
                     // The archive is unpacked into the application folder, so entries must carry
                     // their data folder path to land where the stores are read.
                     FileSystemHelper.DeCompress(backupfile, SysEnv.AppPath);
@@ -541,8 +540,8 @@ namespace Lorririx.NetExam.BLL
             string result = "";
             if (Directory.Exists(path))
             {
-                string[] array = Directory.GetFiles(path);
-                foreach (string fileName in array)
+                string[] files = Directory.GetFiles(path);
+                foreach (string fileName in files)
                 {
                     FileInfo fInfo = new FileInfo(fileName);
                     // Each entry is name:sizeKB:date, joined by '|'. The size uses integer
@@ -561,8 +560,8 @@ namespace Lorririx.NetExam.BLL
             string result = "";
             if (Directory.Exists(path))
             {
-                string[] array = Directory.GetFiles(path,searchPatterm);
-                foreach (string fileName in array)
+                string[] files = Directory.GetFiles(path,searchPatterm);
+                foreach (string fileName in files)
                 {
                     FileInfo fInfo = new FileInfo(fileName);
                     // Times use dots instead of colons so the ':' field separator stays

@@ -179,31 +179,30 @@ namespace Lorririx.NetExam.BLL
 
             foreach (string k in arrStdnts)
             {
-                string[] fancy = k.Split('|');
-                string ExamneeId = fancy[0];
+                string[] parts = k.Split('|');
+                string paperName = parts[0];
                 string paperFile;
-                if (fancy.Length == 1) //服务器批量阅卷
+                if (parts.Length == 1) //服务器批量阅卷
                 {
-                    ExamneeId = fancy[0];
-                    paperFile = examPath + ExamneeId;
+                    paperFile = examPath + paperName;
                     if (File.Exists(paperFile))
-                        JudgeByPaper(examPath + ExamneeId, dsQues, true);
+                        JudgeByPaper(examPath + paperName, dsQues, true);
                 }
                 else
                 {
-                    if (!string.IsNullOrEmpty(fancy[1])) //如果存在timestamp说明有试卷文件
+                    if (!string.IsNullOrEmpty(parts[1])) //如果存在timestamp说明有试卷文件
                     {
-                        ExamneeId = string.Format("{0}\\Paper_{0}({1}).epp", fancy[0], fancy[1]);
-                        paperFile = examPath + ExamneeId;
+                        paperName = string.Format("{0}\\Paper_{0}({1}).epp", parts[0], parts[1]);
+                        paperFile = examPath + paperName;
                         if (File.Exists(paperFile))
-                            JudgeByPaper(examPath + ExamneeId, dsQues, true);
+                            JudgeByPaper(examPath + paperName, dsQues, true);
                     }
                     else
                     {
-                        ExamneeId = string.Format("{0}\\Stub_{0}.epp", fancy[0]);
-                        paperFile = examPath + ExamneeId;
+                        paperName = string.Format("{0}\\Stub_{0}.epp", parts[0]);
+                        paperFile = examPath + paperName;
                         if (File.Exists(paperFile))
-                            JudgeByStub(examPath + ExamneeId);
+                            JudgeByStub(examPath + paperName);
                     }
                 }
             }
@@ -242,13 +241,10 @@ namespace Lorririx.NetExam.BLL
             double score = 0.0;
 
             string examPath = Path.GetDirectoryName(paperFile);
-            XmlDocument docStub = new XmlDocument();
             XmlDocument docPaper = crypt.ReadPaper(paperFile);
             if (docPaper == null)
                 return 0;
 
-            XmlNamespaceManager ns = new XmlNamespaceManager(docPaper.NameTable);
-            ns.AddNamespace("mxh", "");
             XmlNodeList xlSubjects = docPaper.SelectNodes("//Subject");
 
             _examid = docPaper.DocumentElement.Attributes["ExamId"].Value;
@@ -513,11 +509,11 @@ namespace Lorririx.NetExam.BLL
                     {
                         if (strAnswerArray[i] != null && strAnswerArray[i] != string.Empty)
                         {
-                            foreach (string currAnswer in strKeyArray)
+                            foreach (string currKey in strKeyArray)
                             {
-                                if (CompareFillAnswer(strAnswerArray[i], currAnswer) > 0 && !arrCompared.Contains(currAnswer))
+                                if (CompareFillAnswer(strAnswerArray[i], currKey) > 0 && !arrCompared.Contains(currKey))
                                 {
-                                    arrCompared.Add(currAnswer);
+                                    arrCompared.Add(currKey);
                                     scoreInt++;
                                     break;
                                 }
@@ -590,7 +586,7 @@ namespace Lorririx.NetExam.BLL
                         strKeys[i] = rows[i]["OprateCode"].ToString();
                         Scores[i] = Func.ConvertToInt32(rows[i]["HasScore"].ToString());
                         for (int j = 0; j < Params.Length; j++)
-                            strParam[i, j] = rows[i][Params[j].ToString()].ToString();
+                            strParam[i, j] = rows[i][Params[j]].ToString();
                     }
                     if (opratePoint.Equals("1")) //操作系统
                     {
@@ -677,7 +673,7 @@ namespace Lorririx.NetExam.BLL
                         strKeys[i] = tblOpr.Rows[i]["OprateCode"].ToString();
                         Scores[i] = Func.ConvertToInt32(tblOpr.Rows[i]["HasScore"].ToString());
                         for (int j = 0; j < Params.Length; j++)
-                            strParam[i, j] = tblOpr.Rows[i][Params[j].ToString()].ToString();
+                            strParam[i, j] = tblOpr.Rows[i][Params[j]].ToString();
                     }
                     if (type.Equals("1")) //操作系统
                     {
@@ -724,7 +720,7 @@ namespace Lorririx.NetExam.BLL
             {
                 int iReturn = 0;
                 string strInner = node.InnerText;
-                string strAnswer = node.Attributes["Answer"].Value.ToString().Trim();//考生最后输入（因为是保存的过程）
+                string strAnswer = node.Attributes["Answer"].Value.Trim();//考生最后输入（因为是保存的过程）
                 for (int i = 0; i < strAnswer.Length && i < strInner.Length; i++)  //考生输入字符逐个与标准字符比较
                 {
                     if (strInner[i].ToString().Trim() == strAnswer[i].ToString().Trim())
@@ -792,9 +788,8 @@ namespace Lorririx.NetExam.BLL
                 }
                 return rtn;
             }
-            catch (Exception e)
+            catch
             {
-                string message = string.Format("保存成绩出错,异常消息为:{0}", e.Message);
                 return false;
             }
         }
