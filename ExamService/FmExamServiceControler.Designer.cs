@@ -24,13 +24,13 @@ namespace Lorririx.NetExam
             }
             base.Dispose(disposing);
 
-            if (t != null)
+            if (listenThread != null)
             {
-                t.Abort();
+                listenThread.Abort();
             }
-            if (t1 != null)
+            if (queueThread != null)
             {
-                t1.Abort();
+                queueThread.Abort();
             }
             System.GC.Collect();
         }
@@ -150,7 +150,7 @@ namespace Lorririx.NetExam
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "考试服务端";
             this.WindowState = System.Windows.Forms.FormWindowState.Minimized;
-            this.Load += new System.EventHandler(this.FmSocketTest_Load);
+            this.Load += new System.EventHandler(this.FmExamServiceControler_Load);
             this.contextMenuStrip1.ResumeLayout(false);
             this.ResumeLayout(false);
         }

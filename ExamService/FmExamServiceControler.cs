@@ -15,9 +15,9 @@ namespace Lorririx.NetExam
     {
         /// <summary>
         /// Listener thread. Only this thread is suspended and resumed by the Stop and Start menu
-        /// items. The grading thread t1 keeps running.
+        /// items. The grading thread queueThread keeps running.
         /// </summary>
-        private Thread t = null;       //socket服务线程
+        private Thread listenThread = null;       //socket服务线程
 
         private ExamEvrEventLog logHelper = new ExamEvrEventLog("SelvaVioExamService");
 
@@ -40,7 +40,7 @@ namespace Lorririx.NetExam
             }
         }
 
-        private void FmSocketTest_Load(object sender, EventArgs e)
+        private void FmExamServiceControler_Load(object sender, EventArgs e)
         {
             try
             {
@@ -73,13 +73,13 @@ namespace Lorririx.NetExam
 
                 // Both threads are background threads, so they do not keep the process alive after
                 // the message loop ends.
-                t = new Thread(TcpListen);
-                t.IsBackground=true;
-                t.Start();
+                listenThread = new Thread(TcpListen);
+                listenThread.IsBackground=true;
+                listenThread.Start();
 
-                t1 = new Thread(MessageQueueListen);
-                t1.IsBackground = true;
-                t1.Start();
+                queueThread = new Thread(MessageQueueListen);
+                queueThread.IsBackground = true;
+                queueThread.Start();
 
                 // The web server starts when Authorize is empty or begins with '1'. It is passed
                 // the parent of the startup folder as its root.
@@ -112,10 +112,10 @@ namespace Lorririx.NetExam
             // This blocks forever on AcceptTcpClient. It only ends when the thread is aborted,
             // the process exits or the address cannot be listened on.
             IPAddress CurrentIP = IPAddress.Parse(SysEnv.ServerIP);
-            TcpListener s = new TcpListener(CurrentIP, Convert.ToInt32(SysEnv.SocketPort));
+            TcpListener listener = new TcpListener(CurrentIP, Convert.ToInt32(SysEnv.SocketPort));
             try
             {
-                s.Start();                         //开启服务器，开始监听
+                listener.Start();                         //开启服务器，开始监听
             }
             catch (SocketException ex)
             {
@@ -130,17 +130,17 @@ namespace Lorririx.NetExam
 
             while (true)
             {
-                TcpClient sl = s.AcceptTcpClient();    //判断是否有与该socket相连的客户端请求
+                TcpClient tcpClient = listener.AcceptTcpClient();    //判断是否有与该socket相连的客户端请求
                 // Each client is served on its own background thread, so a slow client never
                 // blocks new accepts.
-                SocketClientResponse scr = new SocketClientResponse(sl);
+                SocketClientResponse scr = new SocketClientResponse(tcpClient);
                 Thread t_response = new Thread(scr.ClientResponse);        //定义客户端请求时的一个新的线程
                 t_response.IsBackground = true;
                 t_response.Start();
             }
         }
 
-        private Thread t1 = null;       //消息队列线程
+        private Thread queueThread = null;       //消息队列线程
         private void MessageQueueListen()
         {
             while (true)
@@ -188,18 +188,18 @@ namespace Lorririx.NetExam
             this.miStart.Enabled = false;
             try
             {
-                // Only the listener thread is restarted or resumed here. Grading on t1 was never
+                // Only the listener thread is restarted or resumed here. Grading on queueThread was never
                 // paused.
-                if (t != null && t.ThreadState == ThreadState.Stopped)
+                if (listenThread != null && listenThread.ThreadState == ThreadState.Stopped)
                 {
-                    t.Start();      //使线程开始执行
+                    listenThread.Start();      //使线程开始执行
                 }
 
-                if (t != null)
+                if (listenThread != null)
                 {
                     // Resume throws if the thread is not suspended. The catch then re-enables the
                     // Start item.
-                    t.Resume();         //继续已挂起的线程
+                    listenThread.Resume();         //继续已挂起的线程
                 }
 
                 this.notifyIcon1.Text = "考试服务端(" + SysEnv.ServerIP + " - 运行中)";
@@ -221,11 +221,11 @@ namespace Lorririx.NetExam
             this.miStop.Enabled = false;
             try
             {
-                if (t != null)
+                if (listenThread != null)
                 {
                     // Suspending stops new connections from being accepted. Client threads that
                     // are already running and queue grading carry on.
-                    t.Suspend();        //挂起线程（如果该线程已经挂起，则不起作用）
+                    listenThread.Suspend();        //挂起线程（如果该线程已经挂起，则不起作用）
                 }
 
                 this.notifyIcon1.Text = "考试服务端(" + SysEnv.ServerIP + " - 已停止)";
@@ -251,16 +251,16 @@ namespace Lorririx.NetExam
                     // Both threads are aborted before exiting so that no accept or grading work
                     // outlives the UI. A listener suspended by Stop is resumed first, as a
                     // suspended thread cannot be aborted.
-                    if (t != null && t.ThreadState != ThreadState.Stopped)
+                    if (listenThread != null && listenThread.ThreadState != ThreadState.Stopped)
                     {
-                        if ((t.ThreadState & (ThreadState.Suspended | ThreadState.SuspendRequested)) != 0)
-                            t.Resume();
-                        t.Abort();       //终止线程
+                        if ((listenThread.ThreadState & (ThreadState.Suspended | ThreadState.SuspendRequested)) != 0)
+                            listenThread.Resume();
+                        listenThread.Abort();       //终止线程
                     }
 
-                    if (t1 != null && t1.ThreadState != ThreadState.Stopped)
+                    if (queueThread != null && queueThread.ThreadState != ThreadState.Stopped)
                     {
-                        t1.Abort();       //终止线程
+                        queueThread.Abort();       //终止线程
                     }
 
                     timer1.Stop();

@@ -62,10 +62,10 @@ namespace NetExam.Tests
         {
             string port = SysEnv.SocketPort;
             FmExamServiceControler fm = new FmExamServiceControler();
-            // the listener thread as FmSocketTest_Load starts it
+            // the listener thread as FmExamServiceControler_Load starts it
             SysEnv.ServerIP = "127.0.0.5";
             SysEnv.SocketPort = "11035";
-            FieldInfo field = typeof(FmExamServiceControler).GetField("t", BindingFlags.NonPublic | BindingFlags.Instance);
+            FieldInfo field = typeof(FmExamServiceControler).GetField("listenThread", BindingFlags.NonPublic | BindingFlags.Instance);
             ThreadStart listen = (ThreadStart)Delegate.CreateDelegate(typeof(ThreadStart), fm, "TcpListen");
             Thread t = new Thread(listen);
             t.IsBackground = true;
