@@ -87,10 +87,10 @@ namespace Lorririx.NetExam
         public static bool getUser()
         {
             string strSql = string.Format("select count(*) from Sys_User");
-            string intCount = DbHandler.ExecuteScalar(strSql);
+            string count = DbHandler.ExecuteScalar(strSql);
             try
             {
-                return int.Parse(intCount.Trim()) > 0;
+                return int.Parse(count.Trim()) > 0;
             }
             catch
             {

@@ -221,7 +221,7 @@ namespace NetExam.Tests
             using (FmExamDefine fm = ShowExamDefine(0))
             {
                 Field<FolderBrowserDialog>(fm, "folderBrowserDialog1").SelectedPath = dir;
-                List<string> seen = Drive(() => Call(fm, "tBtnOutport_Click"), f => f.DialogResult = DialogResult.OK);
+                List<string> seen = Drive(() => Call(fm, "btnExport_Click"), f => f.DialogResult = DialogResult.OK);
                 Assert.Equal("MessageBoxForm:", seen.Last());
             }
             DataSet ds = new DataSet();

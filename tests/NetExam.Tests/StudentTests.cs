@@ -341,7 +341,7 @@ namespace NetExam.Tests
             Assert.Empty(Answer(Save));
             Assert.Equal("张六", Scalar("select Name from Stdnt_BaseInfo where StudentId='1003'"));
 
-            Answer(() => Call(fm, "tBtnImportPhoto_Click"), f => { f.Controls.OfType<TextBox>().First().Text = dir; Click(f, "导入"); });
+            Answer(() => Call(fm, "bbtnImportPhoto_Click"), f => { f.Controls.OfType<TextBox>().First().Text = dir; Click(f, "导入"); });
             Assert.Equal("424D", Photo("1003"));
             Select("1003");
             Assert.Equal(new Size(126, 148), pic.Image.Size);
@@ -375,9 +375,9 @@ namespace NetExam.Tests
                 f.Close();
             };
             F<DataGridView>("dgvStudent").ClearSelection();
-            Assert.Equal(new[] { "请选择要修改的记录（点击或拖动记录行的头部）。" }, Answer(() => Call(fm, "tBtnEdit_Click"), fill));
+            Assert.Equal(new[] { "请选择要修改的记录（点击或拖动记录行的头部）。" }, Answer(() => Call(fm, "bbtnBatchEdit_Click"), fill));
             Select("1001", "1002");
-            Assert.Empty(Answer(() => Call(fm, "tBtnEdit_Click"), fill));
+            Assert.Empty(Answer(() => Call(fm, "bbtnBatchEdit_Click"), fill));
             Assert.Empty(Answer(Save));
             Assert.Equal("3", Scalar("select count(*) from Stdnt_BaseInfo where GroupId='G2'"));
         }

@@ -193,11 +193,11 @@ namespace NetExam.Tests
             Assert.True(Field<CheckBox>(fm, "chkDownPaper").Enabled);
 
             Field<ComboBox>(fm, "cmbAutoBakSpan").SelectedIndex = 2;
-            Assert.Equal(new[] { "设置成功。" }, Answer(() => Call(fm, "btnSaveBrow_Click")));
+            Assert.Equal(new[] { "设置成功。" }, Answer(() => Call(fm, "btnSaveBakParam_Click")));
             Open();
             Assert.Equal(2, Field<ComboBox>(fm, "cmbAutoBakSpan").SelectedIndex);
             Field<ComboBox>(fm, "cmbAutoBakSpan").SelectedIndex = 3;
-            Assert.Equal(new[] { "设置成功。" }, Answer(() => Call(fm, "btnSaveBrow_Click")));
+            Assert.Equal(new[] { "设置成功。" }, Answer(() => Call(fm, "btnSaveBakParam_Click")));
             Assert.Equal("3", Scalar("select ParaValue from Sys_Param where ParaName = 'AutoBakSpan'"));
             Assert.Equal(2, Count("Sys_Param"));
 

@@ -208,7 +208,7 @@ namespace Lorririx.NetExam.BLL
             int maxExamTime = GetMaxExamTime(ExamId);
             int iCurTime = 1;
             int iAlready = 0;
-            int iRoomNumber = 1;
+            int iSeatNo = 1;
             int iExamTime = maxExamTime + iCurTime;
             lstSql.Add(InsertNewExamTime(ExamId, iExamTime, BeginTime, EndTime));
             DataTable dt = GetNonArrageStudents(Range, ExamId);
@@ -216,10 +216,10 @@ namespace Lorririx.NetExam.BLL
             {
                 // Seat numbers restart at 1 in each slot.
                 lstSql.Add(string.Format("insert into Stdnt_ExamInfo(StudentId,ExamId,RoomId,ExamTimeId,SeatNo,IsJudge,ExamType,UsedTime,RetryTimes,OnlineState) values('{0}','{1}',{2},{3},{4},'0','0',0,{5},0)",
-                            SqlStr(dr["StudentId"].ToString()), SqlStr(ExamId), "1", iExamTime, iRoomNumber, iRtyTimes));
+                            SqlStr(dr["StudentId"].ToString()), SqlStr(ExamId), "1", iExamTime, iSeatNo, iRtyTimes));
                 iAlready++;
-                iRoomNumber++;
-                if (iRoomNumber > iRoomCapacity)
+                iSeatNo++;
+                if (iSeatNo > iRoomCapacity)
                 {
                     if (iAlready < dt.Rows.Count)
                     {
@@ -227,7 +227,7 @@ namespace Lorririx.NetExam.BLL
                         iExamTime = maxExamTime + iCurTime;
                         lstSql.Add(string.Format("insert into Exam_Time(ExamId,RoomId,ExamTimeId,StartTime,EndTime) values('{0}','{1}',{2},'{3}','{4}')",
                            SqlStr(ExamId), "1", iExamTime, SqlStr(BeginTime), SqlStr(EndTime)));
-                        iRoomNumber = 1;
+                        iSeatNo = 1;
                     }
                 }
             }
@@ -255,10 +255,10 @@ namespace Lorririx.NetExam.BLL
         private static int GetMaxExamTime(string ExamId)
         {
             string sql = string.Format("select max(ExamTimeId) from Exam_Time where ExamId='{0}'", SqlStr(ExamId));
-            object val = DbHandler.ExecuteScalar(sql);
-            if (val.ToString().Trim() != string.Empty)
+            string val = DbHandler.ExecuteScalar(sql);
+            if (val.Trim() != string.Empty)
             {
-                return Func.ConvertToInt32(val.ToString());
+                return Func.ConvertToInt32(val);
             }
             else
             {
@@ -489,7 +489,7 @@ namespace Lorririx.NetExam.BLL
             string strSql = "select ExamId from Stdnt_ExamInfo where StudentId='" + SqlStr(strStudentId) + "'";
             // ExecuteScalar yields one ExamId, so for a student in several exams only one exam's
             // folder is removed.
-            string strExamID = DbHandler.ExecuteScalar(strSql).ToString().Trim();
+            string strExamID = DbHandler.ExecuteScalar(strSql).Trim();
             string strSpecialFolder = Application.StartupPath + "\\ExamPage\\" + strExamID + "\\" + strStudentId;
             // Recursive delete; the folder and all its files are removed.
             if (System.IO.Directory.Exists(strSpecialFolder)) System.IO.Directory.Delete(strSpecialFolder, true); 

@@ -78,7 +78,7 @@ namespace Lorririx.NetExam.BLL
 
         public static SchoolEntity getSchoolEntity()
         {
-            SchoolEntity val = new SchoolEntity();
+            SchoolEntity school = new SchoolEntity();
 
             string sql = "select * from Schl_Baseinfo";
 
@@ -88,16 +88,16 @@ namespace Lorririx.NetExam.BLL
             // null; only the first row is read.
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
-                val.ID = ds.Tables[0].Rows[0]["id"].ToString();
-                val.SchoolId = ds.Tables[0].Rows[0]["schoolid"].ToString();
-                val.SchoolName = ds.Tables[0].Rows[0]["schoolName"].ToString();
-                val.Executer = ds.Tables[0].Rows[0]["Executer"].ToString();
-                val.Address = ds.Tables[0].Rows[0]["Address"].ToString();
-                val.Phone = ds.Tables[0].Rows[0]["Telephone"].ToString();
-                val.Port = ds.Tables[0].Rows[0]["port"].ToString();
+                school.ID = ds.Tables[0].Rows[0]["id"].ToString();
+                school.SchoolId = ds.Tables[0].Rows[0]["schoolid"].ToString();
+                school.SchoolName = ds.Tables[0].Rows[0]["schoolName"].ToString();
+                school.Executer = ds.Tables[0].Rows[0]["Executer"].ToString();
+                school.Address = ds.Tables[0].Rows[0]["Address"].ToString();
+                school.Phone = ds.Tables[0].Rows[0]["Telephone"].ToString();
+                school.Port = ds.Tables[0].Rows[0]["port"].ToString();
             }
 
-            return val;
+            return school;
         }
 
         public static DataSet ReadSchoolInfo()

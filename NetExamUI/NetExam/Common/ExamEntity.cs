@@ -20,7 +20,3 @@ namespace Lorririx.NetExam.Common
         public string Master { get; set; }
     }
 }
-
-namespace Lorririx.Languages.Client.WinFormsUI.Operations
-{
-}

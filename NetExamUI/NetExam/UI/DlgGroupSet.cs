@@ -21,7 +21,7 @@ namespace Lorririx.NetExam.UI
         private System.ComponentModel.Container components = null;
         private DataSet ds;
         private DataView dv;
-        private bool duty = false;
+        private bool changed = false;
 
         public DlgGroupSet()
         {
@@ -151,7 +151,7 @@ namespace Lorririx.NetExam.UI
             this.Name = "DlgGroupSet";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "设置组别";
-            this.Load += new System.EventHandler(this.FmAddClass_Load);
+            this.Load += new System.EventHandler(this.DlgGroupSet_Load);
             ((System.ComponentModel.ISupportInitialize)(this.dgvGroup)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();
@@ -159,7 +159,7 @@ namespace Lorririx.NetExam.UI
         }        
         #endregion
 
-        private void FmAddClass_Load(object sender, EventArgs e)
+        private void DlgGroupSet_Load(object sender, EventArgs e)
         {
             try
             {
@@ -198,7 +198,7 @@ namespace Lorririx.NetExam.UI
                         {
                             StudentLogic.DelGroup(row["GroupId", DataRowVersion.Original].ToString().Trim());
                             deleted++;
-                            duty = true;
+                            changed = true;
                         }
                         else if (row["GroupId"].ToString().Trim() != "" && row["GroupName"].ToString().Trim() != "")
                         {
@@ -211,7 +211,7 @@ namespace Lorririx.NetExam.UI
                                 string GroupId = row["GroupId",DataRowVersion.Original].ToString().Trim();
                                 sqls.Add(StudentLogic.getUpdateGroupSql(GroupId, row["GroupId"].ToString().Trim(), row["GroupName"].ToString().Trim()));
                             }
-                            duty = true;
+                            changed = true;
                         }
                     }
 
@@ -246,7 +246,7 @@ namespace Lorririx.NetExam.UI
                 {                    
                     StudentLogic.DelGroup(row["GroupId"].ToString().Trim());
                     this.DataBind();
-                    duty = true;
+                    changed = true;
                 }
             }
             catch(Exception ex)
@@ -257,7 +257,7 @@ namespace Lorririx.NetExam.UI
 
         private void btnExit_Click(object sender, EventArgs e)
         {
-            if(duty)
+            if(changed)
             this.DialogResult = DialogResult.OK;
             else
                 this.DialogResult = DialogResult.Cancel;

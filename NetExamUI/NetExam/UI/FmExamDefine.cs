@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Lorririx.NetExam.BLL;
 using Lorririx.NetExam.Common;
 using Lorririx.API.Common;
-using Lorririx.Languages.Client.WinFormsUI.Operations;
 using Lorririx.NetExam.UI;
 
 namespace Lorririx.NetExam.UI
@@ -17,7 +16,7 @@ namespace Lorririx.NetExam.UI
         private DataSet ds;   
         private DataSet dsMode;        
 
-        private PaperModeEntity eme;
+        private PaperModeEntity paperMode;
 
         /// <summary>
         /// 考试类型构造方法
@@ -213,7 +212,7 @@ namespace Lorririx.NetExam.UI
             this.btnExport2.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageAboveText;
             this.btnExport2.ToolTipText = "将所选考试导出为文件";
             this.btnExport2.Visible = false;
-            this.btnExport2.Click += new System.EventHandler(this.tBtnOutport_Click);
+            this.btnExport2.Click += new System.EventHandler(this.btnExport_Click);
             // 
             // imageList1
             // 
@@ -296,7 +295,7 @@ namespace Lorririx.NetExam.UI
             this.btnExport.Text = "导出考试";
             this.btnExport.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageAboveText;
             this.btnExport.ToolTipText = "将所选考试导出为数据包";
-            this.btnExport.Click += new System.EventHandler(this.tBtnOutport_Click);
+            this.btnExport.Click += new System.EventHandler(this.btnExport_Click);
             // 
             // FmExamDefine
             // 
@@ -421,7 +420,7 @@ namespace Lorririx.NetExam.UI
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void tBtnOutport_Click(object sender, EventArgs e)
+        private void btnExport_Click(object sender, EventArgs e)
         {
             if (this.folderBrowserDialog1.ShowDialog() == DialogResult.OK)
             {

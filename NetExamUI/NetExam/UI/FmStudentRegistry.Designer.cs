@@ -176,7 +176,7 @@ namespace Lorririx.NetExam.UI
             this.bbtnBatchEdit.Text = "批量修改";
             this.bbtnBatchEdit.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageAboveText;
             this.bbtnBatchEdit.ToolTipText = "批量修改";
-            this.bbtnBatchEdit.Click += new System.EventHandler(this.tBtnEdit_Click);
+            this.bbtnBatchEdit.Click += new System.EventHandler(this.bbtnBatchEdit_Click);
             // 
             // bbtnImportPhoto
             // 
@@ -188,7 +188,7 @@ namespace Lorririx.NetExam.UI
             this.bbtnImportPhoto.Text = "导入照片";
             this.bbtnImportPhoto.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageAboveText;
             this.bbtnImportPhoto.ToolTipText = "批量导入照片";
-            this.bbtnImportPhoto.Click += new System.EventHandler(this.tBtnImportPhoto_Click);
+            this.bbtnImportPhoto.Click += new System.EventHandler(this.bbtnImportPhoto_Click);
             // 
             // toolStripSeparator4
             // 

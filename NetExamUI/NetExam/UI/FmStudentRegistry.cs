@@ -221,7 +221,7 @@ namespace Lorririx.NetExam.UI
         /// <summary>
         /// 批量导入照片
         /// </summary>
-        private void tBtnImportPhoto_Click(object sender, EventArgs e)
+        private void bbtnImportPhoto_Click(object sender, EventArgs e)
         {
             try
             {
@@ -548,7 +548,7 @@ namespace Lorririx.NetExam.UI
             }
         }
 
-        private void tBtnEdit_Click(object sender, EventArgs e)
+        private void bbtnBatchEdit_Click(object sender, EventArgs e)
         {
             DlgBatchUpdate dlgEdit = new DlgBatchUpdate(dgvStudent, dv);
             dlgEdit.ShowDialog();

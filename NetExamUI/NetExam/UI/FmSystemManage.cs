@@ -350,10 +350,10 @@ namespace Lorririx.NetExam.UI
         #region 数据维护
 
         /// <summary>
-        /// This handler is wired to the site name box. Saving is allowed only while the name has
-        /// non-blank text, matching the required-field mark beside it.
+        /// Saving is allowed only while the site name has non-blank text, matching the
+        /// required-field mark beside it.
         /// </summary>
-        private void txtSchoolID_TextChanged(object sender, EventArgs e)
+        private void txtSchoolName_TextChanged(object sender, EventArgs e)
         {
             if (txtSchoolName.Text.Trim() != "")
             {
@@ -442,7 +442,7 @@ namespace Lorririx.NetExam.UI
         /// Saves only the automatic backup interval, as the combo box index. Parent follows the
         /// same loaded-row marker used when the form loads.
         /// </summary>
-        private void btnSaveBrow_Click(object sender, EventArgs e)
+        private void btnSaveBakParam_Click(object sender, EventArgs e)
         {
             try
             {
@@ -734,7 +734,6 @@ namespace Lorririx.NetExam.UI
             returnflag = SocketClient.CallRemoteService("GETAUDIT:" + txtCenterServer.Text.Trim() + ":" + SysEnv.ProdID);
             if (returnflag == "1")
             {
-                DataGridView dataGridView = (DataGridView)sender;
                 DataGridViewRow selectedRow = dgvCenterExamList.Rows[e.RowIndex];
                 if (dgvCenterExamList.Columns[e.ColumnIndex] == ColDown)
                 {
@@ -1713,7 +1712,7 @@ namespace Lorririx.NetExam.UI
             this.btnSaveBakParam.Size = new System.Drawing.Size(47, 23);
             this.btnSaveBakParam.TabIndex = 6;
             this.btnSaveBakParam.Text = "保存";
-            this.btnSaveBakParam.Click += new System.EventHandler(this.btnSaveBrow_Click);
+            this.btnSaveBakParam.Click += new System.EventHandler(this.btnSaveBakParam_Click);
             // 
             // label10
             // 
@@ -2278,7 +2277,7 @@ namespace Lorririx.NetExam.UI
             this.txtSchoolName.Name = "txtSchoolName";
             this.txtSchoolName.Size = new System.Drawing.Size(262, 21);
             this.txtSchoolName.TabIndex = 13;
-            this.txtSchoolName.TextChanged += new System.EventHandler(this.txtSchoolID_TextChanged);
+            this.txtSchoolName.TextChanged += new System.EventHandler(this.txtSchoolName_TextChanged);
             // 
             // txtPhone
             // 
